@@ -1,0 +1,54 @@
+using UnityEngine;
+
+using GarbeRio.GameEngine;
+
+public class DeckButton : DeckSymbolBase {
+
+    private UIButton buttonScript;
+    private DelegateSelectDeck delSelectDeck;
+
+    protected override void Awake() {
+		// Enable and Disable later flip the symbol between 0.1 below and 0.1 above the button's z.
+		symbolPosition = gameObject.transform.position - new Vector3(0,0,0.1f);
+
+        // button script
+        buttonScript = GetComponent<UIButton>();
+        buttonScript.AddValueChangedDelegate(ButtonPressed);
+
+		// start generating symbol
+        base.Awake();
+
+        // set default symbol
+		Initialize(17, 1, null);
+	}
+
+    public void Initialize(int deckSymbol, int deckId, DelegateSelectDeck del) {
+        SetSymbol(deckSymbol);
+        buttonScript.data = deckId;
+        delSelectDeck = del;
+    }
+
+    public void Enable() {
+        symbolSprite.transform.position = (gameObject.transform.position - new Vector3(0, 0, 0.1f));
+        buttonScript.controlIsEnabled = true;
+    }
+
+    public void Disable() {
+        symbolSprite.transform.position = (gameObject.transform.position + new Vector3(0, 0, 0.1f));
+        buttonScript.controlIsEnabled = false;
+    }
+
+    public void ButtonPressed(IUIObject obj) {
+        UIButton b = obj as UIButton;
+        // data holds the deck id set in Initialize.
+        int deckId = (int) b.data;
+
+        if (delSelectDeck != null) {
+            // call delegate in NewDeckCreator
+            delSelectDeck(deckId);
+        } else {
+            Debug.Log("DeckSymbolButton - missing delegate!");
+        }
+    }
+
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+
+public class HelpMenu : State
+{
+	public HelpMenu()
+	{
+		state = STATES.HelpMenu;	
+	}
+	
+	public override void Trigger(SM_EVENTS eventType)
+	{
+		switch (eventType)
+		{
+		// Back always returns to the main menu.
+		case SM_EVENTS.Back:
+			StateMachine.ChangeState(STATES.MainMenu);
+			break;
+
+		default:
+			Debug.Log("no action defined");
+			break;
+		}
+	}
+}
