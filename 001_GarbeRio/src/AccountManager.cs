@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using GarbeRio.GameEngine;
-using GarbeRio.Logging;
 
 public abstract class Account
 {

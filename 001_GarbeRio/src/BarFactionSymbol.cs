@@ -1,6 +1,4 @@
-using Com.Mod.IrUnity;
 using GarbeRio.GameEngine;
-using GarbeRio.GameEngine.Cards;
 using System;
 using UnityEngine;
 

@@ -19,6 +19,12 @@ public class ConnectionManager : MonoBehaviour
 	private const string URL_IP_ADDRESS = "203.0.113.10";
 	private const string URL_SERVER_PATH = "EoServerAlt/Default.aspx";
 
+	/// <summary>
+	/// Environment variable that points every request at another server, scheme included (for
+	/// example http://127.0.0.1:8080/). Unset, the constants above are used.
+	/// </summary>
+	private const string SERVER_URL_SETTING = "GARBERIO_SERVER_URL";
+
 	private const string URL_CARD_XML_PATH = "EoServerAlt/xml/";
 	private const string CARD_XML_FILENAME = "cards.xml";
 
@@ -281,9 +287,9 @@ public class ConnectionManager : MonoBehaviour
 
 	public string CreateUrl( Protocol protocol )
 	{
-		string url = GetProtocolString( protocol );
-
-		url += URL_DOMAIN + "/";
+		string url = ServerUrlSetting();
+		if ( url == null )
+			url = GetProtocolString( protocol ) + URL_DOMAIN + "/";
 		url += URL_SERVER_PATH;
 		
 		return url;
@@ -302,11 +308,25 @@ public class ConnectionManager : MonoBehaviour
 
 	public string CardXMLUrl()
 	{
-		string url = URL_IP_ADDRESS + "/" + URL_CARD_XML_PATH + CARD_XML_FILENAME;
+		string url = ServerUrlSetting();
+		if ( url == null )
+			url = URL_IP_ADDRESS + "/";
+		url += URL_CARD_XML_PATH + CARD_XML_FILENAME;
 
 		return url;
 	}
 	
+	/// <summary>
+	/// The server address of the setting, ending in '/', or null when it is not set.
+	/// </summary>
+	static string ServerUrlSetting()
+	{
+		string server = Environment.GetEnvironmentVariable( SERVER_URL_SETTING );
+		if ( string.IsNullOrEmpty( server ) )
+			return null;
+		return server.TrimEnd( '/' ) + "/";
+	}
+
 	public string GetProtocolString( Protocol protocol )
 	{
 		string protocolString = URL_HTTP;

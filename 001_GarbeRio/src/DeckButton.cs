@@ -2,6 +2,11 @@ using UnityEngine;
 
 using GarbeRio.GameEngine;
 
+/// <summary>
+/// A deck button was pressed; the argument is the deck id (the save slot) it carries.
+/// </summary>
+public delegate void DelegateSelectDeck(int deckId);
+
 public class DeckButton : DeckSymbolBase {
 
     private UIButton buttonScript;

@@ -316,9 +316,9 @@ public class DeckScrollList : MonoBehaviour {
 		loader = null;
 	}
 
-	void OpponentFound()
+	public void OpponentFound()
 	{
-		StartCoroutine(DelayStateChange(SM_EVENTS.Default));
+		StartCoroutine(DelayStateChange(SM_EVENTS.StartOnlineGame));
 	}
 
 	IEnumerator DelayStateChange(SM_EVENTS trigger)

@@ -1,8 +1,5 @@
-using GarbeRio.Extraordinaries.Common;
-using GarbeRio.Extraordinaries.Exceptions;
-using GarbeRio.Extraordinaries.PlayerInterface;
 using GarbeRio.Extraordinaries.Server;
-using NetSys.Logging;
+using GarbeRio.GameEngine;
 using System;
 using UnityEngine;
 

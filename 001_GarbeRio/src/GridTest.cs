@@ -511,7 +511,7 @@ public class GridTest : MonoBehaviour {
 		// a new one is placed instantly.
 		if (!minicard)
 		{
-			minicard = CardToPrefab.GetMiniCardInstance(card);
+			minicard = CardToPrefab.GetMiniCardInstance(card, true, true, true, false);
 			ifMiniCards.Add(minicard);
 			newCard = true;
 		}
@@ -573,7 +573,7 @@ public class GridTest : MonoBehaviour {
 				}
 				else
 				{
-					iTweenHelper.FadeOutGameObject(minicard, destroyedUnitFadeOutTime);
+					iTweenHelper.FadeOutGameObject(minicard, destroyedUnitFadeOutTime, 0);
 					// The destroy delay equals the fade time, so the object stays alive until the
 					// fade has finished.
 					Destroy(minicard, destroyedUnitFadeOutTime);
@@ -603,7 +603,7 @@ public class GridTest : MonoBehaviour {
 
         // Removal from the board fades the unit out without the destroy sound.
         ifMiniCards.Remove(miniCard.gameObject);
-        iTweenHelper.FadeOutGameObject(miniCard.gameObject, destroyedUnitFadeOutTime);
+        iTweenHelper.FadeOutGameObject(miniCard.gameObject, destroyedUnitFadeOutTime, 0);
         Destroy(miniCard.gameObject, destroyedUnitFadeOutTime);
 
 
@@ -628,7 +628,7 @@ public class GridTest : MonoBehaviour {
 		foreach (GameObject go in toBeDestroyed)
 		{
 			AudioManager.Instance.PlaySfx(SFX.DestroyUnit);
-			iTweenHelper.FadeOutGameObject(go, destroyedUnitFadeOutTime);
+			iTweenHelper.FadeOutGameObject(go, destroyedUnitFadeOutTime, 0);
 			Destroy (go, destroyedUnitFadeOutTime);
 			
 			// Prevent dragging and minicard from card controller

@@ -52,14 +52,14 @@ public class HandTouchManager : MonoBehaviour {
 		localPlayer = Game.Instance.LocalPlayer;
 		opposingPlayer = Game.Instance.OpposingPlayer;
 		localPlayer.CardRemovedFromHandEvent += RemoveCardGo;
-		if (Game.Instance.Type == Game.GameType.LOCAL)
+		if (Game.Instance.Type == Game.GameType.LOCAL_HOTSEAT)
 		{
 			opposingPlayer.CardRemovedFromHandEvent += RemoveCardGo;
 		}
 		Game.Instance.TurnChangedEvent += TurnChangeUpdate;
 		MainGameUIController.UIModeChanged += HandleUIModeChanged;
 		localPlayer.DrewCardFromDeckEvent += DrewCard;
-		if (Game.Instance.Type == Game.GameType.LOCAL)
+		if (Game.Instance.Type == Game.GameType.LOCAL_HOTSEAT)
 		{
 			opposingPlayer.DrewCardFromDeckEvent += DrewCard;
 		}
@@ -85,11 +85,11 @@ public class HandTouchManager : MonoBehaviour {
 		{
 			Game.Instance.TurnChangedEvent -= TurnChangeUpdate;
 			Game.Instance.GameStarting -= GameStartingHandler;
-			if (Game.Instance.Type == Game.GameType.LOCAL)
+			if (Game.Instance.Type == Game.GameType.LOCAL_HOTSEAT)
 			{
 				opposingPlayer.CardRemovedFromHandEvent -= RemoveCardGo;
 			}
-			if (Game.Instance.Type == Game.GameType.LOCAL)
+			if (Game.Instance.Type == Game.GameType.LOCAL_HOTSEAT)
 			{
 				opposingPlayer.DrewCardFromDeckEvent -= DrewCard;
 			}

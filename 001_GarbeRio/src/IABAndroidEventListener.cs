@@ -55,14 +55,14 @@ public class IABAndroidEventListener : MonoBehaviour
 	
 	void purchaseSucceededConfirmed(StoreError errorCode, List<string> transactionIds)
 	{
-		if (errorCode == StoreError.None)
+		if (errorCode == StoreError.OK)
 		{
 			Debug.Log("Purchase confirmed by cabals server: " + transactionIds);
 			// Listeners take null as success and any string as the failure reason.
 			PurchaseEnded(null);
 			ConfirmPurchases(transactionIds);
 		}
-		else if (errorCode == StoreError.StoreError || errorCode == StoreError.TransactionNotValid)
+		else if (errorCode == StoreError.COULD_NOT_REACH_APPSTORE || errorCode == StoreError.TRANSACTION_FAILED)
 		{
 			Debug.Log("Store error with transaction:" + transactionIds + " should retry");
 			PurchaseEnded(errorCode.ToString());

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using GarbeRio.GameEngine;
-using GarbeRio.GameEngine.Network;
 using Random = System.Random;
 
 /**

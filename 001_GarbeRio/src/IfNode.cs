@@ -40,7 +40,7 @@ public class IfNode : MonoBehaviour
 
 	public void OnEZDragDrop(EZDragDropParams parms)
 	{
-		if (parms.evt == EZDragDropEvent.Drop)
+		if (parms.evt == EZDragDropEvent.Dropped)
 		{
 			IfCard card1 = parms.dragObj.gameObject.GetComponent<IfCard>();
 
@@ -150,7 +150,7 @@ public class IfNode : MonoBehaviour
 		//See which color the node is to be drawn, depending on neutrality
 		Player.PLAYER_ID localPlayerID = Game.Instance.LocalPlayerID;
 		// Single player always colours from P1's point of view.
-		if (Game.Instance.Type == Game.GameType.SINGLEPLAYER) localPlayerID = Player.PLAYER_ID.P1;
+		if (Game.Instance.Type == Game.GameType.LOCAL_AI) localPlayerID = Player.PLAYER_ID.P1;
 		NodeStats nodeStats = node.GetActiveStats() as NodeStats;
 
 		string resAnimPrefix = string.Empty;
@@ -257,7 +257,7 @@ public class IfNode : MonoBehaviour
 					{
 						// This compares against LocalPlayerID as is, without the single-player P1
 						// substitution used for colouring.
-						if (Customization.NodeOwner(node) == Game.Instance.LocalPlayerID) Tip._CreateTip(Tip.TIP_ID.STRONGHOLD_PLAYER, this.transform.position);
+						if ((int)Customization.NodeOwner(node) == (int)Game.Instance.LocalPlayerID) Tip._CreateTip(Tip.TIP_ID.STRONGHOLD_PLAYER, this.transform.position);
 						else Tip._CreateTip(Tip.TIP_ID.STRONGHOLD_OPPONENT, this.transform.position);
 					}
 					break;

@@ -153,9 +153,9 @@ public class IfZoomedCard : IfZoomedObject
     {
         switch(card.Rarity)
         {
-            case (int)Card.RARITY.COMMON: return COLOR_COMMON;
-            case (int)Card.RARITY.UNCOMMON: return COLOR_UNCOMMON;
-            case (int)Card.RARITY.RARE: return COLOR_RARE;
+            case 1: return COLOR_COMMON;
+            case 2: return COLOR_UNCOMMON;
+            case 3: return COLOR_RARE;
             default: return COLOR_DEFAULT;
         }
     }

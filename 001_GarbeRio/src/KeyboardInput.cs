@@ -1,5 +1,4 @@
 using UnityEngine;
-using GarbeRio.Extraordinaries.Exceptions;
 
 public class KeyboardInput : MonoBehaviour
 {

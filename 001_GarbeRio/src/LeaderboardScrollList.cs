@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using GarbeRio.Extraordinaries.Client;
 using GarbeRio.Extraordinaries.Server;
 using GarbeRio.GameEngine;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-using Messages;
 using GarbeRio.GameEngine;
 using System.Security.Cryptography;
 

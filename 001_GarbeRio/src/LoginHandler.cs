@@ -1,10 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using GarbeRio.Extraordinaries.Common;
-using GarbeRio.Extraordinaries.Client;
-using GarbeRio.Extraordinaries.Exceptions;
 using GarbeRio.Extraordinaries.Server;
-using Messages;
 using System.Collections.Generic;
 
 public class LoginHandler : MonoBehaviour

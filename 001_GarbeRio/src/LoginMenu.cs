@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using GarbeRio.GameEngine;
-using GarbeRio.Extraordinaries.Client;
 
 public class LoginMenu : MonoBehaviour
 {

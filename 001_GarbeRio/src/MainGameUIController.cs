@@ -4,7 +4,6 @@ using System;
 using Object = UnityEngine.Object;
 
 using GarbeRio.GameEngine;
-using GarbeRio.Extraordinaries.Common.Types;
 using GarbeRio.Extraordinaries.Server;
 
 public class MainGameUIController : MonoBehaviour
@@ -134,7 +133,7 @@ public class MainGameUIController : MonoBehaviour
         RegisterEventHandlers(false);
 
         // The turn and idle timers run only in games that are neither LOCAL nor LOCAL_AI.
-        if (Game.Instance.Type != Game.GameType.LOCAL && Game.Instance.Type != Game.GameType.LOCAL_AI)
+        if (Game.Instance.Type != Game.GameType.LOCAL_HOTSEAT && Game.Instance.Type != Game.GameType.LOCAL_AI)
         {
             localTurnStartTime = DateTime.Now;
             previousActionTime = DateTime.Now;
@@ -272,7 +271,7 @@ public class MainGameUIController : MonoBehaviour
     public void ResetIdleTimer()
     {
         // Only networked games track idleness. Each action also sends a keep-alive.
-        if (Game.Instance.Type != Game.GameType.LOCAL && Game.Instance.Type != Game.GameType.LOCAL_AI)
+        if (Game.Instance.Type != Game.GameType.LOCAL_HOTSEAT && Game.Instance.Type != Game.GameType.LOCAL_AI)
         {
             previousActionTime = DateTime.Now;
             MessageCreator._StillAlive();
@@ -831,7 +830,7 @@ public class MainGameUIController : MonoBehaviour
 
             // In LOCAL games the end-turn button state is left as it is on both sides of the turn
             // change.
-            if (Game.Instance.Type != Game.GameType.LOCAL) {
+            if (Game.Instance.Type != Game.GameType.LOCAL_HOTSEAT) {
                 endturnButton.controlIsEnabled = true;
             }
 
@@ -842,7 +841,7 @@ public class MainGameUIController : MonoBehaviour
             this.UIMode = UI_MODE.OPPONENTS_TURN;
 
             mainNotifier.DisplayMessage ("Opponent's turn.");
-            if (Game.Instance.Type != Game.GameType.LOCAL) {
+            if (Game.Instance.Type != Game.GameType.LOCAL_HOTSEAT) {
                 endturnButton.controlIsEnabled = false;
             }
 
@@ -882,9 +881,9 @@ public class MainGameUIController : MonoBehaviour
 
             }
             else {
-                WinnerInfo whoWon = WinnerInfo.DEFEAT;
+                WinnerInfo whoWon = WinnerInfo.Opponent;
                 if (winner == Game.Instance.LocalPlayerID) {
-                    whoWon = WinnerInfo.VICTORY;
+                    whoWon = WinnerInfo.Self;
                 }
                 // If the server reply never arrives, the 5 s fallback below shows the game over
                 // screen with a rating change of 0. Whichever call runs first cancels the pending
@@ -928,7 +927,7 @@ public class MainGameUIController : MonoBehaviour
 
         // In LOCAL games every activation clears the selection. Otherwise only the local player's
         // activations do.
-        if (Game.Instance.Type == Game.GameType.LOCAL || ((Game.Instance.Type == Game.GameType.LOCAL_AI || Game.Instance.Type == Game.GameType.REMOTE) && playerID == Game.Instance.LocalPlayerID)) {
+        if (Game.Instance.Type == Game.GameType.LOCAL_HOTSEAT || ((Game.Instance.Type == Game.GameType.LOCAL_AI || Game.Instance.Type == Game.GameType.REMOTE) && playerID == Game.Instance.LocalPlayerID)) {
             this.DeselectAll();
         }
         else if (playerID == Game.Instance.OpposingPlayer.PlayerID) {
@@ -988,7 +987,7 @@ public class MainGameUIController : MonoBehaviour
     {
         GarbeRio.GameEngine.Card card = Game.Instance.LocalPlayer.HeroCard;
         // In LOCAL games this button always refers to P1's hero, whatever LocalPlayer is.
-        if (Game.Instance.Type == Game.GameType.LOCAL) {
+        if (Game.Instance.Type == Game.GameType.LOCAL_HOTSEAT) {
             card = Game.Instance.PlayerWithID(Player.PLAYER_ID.P1).HeroCard;
         }
 
@@ -1010,7 +1009,7 @@ public class MainGameUIController : MonoBehaviour
     {
         GarbeRio.GameEngine.Card card = Game.Instance.OpposingPlayer.HeroCard;
         // In LOCAL games this button always refers to P2's hero.
-        if (Game.Instance.Type == Game.GameType.LOCAL) {
+        if (Game.Instance.Type == Game.GameType.LOCAL_HOTSEAT) {
             card = Game.Instance.PlayerWithID(Player.PLAYER_ID.P2).HeroCard;
         }
 

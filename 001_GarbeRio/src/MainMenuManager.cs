@@ -1,6 +1,5 @@
 using UnityEngine;
 using GarbeRio.GameEngine;
-using GarbeRio.GameEngine.Cards;
 
 public class MainMenuManager : MonoBehaviour 
 {

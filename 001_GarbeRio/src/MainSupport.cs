@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using GarbeRio.Extraordinaries.Messages;
 
 
 /// <summary>
@@ -61,6 +60,21 @@ public class MainSupport : MonoBehaviour
 		DontDestroyOnLoad(transform.gameObject);
 		
 		
+	}
+
+	/// <summary>
+	/// Joins scene loads to the state machine. The loading scene only loads the pending state's
+	/// scene; any other scene ends the state left and enters the current one (the first builds the
+	/// machine).
+	/// </summary>
+	void OnLevelWasLoaded(int level)
+	{
+		if ((STATES)level == STATES.LoadingScreen) {
+			new LoadingScreen().Trigger(SM_EVENTS.OnEnter);
+			return;
+		}
+		StateMachine.sceneUnloaded();
+		StateMachine.sceneLoaded();
 	}
 
 	public static void UserInformationReceiver(string error, int idUser, string username, double rating, double ratingsDeviation, int wins, int losses, int influence, int SPexperience)

@@ -159,7 +159,7 @@ public static class MessageCreator
         var platform = Application.platform;
         if(platform == RuntimePlatform.Android)
         {
-            return PLATFORM.GOOGLE;
+            return PLATFORM.ANDROID;
         }
         else if(platform == RuntimePlatform.IPhonePlayer)
         {
@@ -167,7 +167,7 @@ public static class MessageCreator
         }
         else //We're Android by default!
         {
-            return PLATFORM.GOOGLE;
+            return PLATFORM.ANDROID;
         }
     }
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 using GarbeRio.GameEngine;
 using GarbeRio.Extraordinaries.Server;
@@ -33,6 +34,75 @@ public static class MessageReplyHandler
     public static void _ConnectionFailed( ConnectionRequest request )
     {
         request.ConnectionFailedToDelegate();
+    }
+
+    /// <summary>
+    /// Every reply comes in here. A server error is kept on the request together with the reply that
+    /// carried it, and the reply goes to the handler named after its type; a reply without a handler
+    /// of its own goes to the result callback, if the request has one. Text that is no message counts
+    /// as a failed connection.
+    /// </summary>
+    public static void _ServerReply( ConnectionRequest request )
+    {
+        try
+        {
+            request.Message = GenericServer.MessageDeserializer.deserialize( request.Www.text );
+        }
+        catch ( GenericServer.MessageErrorException e )
+        {
+            request.Error = e.Message;
+            request.Message = e.msg;
+        }
+
+        if ( request.Message == null )
+        {
+            request.Error = ConnectionManager.ConnectionFailedError;
+            _ConnectionFailed( request );
+            return;
+        }
+
+        MethodInfo handler = typeof( MessageReplyHandler ).GetMethod( "_" + request.Message.GetType().Name, BindingFlags.NonPublic | BindingFlags.Static );
+        if ( handler != null )
+        {
+            ( ( DelegateRequest )Delegate.CreateDelegate( typeof( DelegateRequest ), handler ) )( request );
+        }
+        else
+        {
+            request.CallDelegateResult( request.Error );
+        }
+    }
+
+    /// <summary>
+    /// An empty poll reply means nothing happened; only an error goes on to the poll's callback.
+    /// </summary>
+    private static void _PollReply( ConnectionRequest request )
+    {
+        if ( request.Error != null )
+        {
+            request.CallDelegateResult( request.Error );
+        }
+    }
+
+    /// <summary>
+    /// The server refused a move, so the game here no longer matches the server's.
+    /// </summary>
+    private static void _IllegalActionReply( ConnectionRequest request )
+    {
+        DesyncronizedEvent();
+        request.CallDelegateResult( request.Error );
+    }
+
+    /// <summary>
+    /// The quick match found a human opponent: the deck list that waits for one starts the online
+    /// game. Polling goes on; the game stops it once it knows whose turn it is.
+    /// </summary>
+    private static void _StartGameMessage( ConnectionRequest request )
+    {
+        DeckScrollList deckList = GameObject.FindObjectOfType( typeof( DeckScrollList ) ) as DeckScrollList;
+        if ( deckList != null )
+        {
+            deckList.OpponentFound();
+        }
     }
 
     /// <summary>
@@ -700,7 +770,7 @@ public static class MessageReplyHandler
     /// The error text is fixed, and it is reported through the request's result callback rather
     /// than by a reply lookup.
     /// </summary>
-    private static void _RemovedFromQuickMatchQueueMessage( ConnectionRequest request ) 
+    private static void _RemovedFromQuickMatchQueue( ConnectionRequest request ) 
     {
         string errorMessage = "Same account joined quickmatch queue";
         request.CallDelegateResult( errorMessage );
@@ -721,11 +791,11 @@ public static class MessageReplyHandler
                 return;
 
             Player.PLAYER_ID winner;
-            if ( message.winnerInfo == WinnerInfo.LocalPlayerWon )
+            if ( message.winnerInfo == WinnerInfo.Self )
             {
                 winner = Game.Instance.LocalPlayerID;
             }
-            else if ( message.winnerInfo == WinnerInfo.OpponentWon )
+            else if ( message.winnerInfo == WinnerInfo.Opponent )
             {
                 winner = Game.Instance.OpposingPlayer.PlayerID;
             }
@@ -768,7 +838,7 @@ public static class MessageReplyHandler
     private static void _SaveDecksReply( ConnectionRequest request )
     {
         SaveDecksReply reply = (SaveDecksReply)request.Message;
-        DeckData[] decksOut = reply.decks;
+        List<DeckData> decksOut = reply.decks;
 
         DelegateDecks del = ( DelegateDecks )request.GetNextDelegate( typeof( DelegateDecks ) );
         del(request.Error, decksOut);
@@ -812,7 +882,7 @@ public static class MessageReplyHandler
     private static void _SetPlayerExperienceReply( ConnectionRequest request )
     {
         SetPlayerExperienceReply reply = (SetPlayerExperienceReply)request.Message;
-        int[] cardsOut = reply.rewardCards;
+        string cardsOut = reply.rewardCards;
 
         DelegateSetExperienceResult del = ( DelegateSetExperienceResult )request.GetNextDelegate( typeof( DelegateSetExperienceResult ) );
         del(request.Error, cardsOut);
@@ -849,7 +919,7 @@ public static class MessageReplyHandler
     {
         ChooseDefaultDeckReply reply = (ChooseDefaultDeckReply)request.Message;
         DeckData deck = reply.deck;
-        int[] cardPool = reply.cardPool;
+        List<CardCountData> cardPool = reply.cardPool;
 
         DelegateDefaultDeckChosen del = ( DelegateDefaultDeckChosen )request.GetNextDelegate( typeof( DelegateDefaultDeckChosen ) );
         del(reply.error, deck, cardPool);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using GarbeRio.Logging;
 using GarbeRio.GameEngine;
 
 /// <summary>

@@ -3,10 +3,7 @@ using GarbeRio.GameEngine;
 using GarbeRio.Extraordinaries.Server;
 using System.Collections;
 using System;
-using GarbeRio.Extraordinaries.Models;
-using Messages;
 using System.Linq;
-using GarbeRio.Extraordinaries.Network;
 using UnityEngine;
 
 public class Shop : MonoBehaviour	{
@@ -127,7 +124,7 @@ public class Shop : MonoBehaviour	{
 			menuSubHeader.Text = "Buy Cards";
 			MoveToCardShopFactionSubstate(param);
 			// param is a boxed Faction from CardShopMainCallback.
-			FlurryCrossplatform.logEvent("Cabals Shop: Shop For " + GameConstants.GetNameForFaction((GameConstants.Faction)(int)param));
+			FlurryCrossplatform.logEvent("Cabals Shop: Shop For " + GameConstants.GetNameForFaction((GameConstants.Faction)(int)param, false));
 			break;
 		case SUB_STATE.PLAYSETS:
 			menuSubHeader.Text = "Buy Playsets";
@@ -605,13 +602,13 @@ public class Shop : MonoBehaviour	{
 	private void MoveToPlaysetsSubstate(List< PlaysetProduct > products)		{
 		// Sorts the received list in place by faction name, ignoring case.
 		products.Sort(delegate(PlaysetProduct a, PlaysetProduct b) {
-			return string.Compare(GameConstants.GetNameForFaction((GameConstants.Faction)a.cabal), GameConstants.GetNameForFaction((GameConstants.Faction)b.cabal), true);
+			return string.Compare(GameConstants.GetNameForFaction((GameConstants.Faction)a.cabal, false), GameConstants.GetNameForFaction((GameConstants.Faction)b.cabal, false), true);
 		});
 
 		
 		foreach (PlaysetProduct product in products)		{
 			GameConstants.Faction faction = (GameConstants.Faction)product.cabal;
-			string cabal = GameConstants.GetNameForFaction(faction);
+			string cabal = GameConstants.GetNameForFaction(faction, false);
 			
 			shopList.AddItem(cabal + " playset", "3 of each " + cabal + " card", product.price + " ~", GetSpriteFor(ICON.PLAYSET), 0, 0, PurchasePlayset, faction);
 		}
@@ -807,7 +804,7 @@ public class Shop : MonoBehaviour	{
 		// Held in a field because the confirmation popup calls back with only a bool.
 		factionToBuy = (GameConstants.Faction)(int)data;
 		Debug.Log("Purchasing playset for faction: " + factionToBuy.ToString());
-		string name = GameConstants.GetNameForFaction(factionToBuy);
+		string name = GameConstants.GetNameForFaction(factionToBuy, false);
 		SimplePopup SP = SimplePopup._PopupSmall();
 		SP.Initialize(PurchasePlaysetConfirmationDelegate, "*Buy " + name + " Playset*", "Confirm purchase?", true, 
 		              -45.0f, true, "Buy", true, "Cancel", false, true);

@@ -1,4 +1,5 @@
 using UnityEngine;
+using GarbeRio.GameEngine;
 
 public class ShopInfluenceCounter : MonoBehaviour {
     public float pollWaitTime;

@@ -1,6 +1,11 @@
 using UnityEngine;
 using GarbeRio.GameEngine;
 
+/// <summary>
+/// A shop list item was clicked; the argument is the data attached to the item.
+/// </summary>
+public delegate void ShopClickCallback(object data);
+
 public class ShopListItem : MonoBehaviour 
 {
 	// Private references to our children

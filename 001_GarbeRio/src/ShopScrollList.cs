@@ -39,7 +39,7 @@ public class ShopScrollList : MonoBehaviour
 	* @return void
 	*/ 
 	public void AddItem(string title, string subtitle, string rightSide, SpriteRoot image, int diamondCount, int goldCount, ShopClickCallback callback, 
-		object data, Card card) 
+		object data = null, Card card = null) 
 	{
 		// Create our list item and set it up
 		ShopListItem currentItem = CreateShopListItem(title, subtitle, rightSide, callback, data);

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 
-using GarbeRio.GameEngine.Deck;
+using static GarbeRio.GameEngine.Deck;
 
 public static class SinglePlayerDecks
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using GarbeRio.GameEngine;
-using GarbeRio.Logging;
 
 /// <summary>
 /// Lazily created singleton holding single-player progress: level, experience, the four offered

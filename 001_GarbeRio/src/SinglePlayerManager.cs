@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using GarbeRio.GameEngine;
-using GarbeRio.Logging;
 
 /// <summary>
 /// Single-player menu scene: shows the XP bar, the results of the last game and four opponent tabs.

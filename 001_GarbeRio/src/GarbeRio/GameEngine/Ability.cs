@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using GarbeRio.GameEngine;
-using Messages;
 
 namespace GarbeRio.GameEngine {
     /// <summary>

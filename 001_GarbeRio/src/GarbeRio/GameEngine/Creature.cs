@@ -273,7 +273,7 @@ namespace GarbeRio.GameEngine {
 			return abstring;
 		}
 		public bool CanConquerStrongholdNode(Node node) {
-			if (node is Stronghold && Customization.NodeOwner(node) != Owner &&
+			if (node is Stronghold && (int)Customization.NodeOwner(node) != (int)Owner &&
 				((CreatureStats)GetActiveStats()).canConquer != false) {
 				return true;
 			}

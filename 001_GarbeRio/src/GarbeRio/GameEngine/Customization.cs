@@ -534,8 +534,8 @@ public class Customization
 	}
 	
 	/// <summary>
-	/// Only the creatures of the player whose turn it is are refreshed. Every node's player effects
-	/// then apply to that player.
+	/// Only the creatures and the hero of the player whose turn it is are refreshed. Every node's
+	/// player effects then apply to that player.
 	/// </summary>
 	public static void NewTurn( Game game, int turnNumber ) {
 		var TRUE = true;
@@ -577,6 +577,10 @@ public class Customization
 				
 				n.NeedsUpdate = true;
 			}
+		}
+		
+		if( playerWithTurn.HeroCard.Ability != null ) {
+			playerWithTurn.HeroCard.Ability.usedThisTurn = false;
 		}
 		
 		// Turn 1 draws 7 cards. Turn 2 draws 1 plus 7, so 8, and gains 1 resource. Every later

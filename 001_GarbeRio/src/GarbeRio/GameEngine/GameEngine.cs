@@ -138,7 +138,7 @@ namespace GarbeRio.GameEngine {
 					// Set after the DEPLOYED trigger and the event, so their handlers still see
 					// the previously deployed unit.
 					game.PreviousUnitDeployed = critter;
-					GameConstants.Trigger relayTrigger = playerID == Player.PLAYER_ID.P1 ? GameConstants.Trigger.P1_DEPLOYED : GameConstants.Trigger.P2_DEPLOYED;
+					GameConstants.Trigger relayTrigger = playerID == Player.PLAYER_ID.P1 ? GameConstants.Trigger.P1_DEPLOYED_UNIT : GameConstants.Trigger.P2_DEPLOYED_UNIT;
 					game.Grid.RelayTriggerToAllCards (relayTrigger);
 					// reason is filled by CanDeployToNode. The creature is exhausted unless reason
 					// carries the DEPLOYMENT_STYLE or the DEPLOYMENT_POINT flag.
