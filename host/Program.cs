@@ -1,0 +1,204 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// The start: does the Unity player's part. It loads scene Splash through the Unity stand-in, builds
+/// each scene from the table below when it loads, runs frames in real time until the game quits, and
+/// carries out the user's commands, one a line from standard input (see Run).
+/// </summary>
+public static class Program
+{
+	/// <summary>
+	/// For each scene, the GameObjects with the project's components that the scene holds, and the few
+	/// inspector values a scene must give. Everything else a screen looks up is a placeholder of the
+	/// Unity stand-in.
+	/// </summary>
+	static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action> {
+		{ "Splash", () => {
+			Object.DontDestroyOnLoad (Add<MainSupport> ("MainSupport").gameObject);
+			Object.DontDestroyOnLoad (Add<IABAndroidEventListener> ("IABAndroidEventListener").gameObject);
+			ScriptSplash splash = Add<ScriptSplash> ("Splashes");
+			splash.splashHoldTimes = new float[] { 1f, 1f };
+			splash.transitionTime = 0.5f;
+			Child<SimpleSprite> (splash.gameObject, "Splash1");
+			Child<SimpleSprite> (splash.gameObject, "Splash2");
+			Add<ResolutionSelect> ("ResolutionSelect").splashes = splash.gameObject;
+		} },
+		{ "LoginScreen", () => {
+			LoginHandler login = Add<LoginMenu> ("LoginMenu").gameObject.AddComponent<LoginHandler> ();
+			login.ChooseDefaultDeckMenu = Prefab<DefaultDeckSelection> ("ChooseDefaultDeckMenu").gameObject;
+		} },
+		{ "MainMenu", () => Add<MainMenuManager> ("MainMenu") },
+		{ "OptionsScreen", () => Add<AccountMenu> ("AccountMenu") },
+		{ "HelpMenu", () => Add<HelpScrollList> ("HelpScrollList") },
+		{ "SinglePlayerLobby", () => Add<SinglePlayerManager> ("SinglePlayerManager") },
+		{ "Leaderboard", () => Add<LeaderboardScrollList> ("LeaderboardScrollList") },
+		{ "ShopScreen", () => {
+			Add<ShopScrollList> ("ScrollList");
+			Add<ShopInfluenceCounter> ("InfluenceCounter");
+			Add<Shop> ("Shop");
+		} },
+		{ "MainGame", () => {
+			Add<MessageBar> ("MessageBar").gameObject.tag = "MainGameNotifier";
+			Add<MainGameUIController> ("MainGameUIController").gameObject.tag = "MainGameUIController";
+			Add<HandTouchManager> ("HandTouchManager");
+			Add<GridTest> ("Grid");
+		} },
+		{ "DeckManagement", () => {
+			Add<DeckScrollList> ("DeckScrollList").gameObject.tag = "DeckScrollList";
+			Add<NewDeckCreator> ("NewDeckCreator").gameObject.tag = "NewDeckCreator";
+			Add<DeckEditor> ("DeckEditor");
+		} },
+		{ "DeckSelection", () => Add<DeckScrollList> ("DeckScrollList") },
+	};
+
+	/// <summary>What every scene holds: the target of the buttons' methods and the back key.</summary>
+	static void CommonObjects ()
+	{
+		GameObject ui = Add<GlobalUIController> ("GlobalUIController").gameObject;
+		ui.tag = "GlobalUIController";
+		ui.AddComponent<KeyboardInput> ();
+	}
+
+	static T Add<T> (string name) where T : Component
+	{
+		return new GameObject (name).AddComponent<T> ();
+	}
+
+	static T Child<T> (GameObject parent, string name) where T : Component
+	{
+		T child = Add<T> (name);
+		child.transform.parent = parent.transform;
+		return child;
+	}
+
+	/// <summary>A prefab carrying the component: an asset, woken only in its instances.</summary>
+	static T Prefab<T> (string name) where T : Component
+	{
+		return ((GameObject)Resources.Load (name)).AddComponent<T> ();
+	}
+
+	static readonly BlockingCollection<string> commands = new BlockingCollection<string> ();
+
+	public static void Main (string[] args)
+	{
+		Application.sceneNames = Enum.GetNames (typeof(STATES)).Where (name => name != "Null").ToArray ();
+		Application.sceneBuilder = name => {
+			CommonObjects ();
+			Action build;
+			if (Scenes.TryGetValue (name, out build))
+				build ();
+		};
+		Thread reader = new Thread (() => {
+			string line;
+			while ((line = Console.ReadLine ()) != null)
+				commands.Add (line);
+			commands.Add ("quit");
+		});
+		reader.IsBackground = true;
+		reader.Start ();
+
+		Application.LoadLevel ("Splash");
+		while (!Application.quitRequested) {
+			Frame ();
+			string command;
+			if (commands.TryTake (out command))
+				Run (command.Trim ());
+		}
+	}
+
+	static void Frame ()
+	{
+		PlayerLoop.RunFrame ();
+		Thread.Sleep (15);
+	}
+
+	/// <summary>
+	/// press METHOD: what a button whose methodToInvoke is METHOD does when tapped.
+	/// tap NAME: taps the control of that name. type NAME TEXT: types TEXT into the text field NAME.
+	/// back: the back key (Escape). wait SECONDS: lets the game run. show: the state, the scene and
+	/// every visible text by object name. quit.
+	/// </summary>
+	static void Run (string command)
+	{
+		string[] parts = command.Split (new char[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		if (parts.Length == 0)
+			return;
+		string argument = parts.Length > 1 ? parts [1] : "";
+		switch (parts [0]) {
+		case "press":
+			Press (argument);
+			break;
+		case "tap":
+			AutoSpriteControlBase control = Controls<AutoSpriteControlBase> ().FirstOrDefault (c => c.name == argument);
+			if (control == null || !control.Tap ())
+				Console.WriteLine ("No control to tap: " + argument);
+			break;
+		case "type":
+			UITextField field = Controls<UITextField> ().FirstOrDefault (c => c.name == argument);
+			if (field == null || !field.Type (parts.Length > 2 ? parts [2] : ""))
+				Console.WriteLine ("No text field: " + argument);
+			break;
+		case "back":
+			Input.Press (KeyCode.Escape);
+			break;
+		case "wait":
+			DateTime until = DateTime.Now.AddSeconds (double.Parse (argument, CultureInfo.InvariantCulture));
+			while (DateTime.Now < until && !Application.quitRequested)
+				Frame ();
+			break;
+		case "show":
+			Show ();
+			break;
+		case "quit":
+			Application.Quit ();
+			break;
+		default:
+			Console.WriteLine ("Commands: press METHOD, tap NAME, type NAME TEXT, back, wait SECONDS, show, quit");
+			break;
+		}
+	}
+
+	/// <summary>
+	/// Taps a usable button that invokes the method; with none in the scene, calls the method on the
+	/// scene's script that has it, as the scene's button would.
+	/// </summary>
+	static void Press (string method)
+	{
+		UIButton button = Controls<UIButton> ().FirstOrDefault (b => b.methodToInvoke == method && b.scriptWithMethodToInvoke != null && b.AcceptsInput ());
+		if (button != null) {
+			button.Tap ();
+			return;
+		}
+		foreach (MonoBehaviour script in Controls<MonoBehaviour> ()) {
+			MethodInfo target = script.GetType ().GetMethod (method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+			if (target != null) {
+				target.Invoke (script, null);
+				return;
+			}
+		}
+		Console.WriteLine ("Nothing in this scene answers " + method);
+	}
+
+	static IEnumerable<T> Controls<T> () where T : Component
+	{
+		return Object.FindObjectsOfType (typeof(T)).Cast<T> ();
+	}
+
+	static void Show ()
+	{
+		Console.WriteLine ("state: " + StateMachine.currentState + "  scene: " + Application.loadedLevelName);
+		foreach (SpriteText text in Controls<SpriteText> ().Where (t => !t.IsHidden () && !string.IsNullOrEmpty (t.Text)).OrderBy (t => t.name))
+			Console.WriteLine ("  " + text.name + ": " + text.Text);
+		foreach (UITextField field in Controls<UITextField> ().OrderBy (t => t.name))
+			Console.WriteLine ("  " + field.name + " [field]: " + field.Text);
+		Console.WriteLine ("  controls: " + string.Join (", ", Controls<AutoSpriteControlBase> ().Where (c => c.AcceptsInput ()).Select (c => c.name).Distinct ().OrderBy (n => n)));
+	}
+}
