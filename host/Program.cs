@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -89,13 +90,6 @@ public static class Program
 
 	public static void Main (string[] args)
 	{
-		Application.sceneNames = Enum.GetNames (typeof(STATES)).Where (name => name != "Null").ToArray ();
-		Application.sceneBuilder = name => {
-			CommonObjects ();
-			Action build;
-			if (Scenes.TryGetValue (name, out build))
-				build ();
-		};
 		Thread reader = new Thread (() => {
 			string line;
 			while ((line = Console.ReadLine ()) != null)
@@ -105,7 +99,7 @@ public static class Program
 		reader.IsBackground = true;
 		reader.Start ();
 
-		Application.LoadLevel ("Splash");
+		Boot ();
 		while (!Application.quitRequested) {
 			Frame ();
 			string command;
@@ -114,10 +108,30 @@ public static class Program
 		}
 	}
 
-	static void Frame ()
+	/// <summary>Gives the stand-in the scenes (in STATES order) and their builder, then loads Splash.</summary>
+	public static void Boot ()
+	{
+		InstallScenes ();
+		Application.LoadLevel ("Splash");
+	}
+
+	public static void InstallScenes ()
+	{
+		Application.sceneNames = Enum.GetNames (typeof(STATES)).Where (name => name != "Null").ToArray ();
+		Application.sceneBuilder = name => {
+			CommonObjects ();
+			Action build;
+			if (Scenes.TryGetValue (name, out build))
+				build ();
+		};
+	}
+
+	/// <summary>One frame; in real time unless the stand-in runs a fixed step.</summary>
+	public static void Frame ()
 	{
 		PlayerLoop.RunFrame ();
-		Thread.Sleep (15);
+		if (PlayerLoop.frameStep == 0f)
+			Thread.Sleep (15);
 	}
 
 	/// <summary>
@@ -126,7 +140,7 @@ public static class Program
 	/// back: the back key (Escape). wait SECONDS: lets the game run. show: the state, the scene and
 	/// every visible text by object name. quit.
 	/// </summary>
-	static void Run (string command)
+	public static void Run (string command)
 	{
 		string[] parts = command.Split (new char[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
 		if (parts.Length == 0)
@@ -150,12 +164,12 @@ public static class Program
 			Input.Press (KeyCode.Escape);
 			break;
 		case "wait":
-			DateTime until = DateTime.Now.AddSeconds (double.Parse (argument, CultureInfo.InvariantCulture));
-			while (DateTime.Now < until && !Application.quitRequested)
+			float until = Time.time + float.Parse (argument, CultureInfo.InvariantCulture);
+			while (Time.time < until && !Application.quitRequested)
 				Frame ();
 			break;
 		case "show":
-			Show ();
+			Console.Write (Show ());
 			break;
 		case "quit":
 			Application.Quit ();
@@ -192,13 +206,16 @@ public static class Program
 		return Object.FindObjectsOfType (typeof(T)).Cast<T> ();
 	}
 
-	static void Show ()
+	/// <summary>The current state and scene, every visible text by object name, and the controls that take a tap.</summary>
+	public static string Show ()
 	{
-		Console.WriteLine ("state: " + StateMachine.currentState + "  scene: " + Application.loadedLevelName);
+		StringBuilder shown = new StringBuilder ();
+		shown.AppendLine ("state: " + StateMachine.currentState + "  scene: " + Application.loadedLevelName);
 		foreach (SpriteText text in Controls<SpriteText> ().Where (t => !t.IsHidden () && !string.IsNullOrEmpty (t.Text)).OrderBy (t => t.name))
-			Console.WriteLine ("  " + text.name + ": " + text.Text);
+			shown.AppendLine ("  " + text.name + ": " + text.Text);
 		foreach (UITextField field in Controls<UITextField> ().OrderBy (t => t.name))
-			Console.WriteLine ("  " + field.name + " [field]: " + field.Text);
-		Console.WriteLine ("  controls: " + string.Join (", ", Controls<AutoSpriteControlBase> ().Where (c => c.AcceptsInput ()).Select (c => c.name).Distinct ().OrderBy (n => n)));
+			shown.AppendLine ("  " + field.name + " [field]: " + field.Text);
+		shown.AppendLine ("  controls: " + string.Join (", ", Controls<AutoSpriteControlBase> ().Where (c => c.AcceptsInput ()).Select (c => c.name).Distinct ().OrderBy (n => n)));
+		return shown.ToString ();
 	}
 }

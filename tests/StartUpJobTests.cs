@@ -1,0 +1,19 @@
+using UnityEngine;
+using Xunit;
+
+namespace GarbeRio.Tests
+{
+	public class StartUpJobTests
+	{
+		[Fact]
+		public void ANewAccountLogsInChoosesItsStarterDeckAndReachesTheMainMenu ()
+		{
+			GameHost.Ready ();
+
+			Assert.Equal (STATES.MainMenu, StateMachine.currentState);
+			Assert.Equal (1, CardStorage.Instance.GetDeckList ().Count);
+			GameHost.Run ("press buttonMainMenuPlay");
+			Assert.Contains ("SinglePlayerButton", GameHost.Show ());
+		}
+	}
+}
