@@ -36,25 +36,73 @@ public static class Program
 			LoginHandler login = Add<LoginMenu> ("LoginMenu").gameObject.AddComponent<LoginHandler> ();
 			login.ChooseDefaultDeckMenu = Prefab<DefaultDeckSelection> ("ChooseDefaultDeckMenu").gameObject;
 		} },
-		{ "MainMenu", () => Add<MainMenuManager> ("MainMenu") },
-		{ "OptionsScreen", () => Add<AccountMenu> ("AccountMenu") },
-		{ "HelpMenu", () => Add<HelpScrollList> ("HelpScrollList") },
-		{ "SinglePlayerLobby", () => Add<SinglePlayerManager> ("SinglePlayerManager") },
+		{ "MainMenu", () => {
+			MainMenuManager menu = Add<MainMenuManager> ("MainMenu");
+			menu.panelManager = menu.gameObject.AddComponent<UIPanelManager> ();
+			Child<UIPanel> (menu.gameObject, "Play").gameObject.active = false;
+		} },
+		{ "OptionsScreen", () => {
+			Add<Camera> ("Main Camera").gameObject.AddComponent<iPadCameraAdjust> ().gameObject.tag = "MainCamera";
+			Add<AccountMenu> ("AccountMenu");
+		} },
+		{ "HelpMenu", () => {
+			HelpScrollList help = Add<HelpScrollList> ("HelpScrollList");
+			GameObject images = new GameObject ("TutorialImages");
+			help.tutorialImages = HelpScrollList.tutorialTopics.Select ((topic, i) => Child<SimpleSprite> (images, "TutorialImage" + (i + 1)).gameObject).ToArray ();
+		} },
+		{ "SinglePlayerLobby", () => {
+			GameObject heroes = new GameObject ("Heroes");
+			heroes.transform.parent = Add<SinglePlayerManager> ("SinglePlayerManager").transform;
+			foreach (int hero in new int[] { 2, 13, 47, 50, 62, 65, 79 })
+				Child<SimpleSprite> (heroes, "SP-Hero-Face-" + hero);
+			Prefab<EnemyTab> ("SP/EnemyTab");
+		} },
 		{ "Leaderboard", () => Add<LeaderboardScrollList> ("LeaderboardScrollList") },
 		{ "ShopScreen", () => {
-			Add<ShopScrollList> ("ScrollList");
-			Add<ShopInfluenceCounter> ("InfluenceCounter");
-			Add<Shop> ("Shop");
+			UIScrollList list = Add<UIScrollList> ("ScrollList");
+			list.gameObject.AddComponent<ShopScrollList> ();
+			new GameObject ("Mover").transform.parent = list.transform;
+			ShopInfluenceCounter counter = Add<ShopInfluenceCounter> ("InfluenceCounter");
+			counter.pollWaitTime = 5f;
+			Child<SpriteText> (counter.gameObject, "NumberDisplay").gameObject.AddComponent<NumberDisplay> ();
+			ZoomedCardView zoom = Add<ZoomedCardView> ("ZoomedCardView");
+			UIButton buy = Child<UIButton> (zoom.gameObject, "buyButton");
+			buy.gameObject.AddComponent<SpriteText> ();
+			buy.gameObject.AddComponent<ShopBuyButtonState> ();
+			Child<SpriteText> (zoom.gameObject, "Price").gameObject.AddComponent<ShopPriceCountLabel> ().content = ShopPriceCountLabel.Content.PRICE;
+			Child<SpriteText> (zoom.gameObject, "Count").gameObject.AddComponent<ShopPriceCountLabel> ().content = ShopPriceCountLabel.Content.COUNT;
+			Shop shop = Add<Shop> ("Shop");
+			shop.zoomView = zoom;
+			shop.buyButton = buy;
+			buy.scriptWithMethodToInvoke = shop;
+			shop.boosterView = Add<BoosterView> ("BoosterView");
+			shop.boosterView.rows = 2;
+			shop.boosterView.columns = 5;
+			shop.buyDeckButton = Child<UIButton> (new GameObject ("BuyDeck"), "buyDeckButton");
+			shop.buyDeckButton.gameObject.AddComponent<SpriteText> ();
+			shop.buyDeckButton.scriptWithMethodToInvoke = shop;
+			shop.buyDeckButton.methodToInvoke = "PurchaseDeck";
 		} },
 		{ "MainGame", () => {
-			Add<MessageBar> ("MessageBar").gameObject.tag = "MainGameNotifier";
+			GameObject bar = Add<PackedSprite> ("MessageBar").gameObject;
+			bar.tag = "MainGameNotifier";
+			Child<SpriteText> (bar, "MessageText1");
+			Child<SpriteText> (bar, "MessageText2");
+			bar.AddComponent<MessageBar> ();
 			Add<MainGameUIController> ("MainGameUIController").gameObject.tag = "MainGameUIController";
-			Add<HandTouchManager> ("HandTouchManager");
-			Add<GridTest> ("Grid");
+			Add<HandTouchManager> ("HandTouchManager").gameObject.AddComponent<BoxCollider> ().size = new Vector3 (40f, 8f, 1f);
+			IfNode node = ((GameObject)Resources.Load ("Node")).GetComponent<IfNode> ();
+			node.GetComponent<UIButton> ().scriptWithMethodToInvoke = node;
+			node.GetComponent<UIButton> ().methodToInvoke = "Click";
+			Add<GridTest> ("Grid").nodePrefab = node.gameObject;
 		} },
 		{ "DeckManagement", () => {
 			Add<DeckScrollList> ("DeckScrollList").gameObject.tag = "DeckScrollList";
 			Add<NewDeckCreator> ("NewDeckCreator").gameObject.tag = "NewDeckCreator";
+			Add<EditorDeckEdit> ("DeckEdit");
+			GameObject ring = (GameObject)Resources.Load ("DeckEditorCardRing");
+			ring.transform.Find ("Border");
+			Add<EditorCardPoolEdit> ("CardPoolEdit").cardRingPrefab = ring;
 			Add<DeckEditor> ("DeckEditor");
 		} },
 		{ "DeckSelection", () => Add<DeckScrollList> ("DeckScrollList") },

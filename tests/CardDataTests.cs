@@ -9,6 +9,7 @@ namespace GarbeRio.Tests
 	/// The card data file the game loads at start (Resources/cards.xml), read as StaticInitializer
 	/// reads it.
 	/// </summary>
+	[Collection("Game")]
 	public class CardDataTests
 	{
 		static void LoadShippedCards()
@@ -46,6 +47,9 @@ namespace GarbeRio.Tests
 		public void StarterDeckAndSinglePlayerAIDeckPlayTheirFirstTurns()
 		{
 			LoadShippedCards();
+			// The game runs without its UI: the object the AI asks for the UI controller has none.
+			MainGameUIController.Release();
+			GameObject noUI = new GameObject("MainGameUIController") { tag = "MainGameUIController" };
 			Game.Release();
 			Game game = new Game(null, null, Game.GameType.LOCAL_AI);
 			PlayController pc = new PlayController(game);
@@ -78,6 +82,7 @@ namespace GarbeRio.Tests
 				// The eight cards of its first draw are in hand, on the board or spent.
 				Assert.Equal(8, ai.HandSize + game.Grid.GetCreaturesForPlayer(Player.PLAYER_ID.P2).Count + ai.GraveyardSize);
 			} finally {
+				noUI.active = false;
 				Game.Release();
 			}
 		}

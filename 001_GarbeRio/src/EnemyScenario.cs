@@ -34,8 +34,7 @@ public class EnemyScenario
 	
 	/// <summary>
 	/// The first seven scenarios are always possible; each later one unlocks once level reaches its
-	/// entry, stopping at the first it does not reach. Level 5 gives maxIndex 10, and since Range's
-	/// upper bound is exclusive, indices 0 to 9 can be picked.
+	/// entry, stopping at the first it does not reach. Level 5 unlocks indices 0 to 10.
 	/// </summary>
 	public static ScenarioType GetRandomScenario(int level)
 	{
@@ -44,7 +43,7 @@ public class EnemyScenario
 		{
 			if(level >= scenarioXPBonuses[i])
 			{
-				maxIndex = i;
+				maxIndex = i + 1;
 			}
 			else
 			{

@@ -95,7 +95,7 @@ namespace UnityEngine {
 			return owner != null && Kept(owner.tr.root.go);
 		}
 
-		/// <summary>Asks the player to quit: OnApplicationQuit is sent (at the end of the frame) and quitRequested set.</summary>
+		/// <summary>Asks the player to quit: OnApplicationQuit is sent (at the end of the frame), the preferences written and quitRequested set.</summary>
 		public static void Quit() {
 			if (PlayerLoop.inFrame) {
 				PlayerLoop.atEndOfFrame += Quit;
@@ -105,6 +105,7 @@ namespace UnityEngine {
 				return;
 			quitRequested = true;
 			PlayerLoop.SendToAll("OnApplicationQuit", null);
+			PlayerPrefs.Save();
 		}
 
 		/// <summary>No browser here: the address is logged.</summary>

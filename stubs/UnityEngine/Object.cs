@@ -176,7 +176,8 @@ namespace UnityEngine {
 			foreach (Component c in components)
 				if (type.IsInstanceOfType(c) && !c.destroyed)
 					return c;
-			if (isPlaceholder && !destroyed && !type.IsAbstract && typeof(Component).IsAssignableFrom(type))
+			// A controller found by its own tag is the scene's to hold: where the scene lacks it, so does the placeholder.
+			if (isPlaceholder && !destroyed && !type.IsAbstract && typeof(Component).IsAssignableFrom(type) && _tag != type.Name)
 				return AddComponent(type);
 			return null;
 		}
