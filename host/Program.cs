@@ -89,17 +89,27 @@ public static class Program
 			Child<SpriteText> (bar, "MessageText1");
 			Child<SpriteText> (bar, "MessageText2");
 			bar.AddComponent<MessageBar> ();
+			Add<IfGameOverScreen> ("GameOverScreen");
+			GameObject timeOut = new GameObject ("TimeOutView");
+			Child<SpriteText> (timeOut, "TimeLeft").Text = "0";
+			timeOut.AddComponent<TimeOutView> ();
 			Add<MainGameUIController> ("MainGameUIController").gameObject.tag = "MainGameUIController";
 			Add<HandTouchManager> ("HandTouchManager").gameObject.AddComponent<BoxCollider> ().size = new Vector3 (40f, 8f, 1f);
 			IfNode node = ((GameObject)Resources.Load ("Node")).GetComponent<IfNode> ();
 			node.GetComponent<UIButton> ().scriptWithMethodToInvoke = node;
 			node.GetComponent<UIButton> ().methodToInvoke = "Click";
 			Add<GridTest> ("Grid").nodePrefab = node.gameObject;
+			IfAbility ability = ((GameObject)Resources.Load ("AbilityMarker")).GetComponent<IfAbility> ();
+			ability.GetComponent<UIButton> ().scriptWithMethodToInvoke = ability;
+			ability.GetComponent<UIButton> ().methodToInvoke = "click";
+			Add<CreatureInspector> ("CreatureInspector").abilityMarkerPrefab = ability.gameObject;
+			Add<ZoomedCardView> ("ZoomedCardView");
 		} },
 		{ "DeckManagement", () => {
 			Add<DeckScrollList> ("DeckScrollList").gameObject.tag = "DeckScrollList";
 			Add<NewDeckCreator> ("NewDeckCreator").gameObject.tag = "NewDeckCreator";
 			Add<EditorDeckEdit> ("DeckEdit");
+			// The card pool finds its rings by this prefab's name and moves the ring's first child.
 			GameObject ring = (GameObject)Resources.Load ("DeckEditorCardRing");
 			ring.transform.Find ("Border");
 			Add<EditorCardPoolEdit> ("CardPoolEdit").cardRingPrefab = ring;
@@ -131,7 +141,7 @@ public static class Program
 	/// <summary>A prefab carrying the component: an asset, woken only in its instances.</summary>
 	static T Prefab<T> (string name) where T : Component
 	{
-		return ((GameObject)Resources.Load (name)).AddComponent<T> ();
+		return ((GameObject)Resources.Load (name)).GetComponent<T> ();
 	}
 
 	static readonly BlockingCollection<string> commands = new BlockingCollection<string> ();
@@ -199,7 +209,7 @@ public static class Program
 			Press (argument);
 			break;
 		case "tap":
-			AutoSpriteControlBase control = Controls<AutoSpriteControlBase> ().FirstOrDefault (c => c.name == argument);
+			AutoSpriteControlBase control = Controls<AutoSpriteControlBase> ().FirstOrDefault (c => c.name == argument && c.AcceptsInput ());
 			if (control == null || !control.Tap ())
 				Console.WriteLine ("No control to tap: " + argument);
 			break;

@@ -44,9 +44,15 @@ namespace GarbeRio.Tests
 				Program.Boot ();
 				WaitForState (STATES.LoginScreen);
 				LogInNewAccount ();
-			} else if (StateMachine.currentState != STATES.MainMenu) {
-				StateMachine.ChangeState (STATES.MainMenu);
-				WaitForState (STATES.MainMenu);
+			} else {
+				if (StateMachine.currentState != STATES.MainMenu) {
+					StateMachine.ChangeState (STATES.MainMenu);
+					WaitForState (STATES.MainMenu);
+				}
+				// Tests of the parts alone may have filled the client's card storage with their own.
+				bool synchronised = false;
+				CardStorage.Instance.DownloadCardsFromServer (error => synchronised = error == null);
+				WaitFor (() => synchronised);
 			}
 			Frames (3);
 		}

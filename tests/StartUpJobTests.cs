@@ -11,7 +11,7 @@ namespace GarbeRio.Tests
 			GameHost.Ready ();
 
 			Assert.Equal (STATES.MainMenu, StateMachine.currentState);
-			Assert.Equal (1, CardStorage.Instance.GetDeckList ().Count);
+			Assert.Single (CardStorage.Instance.GetDeckList ());
 			GameHost.Run ("press buttonMainMenuPlay");
 			Assert.Contains ("SinglePlayerButton", GameHost.Show ());
 		}

@@ -1084,7 +1084,7 @@ public class AIOpponent : GarbeRio.GameEngine.Player
     {
         return game.Grid.GetAllCreaturesWithCondition(delegate(Creature creature) 
             {
-                if(creature.Owner == PLAYER_ID.P2)
+                if(creature.Owner != PLAYER_ID.P2)
                 {
                     return creature.HPLeft == 1;
                 }

@@ -250,7 +250,7 @@ public class GridTest : MonoBehaviour {
     // For local multiplayer or offline AI game.
     public static void StartOfflineGame(bool onlineAI)
     {
-        // -1 means no slot; it is replaced only when onlineAI is true, otherwise the call throws.
+        // -1 means no slot: the last deck chosen is played.
         StartOfflineGame(onlineAI, -1);
     }
 
@@ -264,10 +264,10 @@ public class GridTest : MonoBehaviour {
 
         Player player = new Player(playerId, game, controller);
         AIOpponent opponent = new AIOpponent(opponentId, game, controller);
-        // Default level, overridden by the scenario level when onlineAI is false.
+        // Default level, overridden by the scenario level in a single-player scenario.
         opponent.SetLevel(15);
 
-        if (onlineAI)
+        if (deckSlot < 0)
         {
             deckSlot = SaveManager.GetLastChosenDeck();
         }
@@ -287,7 +287,7 @@ public class GridTest : MonoBehaviour {
         }
         player.InitDeck(deck);
 
-        if (!onlineAI)
+        if (SinglePlayerGame.gameStarted)
         {
             EnemyScenario enemy = SinglePlayerGame.Instance.chosenEnemy;
 

@@ -271,7 +271,10 @@ namespace UnityEngine {
 				}
 		}
 
-		/// <summary>Destroys an object now: OnDisable and OnDestroy of its scripts, its children with it.</summary>
+		/// <summary>
+		/// Destroys an object now: OnDisable and OnDestroy of its scripts, its children with it, and the
+		/// placeholders that stand for its inspector references (in a real prefab, parts of it).
+		/// </summary>
 		internal static void DestroyNow(Object obj) {
 			if (obj.destroyed)
 				return;
@@ -279,6 +282,9 @@ namespace UnityEngine {
 			if ((object)go != null) {
 				foreach (Transform child in go.tr.children.ToArray())
 					DestroyNow(child.go);
+				foreach (GameObject g in world.ToArray())
+					if (ReferenceEquals(g.refOwner, go))
+						DestroyNow(g);
 				bool wasActive = go.activeInHierarchy;
 				foreach (Component c in go.components.ToArray())
 					DestroyComponent(c, wasActive);

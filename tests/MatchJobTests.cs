@@ -1,0 +1,72 @@
+using System.Linq;
+using GarbeRio.GameEngine;
+using UnityEngine;
+using Xunit;
+using static GarbeRio.Tests.SinglePlayerJobTests;
+
+namespace GarbeRio.Tests
+{
+	/// <summary>What the player does in a match besides playing units: inspect, zoom, abilities, the pause menu, tips.</summary>
+	public class MatchJobTests
+	{
+		[Fact]
+		public void InAMatchThePlayerGetsTipsZoomsPausesMovesAUnitAndUsesTheHeroAbility ()
+		{
+			GameHost.Ready ();
+			EnterLobby ();
+			Game game = PlayScenario ();
+			MainGameUIController ui = MainGameUIController.Instance;
+
+			// Tips: shown on a bar tap only when enabled.
+			SaveManager.SetShowTips (false);
+			GameHost.Run ("press BarResourceClick");
+			Assert.Empty (All<Tip> ());
+			SaveManager.SetShowTips (true);
+			GameHost.Run ("press BarResourceClick");
+			Assert.Single (All<Tip> ());
+
+			// A second tap on the selected hand card zooms it.
+			IfMainGameCard card = All<IfMainGameCard> ().First (c => c.GetType () == typeof(IfMainGameCard));
+			GameHost.Run ("tap " + card.name, "wait 0.5", "tap " + card.name);
+			Assert.Equal (MainGameUIController.UI_MODE.ZOOMED_CARD_VIEW, ui.UIMode);
+			Assert.Same (card.Card, ui.ZoomedCard);
+			Assert.NotNull (All<ZoomedCardView> ().Single ().DisplayedCard);
+			GameHost.Run ("wait 1", "back", "wait 1");
+			Assert.NotEqual (MainGameUIController.UI_MODE.ZOOMED_CARD_VIEW, ui.UIMode);
+
+			// The pause menu: sound is toggled and saved; music stays off against the AI.
+			GameHost.Run ("press MenuClick", "press SoundToggleClick");
+			bool music, sound;
+			SaveManager.GetAudioPreferences (out music, out sound);
+			Assert.False (sound);
+			Assert.Equal ("MUSIC OFF", ui.musicToggleButton.Text);
+			GameHost.Run ("press SoundToggleClick", "press DismissMenu");
+			SaveManager.GetAudioPreferences (out music, out sound);
+			Assert.True (sound);
+
+			// Next turn the unit moves out of the stronghold, and the hero's ability (inspector, its
+			// ability marker, the target) gives it +1 stamina.
+			Creature unit = (Creature)Deploy (game).Card;
+			EndTurn (game);
+			IfNode to = All<IfNode> ().First (n => n.node.Card == null && !(n.node is Stronghold) && Customization.CanEnterNode (unit, n.node));
+			IfMiniCard mini = All<IfMiniCard> ().First (m => m.Card == unit);
+			GameHost.Run ("tap " + mini.name, "wait 0.5");
+			Assert.True (to.GetComponent<UIButton> ().Tap ());
+			GameHost.Run ("wait 1");
+			Assert.Same (unit, to.node.Card);
+
+			GameHost.Run ("press LocalHeroClick");
+			Assert.Equal (MainGameUIController.UI_MODE.CARD_INSPECT, ui.UIMode);
+			int stamina = ((CreatureStats)unit.GetActiveStats ()).stamina.Value;
+			GameHost.Run ("tap AbilityMarker(Clone)");
+			Assert.Equal (MainGameUIController.UI_MODE.FRIENDLY_CREATURE_SELECTION, ui.UIMode);
+			GameHost.Run ("tap " + mini.name, "wait 0.5");
+			Assert.Equal (stamina + 1, ((CreatureStats)unit.GetActiveStats ()).stamina.Value);
+
+			GameHost.Run ("press Forfeit", "tap YesButton", "wait 1");
+			LeaveGameOver ();
+			GameHost.Run ("back");
+			GameHost.WaitForState (STATES.MainMenu);
+		}
+	}
+}
