@@ -68,5 +68,37 @@ namespace GarbeRio.Tests
 			GameHost.Run ("back");
 			GameHost.WaitForState (STATES.MainMenu);
 		}
+
+		[Fact]
+		public void AnActionCardIsPlayedOnTheTargetItAsksFor ()
+		{
+			GameHost.Ready ();
+			EnterLobby ();
+			Game game = PlayScenario ();
+			Player me = game.LocalPlayer, enemy = game.OpposingPlayer;
+			EndTurn (game);
+			// The AI has drawn its hand. The starter deck's "Your opponent discards 1 card", drawn as the engine draws.
+			me.AddCardsToDeck (new System.Collections.ArrayList { new Deck.CardInfo (55, 9000) });
+			PlayController.Instance.DrawCards (me.PlayerID, 1);
+			GameHost.Frames (2);
+			IfMainGameCard card = All<IfMainGameCard> ().First (c => c.Card != null && c.Card.CardID == 9000);
+			Card spell = card.Card;
+			int resources = ((PlayerStats)me.GetPlayerStats ()).resources.Value, hand = enemy.HandSize, graveyard = enemy.GraveyardSize;
+
+			GameHost.Run ("tap " + card.name, "wait 0.5");
+			// A spell on a player, either one, waits for the tap on the player's own hero.
+			Assert.Equal (MainGameUIController.UI_MODE.HERO_SELECTION, MainGameUIController.Instance.UIMode);
+			Assert.Contains ("Activate ability by pressing hero name", GameHost.Show ());
+			GameHost.Run ("press LocalHeroClick", "wait 1");
+			Assert.Equal (hand - 1, enemy.HandSize);
+			Assert.Equal (graveyard + 1, enemy.GraveyardSize);
+			Assert.Equal (resources - spell.ResourceCost, ((PlayerStats)me.GetPlayerStats ()).resources.Value);
+			Assert.Same (spell, me.Graveyard.cards[0]);
+
+			GameHost.Run ("press Forfeit", "tap YesButton", "wait 1");
+			LeaveGameOver ();
+			GameHost.Run ("back");
+			GameHost.WaitForState (STATES.MainMenu);
+		}
 	}
 }
