@@ -120,6 +120,26 @@ namespace GarbeRio.Tests
 		}
 
 		[Fact]
+		public void AnotherAccountLoggedInOnTheDevicePlaysOfflineWithoutTheFirstAccountsLocalDecks ()
+		{
+			GameHost.Ready ();
+			LogOut ();
+			LogIn ("other" + System.Guid.NewGuid ().ToString ("N").Substring (0, 8) + "@example.com", "secret");
+			GameHost.WaitFor (() => GameHost.Show ().Contains ("ChooseDeckButton"));
+			GameHost.Run ("back");
+			GameHost.WaitForState (STATES.LoginScreen);
+
+			GameHost.Run ("press buttonLoginPlayOffline");
+			GameHost.WaitForState (STATES.MainMenu);
+			Assert.Empty (CardStorage.Instance.GetDeckList ());
+
+			LogOut ();
+			LogIn (GameHost.Account, "secret");
+			GameHost.WaitForState (STATES.MainMenu);
+			Assert.Equal (62, SaveManager.LoadAllDecks () [0].heroId);
+		}
+
+		[Fact]
 		public void BackOnTheLoginScreenQuitsTheGame ()
 		{
 			GameHost.Ready ();

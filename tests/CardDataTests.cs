@@ -35,11 +35,22 @@ namespace GarbeRio.Tests
 					Assert.Equal(starterFactions[i], hero.Faction);
 				}
 				for (int stars = 1; stars <= 3; stars++) {
-					foreach (Deck.CardInfo info in CardManager.GetSingleplayerAIDeck(heroes[i], stars)) {
-						Card card = CardManager.GetCopyOfCard(info.CardClass);
-						Assert.True(card is Creature || card is Spell, "card " + info.CardClass + " is a " + card.GetType().Name);
-					}
+					AssertPlayable(CardManager.GetSingleplayerAIDeck(heroes[i], stars));
 				}
+			}
+			// The predefined decks a Player starts with.
+			for (int deckId = 1; deckId <= 4; deckId++) {
+				int heroId;
+				AssertPlayable(CardManager.GetDeck(deckId, out heroId));
+				Assert.IsType<Hero>(CardManager.GetCopyOfCard(heroId));
+			}
+		}
+
+		static void AssertPlayable(System.Collections.ArrayList deck)
+		{
+			foreach (Deck.CardInfo info in deck) {
+				Card card = CardManager.GetCopyOfCard(info.CardClass);
+				Assert.True(card is Creature || card is Spell, "card " + info.CardClass + " is a " + card.GetType().Name);
 			}
 		}
 

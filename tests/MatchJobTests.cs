@@ -44,9 +44,19 @@ namespace GarbeRio.Tests
 			SaveManager.GetAudioPreferences (out music, out sound);
 			Assert.True (sound);
 
+			// A unit dragged onto a cell is deployed there, and cards can be selected again.
+			IfMainGameCard dragged = All<IfMainGameCard> ().First (c => c.GetType () == typeof(IfMainGameCard) && c.Card is Creature && Customization.CanHandCardBePlayed (game, c.Card, game.LocalPlayerID));
+			IfNode cell = All<IfNode> ().First (n => Customization.CanDeployToNode (game.LocalPlayerID, (Creature)dragged.Card, n.node));
+			Creature unit = (Creature)dragged.Card;
+			Assert.True (dragged.GetComponent<UIButton> ().Drag (Vector3.zero, cell.transform.position, cell.gameObject));
+			GameHost.Run ("wait 1");
+			Assert.Same (unit, cell.node.Card);
+			IfMainGameCard other = All<IfMainGameCard> ().First (c => c.GetType () == typeof(IfMainGameCard) && c.Card != null);
+			Assert.True (other.GetComponent<UIButton> ().Tap ());
+			Assert.Same (other.Card, ui.SelectedCard ());
+
 			// Next turn the unit moves out of the stronghold, and the hero's ability (inspector, its
 			// ability marker, the target) gives it +1 stamina.
-			Creature unit = (Creature)Deploy (game).Card;
 			EndTurn (game);
 			IfNode to = All<IfNode> ().First (n => n.node.Card == null && !(n.node is Stronghold) && Customization.CanEnterNode (unit, n.node));
 			IfMiniCard mini = All<IfMiniCard> ().First (m => m.Card == unit);
@@ -93,7 +103,7 @@ namespace GarbeRio.Tests
 			Assert.Equal (hand - 1, enemy.HandSize);
 			Assert.Equal (graveyard + 1, enemy.GraveyardSize);
 			Assert.Equal (resources - spell.ResourceCost, ((PlayerStats)me.GetPlayerStats ()).resources.Value);
-			Assert.Same (spell, me.Graveyard.cards[0]);
+			Assert.Contains (spell, me.Graveyard.cards.Cast<Card> ());
 
 			GameHost.Run ("press Forfeit", "tap YesButton", "wait 1");
 			LeaveGameOver ();

@@ -161,10 +161,14 @@ namespace GarbeRio.Tests
 			GameHost.WaitFor (() => GameHost.Show ().Contains ("Your turn.") && game.LocalPlayer.HandSize == handSize + 1);
 			Assert.Equal (unit.CardID, target.Card.CardID);
 
-			// The player here polls only while the opponent has the turn.
-			GameHost.Run ("press EndTurn");
-			GameHost.WaitFor (() => GameHost.Show ().Contains ("Opponent's turn."));
+			// The player here polls only while the opponent has the turn: a forfeit now reaches it
+			// as the answer to its next move.
 			Send (new ForfeitMessage (second));
+			IfNode to = UnityEngine.Object.FindObjectsOfType (typeof(IfNode)).Cast<IfNode> ()
+				.First (n => n.node.Card == null && !(n.node is Stronghold) && Customization.CanEnterNode ((Creature)card.Card, n.node));
+			UnityEngine.Object.FindObjectsOfType (typeof(IfMiniCard)).Cast<IfMiniCard> ().First (m => m.Card == card.Card).GetComponent<UIButton> ().Tap ();
+			GameHost.Frames (3);
+			to.GetComponent<UIButton> ().Tap ();
 			GameHost.WaitFor (() => GameHost.Show ().Contains ("*VICTORY*"));
 			Assert.Matches (@"Your opponent forfeited\.\s+\d+ rating gained\.", GameHost.Show ());
 			LeaveGameOverScreen ();

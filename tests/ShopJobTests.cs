@@ -49,6 +49,7 @@ namespace GarbeRio.Tests
 			GameHost.Run ("tap buyButton");
 			GameHost.WaitFor (() => GameHost.Show ().Contains ("Count: " + (owned + 1) + " owned"));
 			Assert.Equal (owned + 1, CardStorage.Instance.GetCardCountFromPool (cardClass));
+			Assert.Equal ((owned + 1) + " owned", Text (row, "Subtitle"));
 			WaitForInfluence (influence - price);
 
 			// Once the loader is gone, back puts the card away, then leaves the cabal's cards. A hero
@@ -139,8 +140,8 @@ namespace GarbeRio.Tests
 			int influence = Shop.Instance.influenceCounter.GetInfluence ();
 			TapRow ("Influence");
 			TapRow ("500 Influence");
-			// The store answers the purchase cancelled; the shop's loader says so.
-			GameHost.WaitFor (() => GameHost.Show ().Contains ("FeedbackText: influence500"));
+			// The store answers the purchase cancelled; the shop's loader gives its reason.
+			GameHost.WaitFor (() => GameHost.Show ().Contains ("FeedbackText: Purchase of influence500 cancelled"));
 			Assert.Equal (influence, Shop.Instance.influenceCounter.GetInfluence ());
 			Leave ();
 		}

@@ -81,11 +81,12 @@ public class IfMainGameCard: IfCard
         {
             iTweenHelper.FadeOutGameObject(gameObject, fadeTime, 0, transparencyLevel, true, false);
             MainGameUIController.Instance.SelectCard(this);
-            // Selection stays locked until the drag is cancelled; Dropped doesn't unlock it here.
+            // Selection stays locked until the drag is dropped or cancelled.
             MainGameUIController.Instance.AllowCardSelection = false;
         }
         else if (parms.evt == EZDragDropEvent.Dropped)
         {
+            MainGameUIController.Instance.AllowCardSelection = true;
             iTweenHelper.FadeInGameObject(gameObject, fadeTime, 0, 1, true, false);
             // DragStopped fires on Dropped and CancelDone but not on Cancelled, so listeners hear
             // about each drag's end once, after any snap-back has finished.

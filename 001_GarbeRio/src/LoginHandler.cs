@@ -49,6 +49,7 @@ public class LoginHandler : MonoBehaviour
             }
             loader.SetFeedbackText("Login successful");
 			FlurryCrossplatform.logEvent("Logged In");
+			SaveManager.SaveLastUsedAccount(account);
 
 			SinglePlayerGame.Init();
 			SinglePlayerGame.offlineGame = false;

@@ -1,5 +1,5 @@
 // Stand-in for the EZ GUI toolkit's scroll list (UIScrollList, UIListItemContainer): the list keeps
-// its items as children, its scroll position, viewable area and enabled flag; nothing is drawn or
+// its items under its mover, its scroll position, viewable area and enabled flag; nothing is drawn or
 // clipped.
 using System.Collections.Generic;
 using UnityEngine;
@@ -17,12 +17,12 @@ public class UIScrollList : MonoBehaviour {
 	private readonly List<GameObject> items = new List<GameObject>();
 
 	/// <summary>
-	/// Adds the item at the end of the list: it becomes a child of the list, and an item container
-	/// takes its controls.
+	/// Adds the item at the end of the list: it becomes a child of the list's mover, and an item
+	/// container takes its controls.
 	/// </summary>
 	public void AddItem(GameObject go) {
 		items.Add(go);
-		go.transform.parent = transform;
+		go.transform.parent = Mover();
 		UIListItemContainer container = go.GetComponent<UIListItemContainer>();
 		if (container != null)
 			container.ScanChildren();
@@ -49,6 +49,13 @@ public class UIScrollList : MonoBehaviour {
 
 	/// <summary>Fits the list to its camera and viewable area; with nothing drawn there is nothing to fit.</summary>
 	public void SetupCameraAndSizes() {
+	}
+
+	/// <summary>The mover, which holds the items: the list's first child, made when the list has none.</summary>
+	private Transform Mover() {
+		if (transform.childCount == 0)
+			new GameObject("Mover").transform.parent = transform;
+		return transform.GetChild(0);
 	}
 
 	private static void SetList(GameObject go, UIScrollList list) {

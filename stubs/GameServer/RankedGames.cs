@@ -78,6 +78,11 @@ namespace GarbeRio.Extraordinaries.Server
 			if (!games.TryGetValue(session, out game)) {
 				throw new InvalidOperationException("No game");
 			}
+			// A player whose game has ended learns so from its next message, as from a poll.
+			ReplyMessage ended = isGameExpiredDuringPolling(session);
+			if (ended != null) {
+				return ended;
+			}
 			int side = game.SideOf(session);
 			GameSide own = game.sides[side];
 			GameSide opponent = game.sides[1 - side];

@@ -24,9 +24,9 @@ public static class IABAndroid {
 		IABAndroidManager.BillingSupported(true);
 	}
 
-	/// <summary>Nothing is bought: purchaseCancelledEvent answers in the next frame.</summary>
+	/// <summary>Nothing is bought: purchaseCancelledEvent answers in the next frame with the reason.</summary>
 	public static void purchaseProduct(string productId) {
-		IABAndroidManager.Post(() => IABAndroidManager.PurchaseCancelled(productId));
+		IABAndroidManager.Post(() => IABAndroidManager.PurchaseCancelled("Purchase of " + productId + " cancelled: no store on this device"));
 	}
 
 	public static void confirmPurchase(string notificationId) {

@@ -38,9 +38,9 @@ public class IABAndroidManager : MonoBehaviour {
 			billingSupportedEvent(supported);
 	}
 
-	internal static void PurchaseCancelled(string productId) {
+	internal static void PurchaseCancelled(string error) {
 		if (purchaseCancelledEvent != null)
-			purchaseCancelledEvent(productId);
+			purchaseCancelledEvent(error);
 	}
 
 	/// <summary>For tests only: the store reports a purchase as paid, with its receipt.</summary>
