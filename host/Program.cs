@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading;
+using GarbeRio.GameEngine;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -78,6 +79,9 @@ public static class Program
 			shop.boosterView = Add<BoosterView> ("BoosterView");
 			shop.boosterView.rows = 2;
 			shop.boosterView.columns = 5;
+			UIButton close = Child<UIButton> (shop.boosterView.gameObject, "BoosterCloseButton");
+			close.scriptWithMethodToInvoke = shop.boosterView;
+			close.methodToInvoke = "Hide";
 			shop.buyDeckButton = Child<UIButton> (new GameObject ("BuyDeck"), "buyDeckButton");
 			shop.buyDeckButton.gameObject.AddComponent<SpriteText> ();
 			shop.buyDeckButton.scriptWithMethodToInvoke = shop;
@@ -94,6 +98,11 @@ public static class Program
 			Child<SpriteText> (timeOut, "TimeLeft").Text = "0";
 			timeOut.AddComponent<TimeOutView> ();
 			Add<MainGameUIController> ("MainGameUIController").gameObject.tag = "MainGameUIController";
+			UIButton background = Add<UIButton> ("MainGameBackground");
+			background.scriptWithMethodToInvoke = background.gameObject.AddComponent<MainGameBackgroundClick> ();
+			background.methodToInvoke = "click";
+			// The local player's faction symbol; its turn marker is an instance of turnIndicatorPrefab.
+			Add<PackedSprite> ("BarFactionSymbol").gameObject.AddComponent<BarFactionSymbol> ();
 			Add<HandTouchManager> ("HandTouchManager").gameObject.AddComponent<BoxCollider> ().size = new Vector3 (40f, 8f, 1f);
 			IfNode node = ((GameObject)Resources.Load ("Node")).GetComponent<IfNode> ();
 			node.GetComponent<UIButton> ().scriptWithMethodToInvoke = node;
@@ -108,11 +117,12 @@ public static class Program
 		{ "DeckManagement", () => {
 			Add<DeckScrollList> ("DeckScrollList").gameObject.tag = "DeckScrollList";
 			Add<NewDeckCreator> ("NewDeckCreator").gameObject.tag = "NewDeckCreator";
-			Add<EditorDeckEdit> ("DeckEdit");
+			// The deck above the card pool: a card dragged up lands in the deck, one dragged down in the pool.
+			EditorList<EditorDeckEdit> ("DeckEdit", 3f);
 			// The card pool finds its rings by this prefab's name and moves the ring's first child.
 			GameObject ring = (GameObject)Resources.Load ("DeckEditorCardRing");
 			ring.transform.Find ("Border");
-			Add<EditorCardPoolEdit> ("CardPoolEdit").cardRingPrefab = ring;
+			EditorList<EditorCardPoolEdit> ("CardPoolEdit", -3f).cardRingPrefab = ring;
 			Add<DeckEditor> ("DeckEditor");
 		} },
 		{ "DeckSelection", () => Add<DeckScrollList> ("DeckScrollList") },
@@ -136,6 +146,16 @@ public static class Program
 		T child = Add<T> (name);
 		child.transform.parent = parent.transform;
 		return child;
+	}
+
+	/// <summary>A deck editor list at height y: its area (a box) and the mover holding its cards (a child the scene hands).</summary>
+	static T EditorList<T> (string name, float y) where T : EditorScrollList
+	{
+		T list = Add<T> (name);
+		list.gameObject.AddComponent<BoxCollider> ().size = new Vector3 (100f, 4f, 1f);
+		list.transform.position = new Vector3 (0f, y, 0f);
+		list.mover = list.transform.Find ("Mover");
+		return list;
 	}
 
 	/// <summary>A prefab carrying the component: an asset, woken only in its instances.</summary>
@@ -194,9 +214,11 @@ public static class Program
 
 	/// <summary>
 	/// press METHOD: what a button whose methodToInvoke is METHOD does when tapped.
-	/// tap NAME: taps the control of that name. type NAME TEXT: types TEXT into the text field NAME.
-	/// back: the back key (Escape). wait SECONDS: lets the game run. show: the state, the scene and
-	/// every visible text by object name. quit.
+	/// tap NAME: taps the control of that name (NAME#N: the Nth of that name, as show numbers them).
+	/// drag NAME TARGET: drags the control onto the control or object TARGET and lets go there.
+	/// type NAME TEXT: types TEXT into the text field NAME. back: the back key (Escape). wait
+	/// SECONDS: lets the game run. show: the state, the scene, every visible text by object name and
+	/// the controls. quit.
 	/// </summary>
 	public static void Run (string command)
 	{
@@ -209,9 +231,17 @@ public static class Program
 			Press (argument);
 			break;
 		case "tap":
-			AutoSpriteControlBase control = Controls<AutoSpriteControlBase> ().FirstOrDefault (c => c.name == argument && c.AcceptsInput ());
+			AutoSpriteControlBase control = Control (argument);
 			if (control == null || !control.Tap ())
 				Console.WriteLine ("No control to tap: " + argument);
+			break;
+		case "drag":
+			control = Control (argument);
+			AutoSpriteControlBase onto = Control (parts.Length > 2 ? parts [2] : "");
+			GameObject target = onto != null ? onto.gameObject : Controls<Transform> ().Select (t => t.gameObject).FirstOrDefault (g => parts.Length > 2 && g.name == parts [2]);
+			if (control == null || target == null || !control.Drag (Camera.main.WorldToScreenPoint (control.transform.position),
+					Camera.main.WorldToScreenPoint (target.transform.position), target, () => Wait (1f)))
+				Console.WriteLine ("No control to drag, or no target: " + command.Substring (5));
 			break;
 		case "type":
 			UITextField field = Controls<UITextField> ().FirstOrDefault (c => c.name == argument);
@@ -222,9 +252,7 @@ public static class Program
 			Input.Press (KeyCode.Escape);
 			break;
 		case "wait":
-			float until = Time.time + float.Parse (argument, CultureInfo.InvariantCulture);
-			while (Time.time < until && !Application.quitRequested)
-				Frame ();
+			Wait (float.Parse (argument, CultureInfo.InvariantCulture));
 			break;
 		case "show":
 			Console.Write (Show ());
@@ -233,9 +261,27 @@ public static class Program
 			Application.Quit ();
 			break;
 		default:
-			Console.WriteLine ("Commands: press METHOD, tap NAME, type NAME TEXT, back, wait SECONDS, show, quit");
+			Console.WriteLine ("Commands: press METHOD, tap NAME, drag NAME TARGET, type NAME TEXT, back, wait SECONDS, show, quit");
 			break;
 		}
+	}
+
+	static void Wait (float seconds)
+	{
+		float until = Time.time + seconds;
+		while (Time.time < until && !Application.quitRequested)
+			Frame ();
+	}
+
+	/// <summary>The control NAME that takes a tap now; NAME#N is the Nth of them, as show numbers them.</summary>
+	static AutoSpriteControlBase Control (string name)
+	{
+		int hash = name.LastIndexOf ('#'), n;
+		if (hash < 0 || !int.TryParse (name.Substring (hash + 1), out n)) {
+			hash = name.Length;
+			n = 1;
+		}
+		return Controls<AutoSpriteControlBase> ().Where (c => c.name == name.Substring (0, hash) && c.AcceptsInput ()).ElementAtOrDefault (n - 1);
 	}
 
 	/// <summary>
@@ -264,7 +310,10 @@ public static class Program
 		return Object.FindObjectsOfType (typeof(T)).Cast<T> ();
 	}
 
-	/// <summary>The current state and scene, every visible text by object name, and the controls that take a tap.</summary>
+	/// <summary>
+	/// The current state and scene, every visible text by object name, and the controls that take a
+	/// tap: where several share a name, each on a line as NAME#N with what it shows.
+	/// </summary>
 	public static string Show ()
 	{
 		StringBuilder shown = new StringBuilder ();
@@ -273,7 +322,39 @@ public static class Program
 			shown.AppendLine ("  " + text.name + ": " + text.Text);
 		foreach (UITextField field in Controls<UITextField> ().OrderBy (t => t.name))
 			shown.AppendLine ("  " + field.name + " [field]: " + field.Text);
-		shown.AppendLine ("  controls: " + string.Join (", ", Controls<AutoSpriteControlBase> ().Where (c => c.AcceptsInput ()).Select (c => c.name).Distinct ().OrderBy (n => n)));
+		List<IGrouping<string, AutoSpriteControlBase>> controls = Controls<AutoSpriteControlBase> ().Where (c => c.AcceptsInput ()).GroupBy (c => c.name).OrderBy (g => g.Key).ToList ();
+		shown.AppendLine ("  controls: " + string.Join (", ", controls.Where (g => g.Count () == 1).Select (g => g.Key)));
+		foreach (IGrouping<string, AutoSpriteControlBase> named in controls.Where (g => g.Count () > 1))
+			shown.Append (string.Concat (named.Select ((c, i) => "  " + c.name + "#" + (i + 1) + Describe (c) + "\n")));
 		return shown.ToString ();
+	}
+
+	/// <summary>
+	/// ": " and what a control shows, if anything: a board cell its grid position, kind and unit; a
+	/// card its name and where it lies (a unit its cell, another card the object it is in); the
+	/// visible texts under it.
+	/// </summary>
+	static string Describe (AutoSpriteControlBase control)
+	{
+		List<string> shown = new List<string> ();
+		IfNode cell = control.GetComponentsInChildren<IfNode> ().FirstOrDefault ();
+		IfCard card = control.GetComponentsInChildren<IfCard> ().FirstOrDefault (c => c.gameObject == control.gameObject);
+		if (cell != null) {
+			shown.Add (At (cell.node) + " " + ((NodeStats)cell.node.GetActiveStats ()).type);
+			if (cell.node.Card != null)
+				shown.Add (cell.node.Card.Name + (cell.node.Card.Owner == Game.Instance.LocalPlayerID ? " (yours)" : " (opponent's)"));
+		} else if (card != null && card.Card != null) {
+			Creature unit = card.Card as Creature;
+			shown.Add (card.Card.Name + (unit != null && unit.HostNode != null ? " at " + At (unit.HostNode) : " in " + control.transform.root.name));
+		}
+		shown.AddRange (control.GetComponentsInChildren<SpriteText> ().Where (t => !t.IsHidden () && !string.IsNullOrEmpty (t.Text)).Select (t => t.Text));
+		return shown.Count > 0 ? ": " + string.Join (", ", shown) : "";
+	}
+
+	/// <summary>The cell's grid position, x,y.</summary>
+	static string At (Node node)
+	{
+		KeyValuePair<int, int> at = node.Grid.GetIndexFromReference (node);
+		return at.Key + "," + at.Value;
 	}
 }

@@ -8,7 +8,7 @@ using Xunit;
 namespace GarbeRio.Tests
 {
 	/// <summary>
-	/// The shop, from the main menu, against the server stand-in (a new account holds 1000 influence).
+	/// The shop, from the main menu, against the server stand-in (a new account holds 2000 influence).
 	/// Its rows are list items of one prefab, so a row is tapped by its title.
 	/// </summary>
 	public class ShopJobTests
@@ -109,7 +109,7 @@ namespace GarbeRio.Tests
 		[Fact]
 		public void BuyingAPlaysetAfterConfirmingGivesThreeOfEachCardOfTheCabal ()
 		{
-			// A playset costs 1500: a new account with its welcome voucher can pay it.
+			// A playset costs 1500; a new account's welcome voucher adds 500.
 			GameHost.Ready ();
 			GameHost.Run ("press buttonMainMenuLogin");
 			GameHost.WaitForState (STATES.LoginScreen);
@@ -118,12 +118,12 @@ namespace GarbeRio.Tests
 			MessageCreator._RedeemVoucher ((error, description) => reward = description, "WELCOME");
 			GameHost.WaitFor (() => reward != null);
 			EnterShop ();
-			WaitForInfluence (1500);
+			WaitForInfluence (2500);
 
 			TapRow ("Playsets");
 			TapRow ("Danann Covenant playset");
 			GameHost.Run ("tap YesButton");
-			WaitForInfluence (0);
+			WaitForInfluence (1000);
 			GameHost.WaitFor (() => CardManager.GetCardsMatching (c => c.Faction == GameConstants.Faction.COVENANT && !(c is Hero))
 				.All (c => CardStorage.Instance.GetCardCountFromPool (c.CardClass) >= 3));
 			Leave ();

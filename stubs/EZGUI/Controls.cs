@@ -151,11 +151,12 @@ public abstract class AutoSpriteControlBase : AutoSpriteBase, IUIObject {
 
 	/// <summary>
 	/// The user presses the control at screen point from, drags to screen point to and lets go
-	/// there, over dropTarget (may be null). A draggable control is dragged and dropped on the
-	/// target: the target gets the OnEZDragDrop message, and a drop it does not mark handled is
-	/// cancelled. False, doing nothing, when the control takes no input now.
+	/// there, over dropTarget (may be null); hold, if given, runs while the pointer rests at to (the
+	/// host lets frames run there). A draggable control is dragged and dropped on the target: the
+	/// target gets the OnEZDragDrop message, and a drop it does not mark handled is cancelled.
+	/// False, doing nothing, when the control takes no input now.
 	/// </summary>
-	public bool Drag(Vector3 from, Vector3 to, GameObject dropTarget) {
+	public bool Drag(Vector3 from, Vector3 to, GameObject dropTarget, System.Action hold = null) {
 		if (!AcceptsInput())
 			return false;
 		Pointer(POINTER_INFO.INPUT_EVENT.PRESS, from, from);
@@ -167,6 +168,8 @@ public abstract class AutoSpriteControlBase : AutoSpriteBase, IUIObject {
 			DragDrop(EZDragDropEvent.Begin);
 			DragDrop(EZDragDropEvent.Update);
 		}
+		if (hold != null)
+			hold();
 		Pointer(POINTER_INFO.INPUT_EVENT.RELEASE, to, from);
 		if (dragging) {
 			if (dropTarget != null)

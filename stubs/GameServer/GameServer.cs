@@ -42,7 +42,7 @@ namespace GarbeRio.Extraordinaries.Server
 		/// </summary>
 		private const double AI_RATING = 1300d;
 		private const double AI_RD = 100d;
-		private const int START_INFLUENCE = 1000;
+		private const int START_INFLUENCE = 2000;
 		private const int MIN_NAME_LENGTH = 3;
 		private const int MAX_NAME_LENGTH = 16;
 		private const int LEADERBOARD_PAGE = 20;

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): the player's services — Application (scene loads
 // built by the host, quit, URLs, platform), Resources (text files of the Resources folder),
 // PlayerPrefs (a key/value file), Debug (standard output), Input (what the host's user pressed),
-// Screen, TextAsset and ScriptableObject.
+// Screen (its size UNITY_SCREEN), TextAsset and ScriptableObject.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -291,9 +291,16 @@ namespace UnityEngine {
 		public static Vector3 mousePosition { get { return _mousePosition; } }
 	}
 
-	/// <summary>The player's screen: 640x960 unless the host sets another size.</summary>
+	/// <summary>The player's screen: UNITY_SCREEN (WIDTHxHEIGHT, e.g. 1536x2048), else 640x960, unless the game sets another size.</summary>
 	public sealed class Screen {
-		private static int _width = 640, _height = 960;
+		private static int _width = Size(0, 640), _height = Size(1, 960);
+
+		private static int Size(int part, int otherwise) {
+			string[] size = (Environment.GetEnvironmentVariable("UNITY_SCREEN") ?? "").Split('x');
+			int pixels;
+			return size.Length == 2 && int.TryParse(size[part], out pixels) ? pixels : otherwise;
+		}
+
 		public static int width { get { return _width; } }
 		public static int height { get { return _height; } }
 		public static void SetResolution(int width, int height, bool fullscreen) { _width = width; _height = height; }

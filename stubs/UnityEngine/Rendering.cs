@@ -33,6 +33,13 @@ namespace UnityEngine {
 			Vector3 p = transform.position;
 			return new Vector3(p.x + (position.x - pixelWidth / 2f) * unitsPerPixel, p.y + (position.y - pixelHeight / 2f) * unitsPerPixel, p.z + position.z);
 		}
+
+		/// <summary>World units to screen pixels (origin bottom left); z is the distance in front of the camera.</summary>
+		public Vector3 WorldToScreenPoint(Vector3 position) {
+			float pixelsPerUnit = pixelHeight / (2f * _orthographicSize);
+			Vector3 p = transform.position;
+			return new Vector3(pixelWidth / 2f + (position.x - p.x) * pixelsPerUnit, pixelHeight / 2f + (position.y - p.y) * pixelsPerUnit, position.z - p.z);
+		}
 	}
 
 	public class Renderer : Component {

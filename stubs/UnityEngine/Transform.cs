@@ -71,7 +71,7 @@ namespace UnityEngine {
 			}
 		}
 
-		internal Transform root { get { return _parent == null ? this : _parent.root; } }
+		public Transform root { get { return _parent == null ? this : _parent.root; } }
 
 		internal bool IsChildOf(Transform other) {
 			for (Transform t = this; t != null; t = t._parent)
