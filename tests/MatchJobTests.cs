@@ -60,7 +60,8 @@ namespace GarbeRio.Tests
 			EndTurn (game);
 			IfNode to = All<IfNode> ().First (n => n.node.Card == null && !(n.node is Stronghold) && Customization.CanEnterNode (unit, n.node));
 			IfMiniCard mini = All<IfMiniCard> ().First (m => m.Card == unit);
-			GameHost.Run ("tap " + mini.name, "wait 0.5");
+			Assert.True (mini.GetComponent<UIButton> ().Tap ());
+			GameHost.Run ("wait 0.5");
 			Assert.True (to.GetComponent<UIButton> ().Tap ());
 			GameHost.Run ("wait 1");
 			Assert.Same (unit, to.node.Card);
@@ -70,7 +71,8 @@ namespace GarbeRio.Tests
 			int stamina = ((CreatureStats)unit.GetActiveStats ()).stamina.Value;
 			GameHost.Run ("tap AbilityMarker(Clone)");
 			Assert.Equal (MainGameUIController.UI_MODE.FRIENDLY_CREATURE_SELECTION, ui.UIMode);
-			GameHost.Run ("tap " + mini.name, "wait 0.5");
+			Assert.True (mini.GetComponent<UIButton> ().Tap ());
+			GameHost.Run ("wait 0.5");
 			Assert.Equal (stamina + 1, ((CreatureStats)unit.GetActiveStats ()).stamina.Value);
 
 			GameHost.Run ("press Forfeit", "tap YesButton", "wait 1");
@@ -95,7 +97,9 @@ namespace GarbeRio.Tests
 			Card spell = card.Card;
 			int resources = ((PlayerStats)me.GetPlayerStats ()).resources.Value, hand = enemy.HandSize, graveyard = enemy.GraveyardSize;
 
-			GameHost.Run ("tap " + card.name, "wait 0.5");
+			// The hand may hold another copy of the card, so the card is tapped itself, not by name.
+			Assert.True (card.GetComponent<UIButton> ().Tap ());
+			GameHost.Run ("wait 0.5");
 			// A spell on a player, either one, waits for the tap on the player's own hero.
 			Assert.Equal (MainGameUIController.UI_MODE.HERO_SELECTION, MainGameUIController.Instance.UIMode);
 			Assert.Contains ("Activate ability by pressing hero name", GameHost.Show ());
@@ -103,7 +107,7 @@ namespace GarbeRio.Tests
 			Assert.Equal (hand - 1, enemy.HandSize);
 			Assert.Equal (graveyard + 1, enemy.GraveyardSize);
 			Assert.Equal (resources - spell.ResourceCost, ((PlayerStats)me.GetPlayerStats ()).resources.Value);
-			Assert.Contains (spell, me.Graveyard.cards.Cast<Card> ());
+			Assert.Same (spell, me.Graveyard.cards[0]);
 
 			GameHost.Run ("press Forfeit", "tap YesButton", "wait 1");
 			LeaveGameOver ();
