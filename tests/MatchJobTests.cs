@@ -45,12 +45,7 @@ namespace GarbeRio.Tests
 			Assert.True (sound);
 
 			// A unit dragged onto a cell is deployed there, and cards can be selected again.
-			IfMainGameCard dragged = All<IfMainGameCard> ().First (c => c.GetType () == typeof(IfMainGameCard) && c.Card is Creature && Customization.CanHandCardBePlayed (game, c.Card, game.LocalPlayerID));
-			IfNode cell = All<IfNode> ().First (n => Customization.CanDeployToNode (game.LocalPlayerID, (Creature)dragged.Card, n.node));
-			Creature unit = (Creature)dragged.Card;
-			Assert.True (dragged.GetComponent<UIButton> ().Drag (Vector3.zero, cell.transform.position, cell.gameObject));
-			GameHost.Run ("wait 1");
-			Assert.Same (unit, cell.node.Card);
+			Creature unit = (Creature)Deploy (game, true).Card;
 			IfMainGameCard other = All<IfMainGameCard> ().First (c => c.GetType () == typeof(IfMainGameCard) && c.Card != null);
 			Assert.True (other.GetComponent<UIButton> ().Tap ());
 			Assert.Same (other.Card, ui.SelectedCard ());

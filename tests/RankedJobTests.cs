@@ -132,20 +132,10 @@ namespace GarbeRio.Tests
 			Game game = Game.Instance;
 			Player.PLAYER_ID opponent = game.OpposingPlayer.PlayerID;
 
-			IfMainGameCard card = null;
-			GameHost.WaitFor (() => (card = UnityEngine.Object.FindObjectsOfType (typeof(IfMainGameCard)).Cast<IfMainGameCard> ()
-				.FirstOrDefault (c => c.GetType () == typeof(IfMainGameCard) && c.Card is Creature && Customization.CanHandCardBePlayed (game, c.Card, game.LocalPlayerID))) != null);
-			IfNode node = UnityEngine.Object.FindObjectsOfType (typeof(IfNode)).Cast<IfNode> ()
-				.First (n => Customization.CanDeployToNode (game.LocalPlayerID, (Creature)card.Card, n.node));
-			GameHost.Run ("wait 1");
-			card.GetComponent<UIButton> ().Tap ();
-			GameHost.Frames (3);
-			node.GetComponent<UIButton> ().Tap ();
-			GameHost.Run ("wait 1");
-			Assert.Equal (card.Card, node.node.Card);
+			Creature first = (Creature)SinglePlayerJobTests.Deploy (game).Card;
 			GameHost.Run ("press EndTurn");
 			GameHost.WaitFor (() => GameHost.Show ().Contains ("Opponent's turn."));
-			Assert.Equal (card.Card.CardID, ((DeployCreatureMessage)Send (new PollMessage (second))).card.id);
+			Assert.Equal (first.CardID, ((DeployCreatureMessage)Send (new PollMessage (second))).card.id);
 			Assert.IsType<EndTurnMessage> (Send (new PollMessage (second)));
 
 			// The second player deploys a unit from the hand the server dealt, and ends its turn.
@@ -165,8 +155,8 @@ namespace GarbeRio.Tests
 			// as the answer to its next move.
 			Send (new ForfeitMessage (second));
 			IfNode to = UnityEngine.Object.FindObjectsOfType (typeof(IfNode)).Cast<IfNode> ()
-				.First (n => n.node.Card == null && !(n.node is Stronghold) && Customization.CanEnterNode ((Creature)card.Card, n.node));
-			UnityEngine.Object.FindObjectsOfType (typeof(IfMiniCard)).Cast<IfMiniCard> ().First (m => m.Card == card.Card).GetComponent<UIButton> ().Tap ();
+				.First (n => n.node.Card == null && !(n.node is Stronghold) && Customization.CanEnterNode (first, n.node));
+			UnityEngine.Object.FindObjectsOfType (typeof(IfMiniCard)).Cast<IfMiniCard> ().First (m => m.Card == first).GetComponent<UIButton> ().Tap ();
 			GameHost.Frames (3);
 			to.GetComponent<UIButton> ().Tap ();
 			GameHost.WaitFor (() => GameHost.Show ().Contains ("*VICTORY*"));

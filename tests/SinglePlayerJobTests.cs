@@ -33,15 +33,25 @@ namespace GarbeRio.Tests
 			return Object.FindObjectsOfType (typeof(T)).Cast<T> ().ToArray ();
 		}
 
-		/// <summary>Taps a playable unit in the hand, then a node it may be deployed to; returns that node.</summary>
-		internal static Node Deploy (Game game)
+		/// <summary>
+		/// Deploys a playable unit of the hand to a node it may go to, by tapping the card, then the
+		/// node, or by dragging the card onto the node; returns that node, which then holds the unit.
+		/// </summary>
+		internal static Node Deploy (Game game, bool byDrag = false)
 		{
-			IfMainGameCard card = All<IfMainGameCard> ().First (c => c.GetType () == typeof(IfMainGameCard) && c.Card is Creature && Customization.CanHandCardBePlayed (game, c.Card, game.LocalPlayerID));
+			IfMainGameCard card = null;
+			GameHost.WaitFor (() => (card = All<IfMainGameCard> ().FirstOrDefault (c => c.GetType () == typeof(IfMainGameCard) && c.Card is Creature && Customization.CanHandCardBePlayed (game, c.Card, game.LocalPlayerID))) != null);
 			IfNode node = All<IfNode> ().First (n => Customization.CanDeployToNode (game.LocalPlayerID, (Creature)card.Card, n.node));
-			Assert.True (card.GetComponent<UIButton> ().Tap ());
-			GameHost.Frames (2);
-			Assert.True (node.GetComponent<UIButton> ().Tap ());
-			GameHost.Frames (2);
+			GameHost.Run ("wait 1");
+			if (byDrag) {
+				Assert.True (card.GetComponent<UIButton> ().Drag (Vector3.zero, node.transform.position, node.gameObject));
+			} else {
+				Assert.True (card.GetComponent<UIButton> ().Tap ());
+				GameHost.Frames (3);
+				Assert.True (node.GetComponent<UIButton> ().Tap ());
+			}
+			GameHost.Run ("wait 1");
+			Assert.Same (card.Card, node.node.Card);
 			return node.node;
 		}
 
