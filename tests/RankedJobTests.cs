@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using GarbeRio.Extraordinaries.Server;
 using GarbeRio.GameEngine;
@@ -179,6 +180,8 @@ namespace GarbeRio.Tests
 			Message end = null;
 			GameHost.WaitFor (() => (end = Send (new PollMessage (second))) is NoGameMessage);
 			Assert.Equal (WinnerInfo.Self, ((NoGameMessage)end).winnerInfo);
+			// The player here forfeited while polling: its own end comes back, and polling stops.
+			GameHost.WaitFor (() => !(bool)typeof (ConnectionManager).GetField ("pollServer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue (ConnectionManager.Instance));
 			LeaveGameOverScreen ();
 		}
 	}

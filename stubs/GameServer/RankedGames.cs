@@ -19,7 +19,8 @@ namespace GarbeRio.Extraordinaries.Server
 		public List<CardData> pile = new List<CardData>();
 		public List<CardData> hand = new List<CardData>();
 		/// <summary>
-		/// Set once this player knows the game is over, so the end is told only once.
+		/// Set once this player has been told the game is over, by a poll or its next message, so
+		/// the end is told only once; the player who forfeits is told too.
 		/// </summary>
 		public bool told;
 	}
@@ -97,7 +98,6 @@ namespace GarbeRio.Extraordinaries.Server
 			case ForfeitMessage _:
 				if (game.winner < 0) {
 					game.winner = 1 - side;
-					own.told = true;
 					RecordResult(accounts[opponent.session.userId], opponent.deck.deckId, account, own.deck.deckId);
 				}
 				return new ForfeitReply();
