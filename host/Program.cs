@@ -41,10 +41,23 @@ public static class Program
 			MainMenuManager menu = Add<MainMenuManager> ("MainMenu");
 			menu.panelManager = menu.gameObject.AddComponent<UIPanelManager> ();
 			Child<UIPanel> (menu.gameObject, "Play").gameObject.active = false;
+			// The buttons MainMenuManager looks up, each calling its GlobalUIController method.
+			foreach (string[] button in new string[][] { new[] { "Main/OptionsButton", "buttonMainMenuOptions" }, new[] { "Main/DeckManagerButton", "buttonMainMenuDeckManager" },
+					new[] { "Main/LeaderboardButton", "buttonMainMenuLeaderboards" }, new[] { "Main/ShopButton", "buttonMainMenuShop" },
+					new[] { "Main/LoginButton", "buttonMainMenuLogin" }, new[] { "Main/PlayButton", "buttonMainMenuPlay" },
+					new[] { "Play/OnlineMatchButton", "buttonMainMenuQuickChallenge" }, new[] { "Play/SinglePlayerButton", "buttonMainMenuOffline" },
+					new[] { "Play/TutorialButton", "buttonMainMenuTutorial" }, new[] { "Play/PlayBackButton", "buttonMainMenuPlayBack" } }) {
+				UIButton control = menu.transform.Find (button [0]).GetComponent<UIButton> ();
+				control.scriptWithMethodToInvoke = (GlobalUIController)Object.FindObjectOfType (typeof(GlobalUIController));
+				control.methodToInvoke = button [1];
+			}
 		} },
 		{ "OptionsScreen", () => {
-			Add<Camera> ("Main Camera").gameObject.AddComponent<iPadCameraAdjust> ().gameObject.tag = "MainCamera";
-			Add<AccountMenu> ("AccountMenu");
+			GameCamera ();
+			// The zoom toggle, in the submenu AccountMenu hides on a screen too small for it.
+			UIButton zoom = new GameObject ("Video submenu").transform.Find ("ZoomToggle").GetComponent<UIButton> ();
+			zoom.scriptWithMethodToInvoke = Add<AccountMenu> ("AccountMenu");
+			zoom.methodToInvoke = "ToggleZoom";
 		} },
 		{ "HelpMenu", () => {
 			HelpScrollList help = Add<HelpScrollList> ("HelpScrollList");
@@ -82,6 +95,7 @@ public static class Program
 			UIButton close = Child<UIButton> (shop.boosterView.gameObject, "BoosterCloseButton");
 			close.scriptWithMethodToInvoke = shop.boosterView;
 			close.methodToInvoke = "Hide";
+			shop.boosterView.hiddenPosition = shop.boosterView.transform.position = new Vector3 (10f, 0f, 0f);
 			shop.buyDeckButton = Child<UIButton> (new GameObject ("BuyDeck"), "buyDeckButton");
 			shop.buyDeckButton.gameObject.AddComponent<SpriteText> ();
 			shop.buyDeckButton.scriptWithMethodToInvoke = shop;
@@ -103,7 +117,11 @@ public static class Program
 			background.methodToInvoke = "click";
 			// The local player's faction symbol; its turn marker is an instance of turnIndicatorPrefab.
 			Add<PackedSprite> ("BarFactionSymbol").gameObject.AddComponent<BarFactionSymbol> ();
-			Add<HandTouchManager> ("HandTouchManager").gameObject.AddComponent<BoxCollider> ().size = new Vector3 (40f, 8f, 1f);
+			// The hand lies along the foot of the camera's view.
+			GameCamera ();
+			BoxCollider hand = Add<HandTouchManager> ("HandTouchManager").gameObject.AddComponent<BoxCollider> ();
+			hand.size = new Vector3 (26.6f, 8f, 1f);
+			hand.transform.position = new Vector3 (-13.3f, -16f, 0f);
 			IfNode node = ((GameObject)Resources.Load ("Node")).GetComponent<IfNode> ();
 			node.GetComponent<UIButton> ().scriptWithMethodToInvoke = node;
 			node.GetComponent<UIButton> ().methodToInvoke = "Click";
@@ -115,6 +133,7 @@ public static class Program
 			Add<ZoomedCardView> ("ZoomedCardView");
 		} },
 		{ "DeckManagement", () => {
+			GameCamera ();
 			Add<DeckScrollList> ("DeckScrollList").gameObject.tag = "DeckScrollList";
 			Add<NewDeckCreator> ("NewDeckCreator").gameObject.tag = "NewDeckCreator";
 			// The deck above the card pool: a card dragged up lands in the deck, one dragged down in the pool.
@@ -136,6 +155,14 @@ public static class Program
 		ui.AddComponent<KeyboardInput> ();
 	}
 
+	/// <summary>The game's camera: its view is 40 units high and 26.7 wide, the size iPadCameraAdjust gives on a 640x960 screen.</summary>
+	static void GameCamera ()
+	{
+		Camera camera = Add<Camera> ("Main Camera");
+		camera.orthographicSize = 20f;
+		camera.gameObject.AddComponent<iPadCameraAdjust> ().gameObject.tag = "MainCamera";
+	}
+
 	static T Add<T> (string name) where T : Component
 	{
 		return new GameObject (name).AddComponent<T> ();
@@ -148,12 +175,15 @@ public static class Program
 		return child;
 	}
 
-	/// <summary>A deck editor list at height y: its area (a box) and the mover holding its cards (a child the scene hands).</summary>
+	/// <summary>
+	/// A deck editor list at height y, its first page from the left of the view: its area (a box) and
+	/// the mover holding its cards (a child the scene hands).
+	/// </summary>
 	static T EditorList<T> (string name, float y) where T : EditorScrollList
 	{
 		T list = Add<T> (name);
 		list.gameObject.AddComponent<BoxCollider> ().size = new Vector3 (100f, 4f, 1f);
-		list.transform.position = new Vector3 (0f, y, 0f);
+		list.transform.position = new Vector3 (-11f, y, 0f);
 		list.mover = list.transform.Find ("Mover");
 		return list;
 	}
@@ -281,24 +311,46 @@ public static class Program
 			hash = name.Length;
 			n = 1;
 		}
-		return Controls<AutoSpriteControlBase> ().Where (c => c.name == name.Substring (0, hash) && c.AcceptsInput ()).ElementAtOrDefault (n - 1);
+		return Controls<AutoSpriteControlBase> ().Where (c => c.name == name.Substring (0, hash) && Usable (c)).ElementAtOrDefault (n - 1);
 	}
 
 	/// <summary>
-	/// Taps a usable button that invokes the method; with none in the scene, calls the method on the
-	/// scene's script that has it, as the scene's button would.
+	/// Whether a user could touch the control now: it takes input and lies across the main camera's
+	/// view. Only x is judged: the game slides a hidden view off to the side, while the scene objects
+	/// that the Unity stand-in hands as placeholders lie at the origin whatever height the camera shows.
+	/// </summary>
+	static bool Usable (AutoSpriteControlBase control)
+	{
+		float x = Camera.main.WorldToScreenPoint (control.transform.position).x;
+		return control.AcceptsInput () && x >= 0f && x <= Screen.width;
+	}
+
+	/// <summary>
+	/// Taps a usable button that invokes the method; when the scene's buttons that invoke it are all
+	/// greyed, hidden or off the screen, does nothing. With no such button in the scene, calls the
+	/// method on the scene's script that has it, as the scene's button would; an exception it throws
+	/// is reported as the player loop reports a script's.
 	/// </summary>
 	static void Press (string method)
 	{
-		UIButton button = Controls<UIButton> ().FirstOrDefault (b => b.methodToInvoke == method && b.scriptWithMethodToInvoke != null && b.AcceptsInput ());
+		List<UIButton> buttons = Controls<UIButton> ().Where (b => b.methodToInvoke == method && b.scriptWithMethodToInvoke != null).ToList ();
+		UIButton button = buttons.FirstOrDefault (Usable);
 		if (button != null) {
 			button.Tap ();
+			return;
+		}
+		if (buttons.Count > 0) {
+			Console.WriteLine ("Not available now: " + method);
 			return;
 		}
 		foreach (MonoBehaviour script in Controls<MonoBehaviour> ()) {
 			MethodInfo target = script.GetType ().GetMethod (method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
 			if (target != null) {
-				target.Invoke (script, null);
+				try {
+					target.Invoke (script, null);
+				} catch (TargetInvocationException e) {
+					PlayerLoop.Report (e.InnerException);
+				}
 				return;
 			}
 		}
@@ -322,7 +374,7 @@ public static class Program
 			shown.AppendLine ("  " + text.name + ": " + text.Text);
 		foreach (UITextField field in Controls<UITextField> ().OrderBy (t => t.name))
 			shown.AppendLine ("  " + field.name + " [field]: " + field.Text);
-		List<IGrouping<string, AutoSpriteControlBase>> controls = Controls<AutoSpriteControlBase> ().Where (c => c.AcceptsInput ()).GroupBy (c => c.name).OrderBy (g => g.Key).ToList ();
+		List<IGrouping<string, AutoSpriteControlBase>> controls = Controls<AutoSpriteControlBase> ().Where (Usable).GroupBy (c => c.name).OrderBy (g => g.Key).ToList ();
 		shown.AppendLine ("  controls: " + string.Join (", ", controls.Where (g => g.Count () == 1).Select (g => g.Key)));
 		foreach (IGrouping<string, AutoSpriteControlBase> named in controls.Where (g => g.Count () > 1))
 			shown.Append (string.Concat (named.Select ((c, i) => "  " + c.name + "#" + (i + 1) + Describe (c) + "\n")));

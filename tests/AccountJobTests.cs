@@ -113,6 +113,8 @@ namespace GarbeRio.Tests
 			Assert.Contains ("controls: LoginButton, OptionsButton, PlayButton\n", shown);
 			Assert.Contains ("LoginButton: Login", shown);
 			Assert.True (SinglePlayerGame.offlineGame);
+			GameHost.Run ("press buttonMainMenuShop");
+			Assert.Equal (STATES.MainMenu, StateMachine.currentState);
 
 			LogOut ();
 			GameHost.LogInNewAccount ();

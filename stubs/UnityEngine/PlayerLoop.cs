@@ -161,7 +161,7 @@ namespace UnityEngine {
 			return found;
 		}
 
-		internal static void Report(Exception e) {
+		public static void Report(Exception e) {
 			exceptions.Add(e);
 			Debug.LogError(e.ToString());
 		}
