@@ -42,13 +42,14 @@ public static class Program
 			menu.panelManager = menu.gameObject.AddComponent<UIPanelManager> ();
 			Child<UIPanel> (menu.gameObject, "Play").gameObject.active = false;
 			// The buttons MainMenuManager looks up, each calling its GlobalUIController method.
+			GlobalUIController ui = (GlobalUIController)Object.FindObjectOfType (typeof(GlobalUIController));
 			foreach (string[] button in new string[][] { new[] { "Main/OptionsButton", "buttonMainMenuOptions" }, new[] { "Main/DeckManagerButton", "buttonMainMenuDeckManager" },
 					new[] { "Main/LeaderboardButton", "buttonMainMenuLeaderboards" }, new[] { "Main/ShopButton", "buttonMainMenuShop" },
 					new[] { "Main/LoginButton", "buttonMainMenuLogin" }, new[] { "Main/PlayButton", "buttonMainMenuPlay" },
 					new[] { "Play/OnlineMatchButton", "buttonMainMenuQuickChallenge" }, new[] { "Play/SinglePlayerButton", "buttonMainMenuOffline" },
 					new[] { "Play/TutorialButton", "buttonMainMenuTutorial" }, new[] { "Play/PlayBackButton", "buttonMainMenuPlayBack" } }) {
 				UIButton control = menu.transform.Find (button [0]).GetComponent<UIButton> ();
-				control.scriptWithMethodToInvoke = (GlobalUIController)Object.FindObjectOfType (typeof(GlobalUIController));
+				control.scriptWithMethodToInvoke = ui;
 				control.methodToInvoke = button [1];
 			}
 		} },
