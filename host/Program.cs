@@ -40,6 +40,7 @@ public static class Program
 		{ "MainMenu", () => {
 			MainMenuManager menu = Add<MainMenuManager> ("MainMenu");
 			menu.panelManager = menu.gameObject.AddComponent<UIPanelManager> ();
+			Child<UIPanel> (menu.gameObject, "Main");
 			Child<UIPanel> (menu.gameObject, "Play").gameObject.active = false;
 			// The buttons MainMenuManager looks up, each calling its GlobalUIController method.
 			GlobalUIController ui = (GlobalUIController)Object.FindObjectOfType (typeof(GlobalUIController));
@@ -47,23 +48,28 @@ public static class Program
 					new[] { "Main/LeaderboardButton", "buttonMainMenuLeaderboards" }, new[] { "Main/ShopButton", "buttonMainMenuShop" },
 					new[] { "Main/LoginButton", "buttonMainMenuLogin" }, new[] { "Main/PlayButton", "buttonMainMenuPlay" },
 					new[] { "Play/OnlineMatchButton", "buttonMainMenuQuickChallenge" }, new[] { "Play/SinglePlayerButton", "buttonMainMenuOffline" },
-					new[] { "Play/TutorialButton", "buttonMainMenuTutorial" }, new[] { "Play/PlayBackButton", "buttonMainMenuPlayBack" } }) {
-				UIButton control = menu.transform.Find (button [0]).GetComponent<UIButton> ();
-				control.scriptWithMethodToInvoke = ui;
-				control.methodToInvoke = button [1];
-			}
+					new[] { "Play/TutorialButton", "buttonMainMenuTutorial" }, new[] { "Play/PlayBackButton", "buttonMainMenuPlayBack" } })
+				Calls (menu.transform.Find (button [0]).GetComponent<UIButton> (), ui, button [1]);
 		} },
 		{ "OptionsScreen", () => {
 			GameCamera ();
-			// The zoom toggle, in the submenu AccountMenu hides on a screen too small for it.
+			// The buttons AccountMenu looks up; the zoom toggle in the submenu it hides on a screen too small for it.
 			UIButton zoom = new GameObject ("Video submenu").transform.Find ("ZoomToggle").GetComponent<UIButton> ();
-			zoom.scriptWithMethodToInvoke = Add<AccountMenu> ("AccountMenu");
-			zoom.methodToInvoke = "ToggleZoom";
+			AccountMenu account = Add<AccountMenu> ("AccountMenu");
+			Calls (zoom, account, "ToggleZoom");
+			foreach (string[] button in new string[][] { new[] { "ButtonSaveUserName", "SaveUserName" }, new[] { "MusicToggle", "MusicToggleClick" },
+					new[] { "SoundToggle", "SoundToggleClick" }, new[] { "TipsToggle", "ToggleTips" } })
+				Calls (GameObject.Find (button [0]).GetComponent<UIButton> (), account, button [1]);
 		} },
 		{ "HelpMenu", () => {
 			HelpScrollList help = Add<HelpScrollList> ("HelpScrollList");
 			GameObject images = new GameObject ("TutorialImages");
 			help.tutorialImages = HelpScrollList.tutorialTopics.Select ((topic, i) => Child<SimpleSprite> (images, "TutorialImage" + (i + 1)).gameObject).ToArray ();
+			// The page buttons, among the items shown with an open topic, in front of its popup (z -5).
+			help.popupItems = new GameObject ("popupItems");
+			help.popupItems.transform.position = new Vector3 (0f, 0f, -6f);
+			help.nextButton = Calls (help.popupItems.transform.Find ("nextButton").GetComponent<UIButton> (), help, "nextTutorialPressed");
+			help.prevButton = Calls (help.popupItems.transform.Find ("prevButton").GetComponent<UIButton> (), help, "prevTutorialPressed");
 		} },
 		{ "SinglePlayerLobby", () => {
 			GameObject heroes = new GameObject ("Heroes");
@@ -112,7 +118,14 @@ public static class Program
 			GameObject timeOut = new GameObject ("TimeOutView");
 			Child<SpriteText> (timeOut, "TimeLeft").Text = "0";
 			timeOut.AddComponent<TimeOutView> ();
-			Add<MainGameUIController> ("MainGameUIController").gameObject.tag = "MainGameUIController";
+			MainGameUIController controller = Add<MainGameUIController> ("MainGameUIController");
+			controller.gameObject.tag = "MainGameUIController";
+			controller.endturnButton = Calls (controller.transform.Find ("endturnButton").GetComponent<UIButton> (), controller, "EndTurn");
+			// The sound and music toggles lie in the pause menu, closed until MenuClick.
+			controller.pauseMenu = controller.transform.Find ("pauseMenu").GetComponent<UIPanel> ();
+			controller.pauseMenu.gameObject.active = false;
+			controller.soundToggleButton = Calls (controller.pauseMenu.transform.Find ("soundToggleButton").GetComponent<UIButton> (), controller, "SoundToggleClick");
+			controller.musicToggleButton = Calls (controller.pauseMenu.transform.Find ("musicToggleButton").GetComponent<UIButton> (), controller, "MusicToggleClick");
 			UIButton background = Add<UIButton> ("MainGameBackground");
 			background.scriptWithMethodToInvoke = background.gameObject.AddComponent<MainGameBackgroundClick> ();
 			background.methodToInvoke = "click";
@@ -138,12 +151,23 @@ public static class Program
 			Add<DeckScrollList> ("DeckScrollList").gameObject.tag = "DeckScrollList";
 			Add<NewDeckCreator> ("NewDeckCreator").gameObject.tag = "NewDeckCreator";
 			// The deck above the card pool: a card dragged up lands in the deck, one dragged down in the pool.
-			EditorList<EditorDeckEdit> ("DeckEdit", 3f);
+			EditorDeckEdit deck = EditorList<EditorDeckEdit> ("DeckEdit", 3f);
 			// The card pool finds its rings by this prefab's name and moves the ring's first child.
 			GameObject ring = (GameObject)Resources.Load ("DeckEditorCardRing");
 			ring.transform.Find ("Border");
-			EditorList<EditorCardPoolEdit> ("CardPoolEdit", -3f).cardRingPrefab = ring;
-			Add<DeckEditor> ("DeckEditor");
+			EditorCardPoolEdit pool = EditorList<EditorCardPoolEdit> ("CardPoolEdit", -3f);
+			pool.cardRingPrefab = ring;
+			DeckEditor editor = Add<DeckEditor> ("DeckEditor");
+			// The buttons the deck editor looks up or holds, each calling its GlobalUIController method.
+			GlobalUIController ui = (GlobalUIController)Object.FindObjectOfType (typeof(GlobalUIController));
+			Calls (editor.transform.Find ("ButtonBack").GetComponent<UIStateToggleBtn> (), ui, "buttonDeckManagerExitMenu");
+			Calls (editor.transform.Find ("ButtonTrash").GetComponent<UIStateToggleBtn> (), ui, "buttonDeckManagerTrashMenu");
+			editor.toggleFaction = Calls (editor.transform.Find ("toggleFaction").GetComponent<UIStateToggleBtn> (), ui, "buttonDeckManagerChangeFactionFilter");
+			editor.toggleCardType = Calls (editor.transform.Find ("toggleCardType").GetComponent<UIStateToggleBtn> (), ui, "buttonDeckManagerChangeCardTypeFilter");
+			deck.buttonScrollLeft = Calls (deck.transform.Find ("buttonScrollLeft").GetComponent<UIButton> (), ui, "buttonDeckManagerDeckScrollLeft");
+			deck.buttonScrollRight = Calls (deck.transform.Find ("buttonScrollRight").GetComponent<UIButton> (), ui, "buttonDeckManagerDeckScrollRight");
+			pool.buttonScrollLeft = Calls (pool.transform.Find ("buttonScrollLeft").GetComponent<UIButton> (), ui, "buttonDeckManagerCardpoolScrollLeft");
+			pool.buttonScrollRight = Calls (pool.transform.Find ("buttonScrollRight").GetComponent<UIButton> (), ui, "buttonDeckManagerCardpoolScrollRight");
 		} },
 		{ "DeckSelection", () => Add<DeckScrollList> ("DeckScrollList") },
 	};
@@ -162,6 +186,14 @@ public static class Program
 		Camera camera = Add<Camera> ("Main Camera");
 		camera.orthographicSize = 20f;
 		camera.gameObject.AddComponent<iPadCameraAdjust> ().gameObject.tag = "MainCamera";
+	}
+
+	/// <summary>Has a tap of the control call the script's method, as the scene's control does.</summary>
+	static T Calls<T> (T control, MonoBehaviour script, string method) where T : AutoSpriteControlBase
+	{
+		control.scriptWithMethodToInvoke = script;
+		control.methodToInvoke = method;
+		return control;
 	}
 
 	static T Add<T> (string name) where T : Component
@@ -257,43 +289,48 @@ public static class Program
 		if (parts.Length == 0)
 			return;
 		string argument = parts.Length > 1 ? parts [1] : "";
-		switch (parts [0]) {
-		case "press":
-			Press (argument);
-			break;
-		case "tap":
-			AutoSpriteControlBase control = Control (argument);
-			if (control == null || !control.Tap ())
-				Console.WriteLine ("No control to tap: " + argument);
-			break;
-		case "drag":
-			control = Control (argument);
-			AutoSpriteControlBase onto = Control (parts.Length > 2 ? parts [2] : "");
-			GameObject target = onto != null ? onto.gameObject : Controls<Transform> ().Select (t => t.gameObject).FirstOrDefault (g => parts.Length > 2 && g.name == parts [2]);
-			if (control == null || target == null || !control.Drag (Camera.main.WorldToScreenPoint (control.transform.position),
-					Camera.main.WorldToScreenPoint (target.transform.position), target, () => Wait (1f)))
-				Console.WriteLine ("No control to drag, or no target: " + command.Substring (5));
-			break;
-		case "type":
-			UITextField field = Controls<UITextField> ().FirstOrDefault (c => c.name == argument);
-			if (field == null || !field.Type (parts.Length > 2 ? parts [2] : ""))
-				Console.WriteLine ("No text field: " + argument);
-			break;
-		case "back":
-			Input.Press (KeyCode.Escape);
-			break;
-		case "wait":
-			Wait (float.Parse (argument, CultureInfo.InvariantCulture));
-			break;
-		case "show":
-			Console.Write (Show ());
-			break;
-		case "quit":
-			Application.Quit ();
-			break;
-		default:
-			Console.WriteLine ("Commands: press METHOD, tap NAME, drag NAME TARGET, type NAME TEXT, back, wait SECONDS, show, quit");
-			break;
+		try {
+			switch (parts [0]) {
+			case "press":
+				Press (argument);
+				break;
+			case "tap":
+				AutoSpriteControlBase control = Control (argument);
+				if (control == null || !control.Tap ())
+					Console.WriteLine ("No control to tap: " + argument);
+				break;
+			case "drag":
+				control = Control (argument);
+				AutoSpriteControlBase onto = Control (parts.Length > 2 ? parts [2] : "");
+				GameObject target = onto != null ? onto.gameObject : Controls<Transform> ().Select (t => t.gameObject).FirstOrDefault (g => parts.Length > 2 && g.name == parts [2]);
+				if (control == null || target == null || !control.Drag (Camera.main.WorldToScreenPoint (control.transform.position),
+						Camera.main.WorldToScreenPoint (target.transform.position), target, () => Wait (1f)))
+					Console.WriteLine ("No control to drag, or no target: " + command.Substring (5));
+				break;
+			case "type":
+				UITextField field = Controls<UITextField> ().FirstOrDefault (c => c.name == argument);
+				if (field == null || !field.Type (parts.Length > 2 ? parts [2] : ""))
+					Console.WriteLine ("No text field: " + argument);
+				break;
+			case "back":
+				Input.Press (KeyCode.Escape);
+				break;
+			case "wait":
+				Wait (float.Parse (argument, CultureInfo.InvariantCulture));
+				break;
+			case "show":
+				Console.Write (Show ());
+				break;
+			case "quit":
+				Application.Quit ();
+				break;
+			default:
+				Console.WriteLine ("Commands: press METHOD, tap NAME, drag NAME TARGET, type NAME TEXT, back, wait SECONDS, show, quit");
+				break;
+			}
+		} catch (Exception e) {
+			// What a game script throws as the user acts is reported as the player loop reports it.
+			PlayerLoop.Report (e);
 		}
 	}
 
@@ -316,14 +353,17 @@ public static class Program
 	}
 
 	/// <summary>
-	/// Whether a user could touch the control now: it takes input and lies across the main camera's
-	/// view. Only x is judged: the game slides a hidden view off to the side, while the scene objects
-	/// that the Unity stand-in hands as placeholders lie at the origin whatever height the camera shows.
+	/// Whether a user could touch the control now: it takes input, lies across the main camera's view
+	/// and is not covered by an open popup, whose background fills the screen: it is part of every
+	/// such popup or lies in front of it (smaller z, as the camera looks along +z). Only x is judged
+	/// across: the game slides a hidden view off to the side, while the scene objects that the Unity
+	/// stand-in hands as placeholders lie at the origin whatever height the camera shows.
 	/// </summary>
 	static bool Usable (AutoSpriteControlBase control)
 	{
 		float x = Camera.main.WorldToScreenPoint (control.transform.position).x;
-		return control.AcceptsInput () && x >= 0f && x <= Screen.width;
+		return control.AcceptsInput () && x >= 0f && x <= Screen.width && Controls<SimplePopup> ().All (popup =>
+			control.transform.position.z < popup.transform.position.z || control.transform.IsChildOf (popup.transform));
 	}
 
 	/// <summary>
@@ -334,8 +374,8 @@ public static class Program
 	/// </summary>
 	static void Press (string method)
 	{
-		List<UIButton> buttons = Controls<UIButton> ().Where (b => b.methodToInvoke == method && b.scriptWithMethodToInvoke != null).ToList ();
-		UIButton button = buttons.FirstOrDefault (Usable);
+		List<AutoSpriteControlBase> buttons = Controls<AutoSpriteControlBase> ().Where (b => b.methodToInvoke == method && b.scriptWithMethodToInvoke != null).ToList ();
+		AutoSpriteControlBase button = buttons.FirstOrDefault (Usable);
 		if (button != null) {
 			button.Tap ();
 			return;

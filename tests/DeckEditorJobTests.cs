@@ -61,7 +61,7 @@ namespace GarbeRio.Tests
 			Assert.Equal (31, ServerDecks ().Single (d => d.saveSlot == slot).cards.Sum (c => c.count));
 
 			TapDeck (slot);
-			GameHost.Run ("press buttonDeckManagerTrashMenu", "press buttonDeckManagerDeleteDeck");
+			GameHost.Run ("tap ButtonTrash", "press buttonDeckManagerDeleteDeck");
 			GameHost.WaitFor (() => GameHost.Show ().Contains ("FeedbackText: Upload complete"));
 			GameHost.WaitFor (() => DeckEditor.Instance.SubState == DeckEditor.SUB_STATE.MAIN);
 			Assert.DoesNotContain (ServerDecks (), d => d.saveSlot == slot);
@@ -77,24 +77,24 @@ namespace GarbeRio.Tests
 			OpenEditor ();
 			TapDeck (0);
 			Assert.Contains ("labelDeckCardCount: 33/30 cards", GameHost.Show ());
-			GameHost.Run ("press buttonDeckManagerExitMenu");
+			GameHost.Run ("tap ButtonBack");
 			Assert.Equal (DeckEditor.SUB_STATE.MAIN, DeckEditor.Instance.SubState);
 
 			// A change asks first; the confirmation can be cancelled.
 			TapDeck (0);
 			MoveCards (DeckEditor.Instance.deckEdit, 3, 32);
 			Assert.Contains ("labelDeckCardCount: 32/30 cards", GameHost.Show ());
-			GameHost.Run ("press buttonDeckManagerExitMenu");
+			GameHost.Run ("tap ButtonBack");
 			Assert.True (DeckEditor.Instance.ExitMenuActive);
 			GameHost.Run ("press buttonDeckManagerHideConfirmMenus");
 			Assert.False (DeckEditor.Instance.ExitMenuActive);
 			Assert.Equal (DeckEditor.SUB_STATE.EDITING, DeckEditor.Instance.SubState);
 
 			// Clearing takes the hero out and the pool offers heroes again.
-			GameHost.Run ("press buttonDeckManagerTrashMenu", "press buttonDeckManagerClearDeck");
+			GameHost.Run ("tap ButtonTrash", "press buttonDeckManagerClearDeck");
 			Assert.Contains ("labelDeckCardCount: 0/30 cards", GameHost.Show ());
 			Assert.All (Items (DeckEditor.Instance.cardPoolEdit), item => Assert.IsType<Hero> (item.GetComponent<IfCard> ().Card));
-			GameHost.Run ("press buttonDeckManagerExitMenu", "press buttonDeckManagerExit");
+			GameHost.Run ("tap ButtonBack", "press buttonDeckManagerExit");
 			Assert.Equal (DeckEditor.SUB_STATE.MAIN, DeckEditor.Instance.SubState);
 			Assert.Equal (33, CardStorage.Instance.GetDeck (0).cards.Sum (c => c.count));
 			Assert.False (CardStorage.Instance.IsDeckModified (0));
@@ -118,7 +118,7 @@ namespace GarbeRio.Tests
 		/// <summary>The exit menu's save.</summary>
 		static void Save ()
 		{
-			GameHost.Run ("press buttonDeckManagerExitMenu", "press buttonDeckManagerExitAndSave");
+			GameHost.Run ("tap ButtonBack", "press buttonDeckManagerExitAndSave");
 		}
 
 		static IEnumerable<GameObject> Items (EditorScrollList list)
@@ -149,7 +149,8 @@ namespace GarbeRio.Tests
 					return;
 				}
 			}
-			GameHost.Run ("press buttonDeckManagerCardpoolScrollRight");
+			DeckEditor.Instance.cardPoolEdit.buttonScrollRight.Tap ();
+			GameHost.Frames (2);
 		}
 
 		/// <summary>The decks the server holds for the account, as the client downloads them.</summary>

@@ -35,12 +35,12 @@ namespace GarbeRio.Tests
 			Assert.NotEqual (MainGameUIController.UI_MODE.ZOOMED_CARD_VIEW, ui.UIMode);
 
 			// The pause menu: sound is toggled and saved; music stays off against the AI.
-			GameHost.Run ("press MenuClick", "press SoundToggleClick");
+			GameHost.Run ("press MenuClick", "tap soundToggleButton");
 			bool music, sound;
 			SaveManager.GetAudioPreferences (out music, out sound);
 			Assert.False (sound);
 			Assert.Equal ("MUSIC OFF", ui.musicToggleButton.Text);
-			GameHost.Run ("press SoundToggleClick", "press DismissMenu");
+			GameHost.Run ("tap soundToggleButton", "press DismissMenu");
 			SaveManager.GetAudioPreferences (out music, out sound);
 			Assert.True (sound);
 

@@ -41,7 +41,7 @@ namespace GarbeRio.Tests
 			Assert.Contains ("TextFieldUserName [field]: " + MainSupport.playerNick + "\n", GameHost.Show ());
 			string name = "Nick" + System.Guid.NewGuid ().ToString ("N").Substring (0, 8);
 
-			GameHost.Run ("type TextFieldUserName " + name, "press SaveUserName");
+			GameHost.Run ("type TextFieldUserName " + name, "tap ButtonSaveUserName");
 			GameHost.WaitFor (() => MainSupport.playerNick == name);
 			BackToMainMenu ();
 		}
@@ -52,11 +52,11 @@ namespace GarbeRio.Tests
 			Open ("buttonMainMenuOptions", STATES.OptionsScreen);
 			string saved = MainSupport.playerNick;
 
-			GameHost.Run ("type TextFieldUserName ab", "press SaveUserName");
+			GameHost.Run ("type TextFieldUserName ab", "tap ButtonSaveUserName");
 			GameHost.WaitFor (() => GameHost.Show ().Contains ("FeedbackText: Name too short"));
 			Assert.Contains ("TextFieldUserName [field]: " + saved + "\n", GameHost.Show ());
 
-			GameHost.Run ("type TextFieldUserName abcdefghijklmnopq", "press SaveUserName");
+			GameHost.Run ("type TextFieldUserName abcdefghijklmnopq", "tap ButtonSaveUserName");
 			GameHost.WaitFor (() => GameHost.Show ().Contains ("FeedbackText: Name too long"));
 			Assert.Contains ("TextFieldUserName [field]: " + saved + "\n", GameHost.Show ());
 			Assert.Equal (saved, MainSupport.playerNick);
@@ -73,7 +73,7 @@ namespace GarbeRio.Tests
 			SaveManager.GetAudioPreferences (out music, out sound);
 			bool tips = SaveManager.GetShowTips ();
 
-			GameHost.Run ("press MusicToggleClick", "press SoundToggleClick", "press ToggleTips");
+			GameHost.Run ("tap MusicToggle", "tap SoundToggle", "tap TipsToggle");
 			string shown = GameHost.Show ();
 			Assert.Contains ("MusicToggle: " + (music ? "MUSIC OFF" : "MUSIC ON"), shown);
 			Assert.Contains ("SoundToggle: " + (sound ? "SOUND OFF" : "SOUND ON"), shown);
@@ -82,7 +82,7 @@ namespace GarbeRio.Tests
 			SaveManager.GetAudioPreferences (out musicNow, out soundNow);
 			Assert.Equal (new[] { !music, !sound, !tips }, new[] { musicNow, soundNow, SaveManager.GetShowTips () });
 
-			GameHost.Run ("press MusicToggleClick", "press SoundToggleClick", "press ToggleTips");
+			GameHost.Run ("tap MusicToggle", "tap SoundToggle", "tap TipsToggle");
 			BackToMainMenu ();
 		}
 
@@ -111,10 +111,10 @@ namespace GarbeRio.Tests
 			Open ("buttonMainMenuTutorial", STATES.HelpMenu);
 			Assert.Contains ("DeckNameSpriteText: * ADVANCED *", GameHost.Show ());
 
-			GameHost.Run ("tap listItemPrefab(Clone)", "press nextTutorialPressed");
+			GameHost.Run ("tap listItemPrefab(Clone)", "tap nextButton");
 			Assert.Contains ("Title: * GAME BOARD *", GameHost.Show ());
 			Assert.Contains ("pageNumber: 2/15", GameHost.Show ());
-			GameHost.Run ("press prevTutorialPressed");
+			GameHost.Run ("tap prevButton");
 			Assert.Contains ("Title: * OVERVIEW *", GameHost.Show ());
 			Assert.Contains ("pageNumber: 1/15", GameHost.Show ());
 

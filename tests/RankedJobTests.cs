@@ -134,7 +134,7 @@ namespace GarbeRio.Tests
 			Player.PLAYER_ID opponent = game.OpposingPlayer.PlayerID;
 
 			Creature first = (Creature)SinglePlayerJobTests.Deploy (game).Card;
-			GameHost.Run ("press EndTurn");
+			GameHost.Run ("tap endturnButton");
 			GameHost.WaitFor (() => GameHost.Show ().Contains ("Opponent's turn."));
 			Assert.Equal (first.CardID, ((DeployCreatureMessage)Send (new PollMessage (second))).card.id);
 			Assert.IsType<EndTurnMessage> (Send (new PollMessage (second)));

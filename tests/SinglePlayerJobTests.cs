@@ -58,7 +58,7 @@ namespace GarbeRio.Tests
 		/// <summary>Ends the turn and lets the AI play its own; an action card it plays is shown zoomed until tapped away.</summary>
 		internal static void EndTurn (Game game)
 		{
-			GameHost.Run ("press EndTurn");
+			GameHost.Run ("tap endturnButton");
 			GameHost.WaitFor (() => {
 				if (MainGameUIController.Instance.UIMode == MainGameUIController.UI_MODE.ZOOMED_CARD_VIEW)
 					GameHost.Run ("back");

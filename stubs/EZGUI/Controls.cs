@@ -60,9 +60,12 @@ public interface IUIContainer {
 }
 
 /// <summary>
-/// Base of the controls: text, data, enabled flag, delegates and dragging.
+/// Base of the controls: text, data, enabled flag, delegates, dragging, and the method a tap calls
+/// by name on scriptWithMethodToInvoke (through Invoke, so it runs in the next frame).
 /// </summary>
 public abstract class AutoSpriteControlBase : AutoSpriteBase, IUIObject {
+	public MonoBehaviour scriptWithMethodToInvoke;
+	public string methodToInvoke = "";
 	public object data;
 	public bool isDraggable;
 	public bool controlIsEnabled = true;
@@ -130,6 +133,8 @@ public abstract class AutoSpriteControlBase : AutoSpriteBase, IUIObject {
 		data = other.data;
 		isDraggable = other.isDraggable;
 		controlIsEnabled = other.controlIsEnabled;
+		scriptWithMethodToInvoke = other.scriptWithMethodToInvoke;
+		methodToInvoke = other.methodToInvoke;
 		UseDefaultCancelDragAnim = other.UseDefaultCancelDragAnim;
 		valueChangedDelegate = other.valueChangedDelegate;
 		inputDelegate = other.inputDelegate;
@@ -229,9 +234,11 @@ public abstract class AutoSpriteControlBase : AutoSpriteBase, IUIObject {
 		return true;
 	}
 
-	/// <summary>What a tap does: tells the value-changed delegates.</summary>
+	/// <summary>What a tap does: tells the value-changed delegates, then calls methodToInvoke.</summary>
 	protected virtual void OnTapped() {
 		ValueChanged();
+		if (scriptWithMethodToInvoke != null && !string.IsNullOrEmpty(methodToInvoke))
+			scriptWithMethodToInvoke.Invoke(methodToInvoke, 0f);
 	}
 
 	protected void ValueChanged() {
@@ -257,14 +264,11 @@ public abstract class AutoSpriteControlBase : AutoSpriteBase, IUIObject {
 }
 
 /// <summary>
-/// A button: a tap tells its delegates and then calls methodToInvoke on scriptWithMethodToInvoke
-/// by name (through Invoke, so it runs in the next frame).
+/// A button: a tap tells its delegates and then calls its method.
 /// </summary>
 public class UIButton : AutoSpriteControlBase {
 	public enum CONTROL_STATE { NORMAL, DISABLED }
 
-	public MonoBehaviour scriptWithMethodToInvoke;
-	public string methodToInvoke = "";
 	public bool customCollider;
 	public CONTROL_STATE controlState;
 
@@ -280,17 +284,9 @@ public class UIButton : AutoSpriteControlBase {
 		base.Copy(s, flags);
 		UIButton other = s as UIButton;
 		if (other != null) {
-			scriptWithMethodToInvoke = other.scriptWithMethodToInvoke;
-			methodToInvoke = other.methodToInvoke;
 			customCollider = other.customCollider;
 			controlState = other.controlState;
 		}
-	}
-
-	protected override void OnTapped() {
-		base.OnTapped();
-		if (scriptWithMethodToInvoke != null && !string.IsNullOrEmpty(methodToInvoke))
-			scriptWithMethodToInvoke.Invoke(methodToInvoke, 0f);
 	}
 }
 
@@ -303,7 +299,7 @@ public class UIButton3D : UIButton {
 }
 
 /// <summary>
-/// A button with states (two here: 0 and 1); a tap advances the state, then tells its delegates.
+/// A button with states (two here: 0 and 1); a tap advances the state, then tells its delegates and calls its method.
 /// </summary>
 public class UIStateToggleBtn : AutoSpriteControlBase {
 	public int stateCount = 2;

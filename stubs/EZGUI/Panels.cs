@@ -27,11 +27,15 @@ public class UIPanelManager : MonoBehaviour {
 
 	private UIPanelBase current;
 
-	/// <summary>Dismisses the panel shown and brings in the child panel of that name.</summary>
+	/// <summary>
+	/// Dismisses the panel shown (before the first BringIn, the child panels the scene shows) and
+	/// brings in the child panel of that name.
+	/// </summary>
 	public void BringIn(string panelName) {
 		UIPanelBase panel = transform.FindChild(panelName).GetComponent<UIPanel>();
-		if (current != null && current != panel)
-			current.Dismiss();
+		foreach (UIPanelBase shown in current == null ? GetComponentsInChildren<UIPanel>() : new UIPanelBase[] { current })
+			if (shown != panel)
+				shown.Dismiss();
 		panel.BringIn();
 		current = panel;
 	}

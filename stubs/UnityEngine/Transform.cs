@@ -73,7 +73,7 @@ namespace UnityEngine {
 
 		public Transform root { get { return _parent == null ? this : _parent.root; } }
 
-		internal bool IsChildOf(Transform other) {
+		public bool IsChildOf(Transform other) {
 			for (Transform t = this; t != null; t = t._parent)
 				if (t == other)
 					return true;
