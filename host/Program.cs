@@ -100,13 +100,11 @@ public static class Program
 			shop.boosterView.rows = 2;
 			shop.boosterView.columns = 5;
 			UIButton close = Child<UIButton> (shop.boosterView.gameObject, "BoosterCloseButton");
-			close.scriptWithMethodToInvoke = shop.boosterView;
-			close.methodToInvoke = "Hide";
+			Calls (close, shop.boosterView, "Hide");
 			shop.boosterView.hiddenPosition = shop.boosterView.transform.position = new Vector3 (10f, 0f, 0f);
 			shop.buyDeckButton = Child<UIButton> (new GameObject ("BuyDeck"), "buyDeckButton");
 			shop.buyDeckButton.gameObject.AddComponent<SpriteText> ();
-			shop.buyDeckButton.scriptWithMethodToInvoke = shop;
-			shop.buyDeckButton.methodToInvoke = "PurchaseDeck";
+			Calls (shop.buyDeckButton, shop, "PurchaseDeck");
 		} },
 		{ "MainGame", () => {
 			GameObject bar = Add<PackedSprite> ("MessageBar").gameObject;
@@ -127,8 +125,7 @@ public static class Program
 			controller.soundToggleButton = Calls (controller.pauseMenu.transform.Find ("soundToggleButton").GetComponent<UIButton> (), controller, "SoundToggleClick");
 			controller.musicToggleButton = Calls (controller.pauseMenu.transform.Find ("musicToggleButton").GetComponent<UIButton> (), controller, "MusicToggleClick");
 			UIButton background = Add<UIButton> ("MainGameBackground");
-			background.scriptWithMethodToInvoke = background.gameObject.AddComponent<MainGameBackgroundClick> ();
-			background.methodToInvoke = "click";
+			Calls (background, background.gameObject.AddComponent<MainGameBackgroundClick> (), "click");
 			// The local player's faction symbol; its turn marker is an instance of turnIndicatorPrefab.
 			Add<PackedSprite> ("BarFactionSymbol").gameObject.AddComponent<BarFactionSymbol> ();
 			// The hand lies along the foot of the camera's view.
@@ -137,12 +134,10 @@ public static class Program
 			hand.size = new Vector3 (26.6f, 8f, 1f);
 			hand.transform.position = new Vector3 (-13.3f, -16f, 0f);
 			IfNode node = ((GameObject)Resources.Load ("Node")).GetComponent<IfNode> ();
-			node.GetComponent<UIButton> ().scriptWithMethodToInvoke = node;
-			node.GetComponent<UIButton> ().methodToInvoke = "Click";
+			Calls (node.GetComponent<UIButton> (), node, "Click");
 			Add<GridTest> ("Grid").nodePrefab = node.gameObject;
 			IfAbility ability = ((GameObject)Resources.Load ("AbilityMarker")).GetComponent<IfAbility> ();
-			ability.GetComponent<UIButton> ().scriptWithMethodToInvoke = ability;
-			ability.GetComponent<UIButton> ().methodToInvoke = "click";
+			Calls (ability.GetComponent<UIButton> (), ability, "click");
 			Add<CreatureInspector> ("CreatureInspector").abilityMarkerPrefab = ability.gameObject;
 			Add<ZoomedCardView> ("ZoomedCardView");
 		} },
@@ -369,8 +364,7 @@ public static class Program
 	/// <summary>
 	/// Taps a usable button that invokes the method; when the scene's buttons that invoke it are all
 	/// greyed, hidden or off the screen, does nothing. With no such button in the scene, calls the
-	/// method on the scene's script that has it, as the scene's button would; an exception it throws
-	/// is reported as the player loop reports a script's.
+	/// method on the scene's script that has it, as the scene's button would.
 	/// </summary>
 	static void Press (string method)
 	{
@@ -387,11 +381,7 @@ public static class Program
 		foreach (MonoBehaviour script in Controls<MonoBehaviour> ()) {
 			MethodInfo target = script.GetType ().GetMethod (method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
 			if (target != null) {
-				try {
-					target.Invoke (script, null);
-				} catch (TargetInvocationException e) {
-					PlayerLoop.Report (e.InnerException);
-				}
+				target.Invoke (script, BindingFlags.DoNotWrapExceptions, null, null, null);
 				return;
 			}
 		}
