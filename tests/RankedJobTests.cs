@@ -133,7 +133,12 @@ namespace GarbeRio.Tests
 			Game game = Game.Instance;
 			Player.PLAYER_ID opponent = game.OpposingPlayer.PlayerID;
 
-			Creature first = (Creature)SinglePlayerJobTests.Deploy (game).Card;
+			// Until the hand here holds a unit it can pay for, both sides end their turns.
+			Creature first = (Creature)SinglePlayerJobTests.Deploy (game, false, () => {
+				GameHost.WaitFor (() => GameHost.Show ().Contains ("Opponent's turn."));
+				Assert.IsType<EndTurnMessage> (Send (new PollMessage (second)));
+				Send (new EndTurnMessage (second));
+			}).Card;
 			GameHost.Run ("tap endturnButton");
 			GameHost.WaitFor (() => GameHost.Show ().Contains ("Opponent's turn."));
 			Assert.Equal (first.CardID, ((DeployCreatureMessage)Send (new PollMessage (second))).card.id);
@@ -141,7 +146,7 @@ namespace GarbeRio.Tests
 
 			// The second player deploys a unit from the hand the server dealt, and ends its turn.
 			CardData[] hand = ((CurrentHandReply)Send (new CurrentHandMessage (second))).cards;
-			Assert.Equal (8, hand.Length);
+			Assert.Equal (game.OpposingPlayer.HandSize, hand.Length);
 			Creature unit = hand.Select (c => CardManager.GetCopyOfCard (game, c.cardClass, c.id, opponent)).OfType<Creature> ()
 				.First (c => Customization.CanHandCardBePlayed (game, c, opponent));
 			Node target = game.Grid.GetAllNodes ().First (n => Customization.CanDeployToNode (opponent, unit, n));

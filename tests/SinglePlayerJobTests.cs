@@ -35,14 +35,19 @@ namespace GarbeRio.Tests
 
 		/// <summary>
 		/// Deploys a playable unit of the hand to a node it may go to, by tapping the card, then the
-		/// node, or by dragging the card onto the node; returns that node, which then holds the unit.
+		/// node, or by dragging the card onto the node; returns that node, which then holds the unit,
+		/// paid for. While the shuffled hand holds no unit the player can pay for, the turn passes,
+		/// with opponentTurn playing the opponent's side where the test drives it.
 		/// </summary>
-		internal static Node Deploy (Game game, bool byDrag = false)
+		internal static Node Deploy (Game game, bool byDrag = false, Action opponentTurn = null)
 		{
-			IfMainGameCard card = null;
-			GameHost.WaitFor (() => (card = All<IfMainGameCard> ().FirstOrDefault (c => c.GetType () == typeof(IfMainGameCard) && c.Card is Creature && Customization.CanHandCardBePlayed (game, c.Card, game.LocalPlayerID))) != null);
-			IfNode node = All<IfNode> ().First (n => Customization.CanDeployToNode (game.LocalPlayerID, (Creature)card.Card, n.node));
+			IfMainGameCard card;
+			GameHost.WaitFor (() => game.LocalPlayer.HandSize > 0);
 			GameHost.Run ("wait 1");
+			while ((card = All<IfMainGameCard> ().FirstOrDefault (c => c.GetType () == typeof(IfMainGameCard) && c.Card is Creature && Customization.CanHandCardBePlayed (game, c.Card, game.LocalPlayerID))) == null)
+				EndTurn (game, opponentTurn);
+			IfNode node = All<IfNode> ().First (n => Customization.CanDeployToNode (game.LocalPlayerID, (Creature)card.Card, n.node));
+			int resources = Resources (game.LocalPlayer);
 			if (byDrag) {
 				Assert.True (card.GetComponent<UIButton> ().Drag (Vector3.zero, node.transform.position, node.gameObject));
 			} else {
@@ -52,13 +57,19 @@ namespace GarbeRio.Tests
 			}
 			GameHost.Run ("wait 1");
 			Assert.Same (card.Card, node.node.Card);
+			Assert.True (Resources (game.LocalPlayer) < resources);
 			return node.node;
 		}
 
-		/// <summary>Ends the turn and lets the AI play its own; an action card it plays is shown zoomed until tapped away.</summary>
-		internal static void EndTurn (Game game)
+		/// <summary>
+		/// Ends the turn and lets the opponent play its own: the AI, or opponentTurn where the test
+		/// plays that side. An action card the AI plays is shown zoomed until tapped away.
+		/// </summary>
+		internal static void EndTurn (Game game, Action opponentTurn = null)
 		{
 			GameHost.Run ("tap endturnButton");
+			if (opponentTurn != null)
+				opponentTurn ();
 			GameHost.WaitFor (() => {
 				if (MainGameUIController.Instance.UIMode == MainGameUIController.UI_MODE.ZOOMED_CARD_VIEW)
 					GameHost.Run ("back");
@@ -93,10 +104,8 @@ namespace GarbeRio.Tests
 			Game game = PlayScenario ();
 			Assert.Equal (Game.GameType.LOCAL_AI, game.Type);
 			Assert.Contains ("Player name: " + SinglePlayerGame.Instance.chosenEnemy.scenarioType.ToString ().Replace ('_', ' '), GameHost.Show ());
-			int resources = Resources (game.LocalPlayer);
 			Node node = Deploy (game);
 			Assert.Equal (game.LocalPlayerID, node.Card.Owner);
-			Assert.True (Resources (game.LocalPlayer) < resources);
 
 			int turn = game.TurnNumber;
 			EndTurn (game);
