@@ -52,10 +52,16 @@ namespace GarbeRio.Tests
 			Assert.Equal ((owned + 1) + " owned", Text (row, "Subtitle"));
 			WaitForInfluence (influence - price);
 
-			// Once the loader is gone, back puts the card away, then leaves the cabal's cards. A hero
-			// the account owns is shown with its buy button greyed out.
+			// Once the loader is gone, back puts the card away; a card tapped while it leaves is shown
+			// next. Then back leaves the cabal's cards. A hero the account owns is shown with its buy
+			// button greyed out.
 			GameHost.WaitFor (() => !GameHost.Show ().Contains ("FeedbackText"));
 			GameHost.Run ("back");
+			Assert.True (Shop.Instance.zoomView.IsDismissInProgress ());
+			ShopListItem next = Rows ().Skip (1).First ();
+			Tap (next);
+			GameHost.WaitFor (() => Shop.Instance.zoomView.DisplayedCard == next.Card);
+			GameHost.Run ("wait 1", "back");
 			GameHost.WaitFor (() => !Shop.Instance.zoomView.IsDismissInProgress ());
 			GameHost.Run ("back");
 			TapRow ("Heroes");

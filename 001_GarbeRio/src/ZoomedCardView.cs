@@ -192,7 +192,11 @@ public class ZoomedCardView : MonoBehaviour {
 		}
 		
 		if (displayQueue.Count > 0) {
-			MainGameUIController.Instance.ShowZoomedViewOf(displayQueue[0]);
+			if (mainGame) {
+				MainGameUIController.Instance.ShowZoomedViewOf(displayQueue[0]);
+			} else {
+				BringIn(displayQueue[0]);
+			}
 			displayQueue.RemoveAt(0);
 		}
 	}
