@@ -74,6 +74,14 @@ namespace GarbeRio.Tests
 		public void BuyingABoosterAddsItsCardsToThePoolAndShowsThemUnderCovers ()
 		{
 			EnterShop ();
+			// A deck's card, only viewed, is put away before the booster is bought.
+			TapRow ("Starter decks");
+			TapFirstRow ();
+			TapFirstRow ();
+			GameHost.WaitFor (() => Shop.Instance.zoomView.DisplayedCard != null);
+			GameHost.Run ("back");
+			GameHost.WaitFor (() => !Shop.Instance.zoomView.IsDismissInProgress () && Shop.Instance.CanBuy);
+			GameHost.Run ("back", "back");
 			int influence = Shop.Instance.influenceCounter.GetInfluence ();
 			int pool = CardStorage.Instance.GetCardPool ().Values.Sum ();
 			TapRow ("Booster packs");
@@ -84,8 +92,10 @@ namespace GarbeRio.Tests
 			GameHost.Run ("tap buyButton");
 			GameHost.WaitFor (() => CardStorage.Instance.GetCardPool ().Values.Sum () == pool + 10);
 			Assert.Equal (influence - price, Shop.Instance.influenceCounter.GetInfluence ());
-			// After the zoom view leaves, each card lies under a cover the user taps away.
+			// After the zoom view leaves, each card lies under a cover the user taps away; buying stays
+			// off while they are shown.
 			GameHost.WaitFor (() => Covers ().Length == 10);
+			Assert.False (Shop.Instance.CanBuy);
 			UIButton cover = Covers () [0];
 			Assert.True (cover.Tap ());
 			Assert.True (cover.IsHidden ());

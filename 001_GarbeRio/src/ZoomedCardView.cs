@@ -114,6 +114,7 @@ public class ZoomedCardView : MonoBehaviour {
 		
 		bringinInProgress = true;
 		displayedProduct = product.productID;
+		del = null;
 		
 		iTween.Stop(gameObject);
 		gameObject.transform.position = visiblePosition;
