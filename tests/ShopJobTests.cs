@@ -136,6 +136,13 @@ namespace GarbeRio.Tests
 			EnterShop ();
 			WaitForInfluence (2500);
 
+			// Cancelled while the playsets download, the shop stays on its main page.
+			Assert.True (Rows ().First (item => Text (item, "Title") == "Playsets").GetComponent<UIButton> ().Tap ());
+			GameHost.WaitFor (() => GameHost.Show ().Contains ("FeedbackText: Downloading products"));
+			GameHost.Run ("tap BackButton", "wait 1");
+			Assert.Equal (Shop.SUB_STATE.MAIN, Shop.Instance.SubState);
+			Assert.DoesNotContain (Rows (), item => Text (item, "Title").EndsWith (" playset"));
+
 			TapRow ("Playsets");
 			TapRow ("Danann Covenant playset");
 			GameHost.Run ("tap YesButton");

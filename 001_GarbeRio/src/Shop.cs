@@ -600,6 +600,9 @@ public class Shop : MonoBehaviour	{
 	
 	
 	private void MoveToPlaysetsSubstate(List< PlaysetProduct > products)		{
+		if (waitingToMoveToState != SUB_STATE.PLAYSETS)
+			return;
+		
 		// Sorts the received list in place by faction name, ignoring case.
 		products.Sort(delegate(PlaysetProduct a, PlaysetProduct b) {
 			return string.Compare(GameConstants.GetNameForFaction((GameConstants.Faction)a.cabal, false), GameConstants.GetNameForFaction((GameConstants.Faction)b.cabal, false), true);
