@@ -23,9 +23,12 @@ public class Shop : MonoBehaviour	{
 		loader = LoaderIcon.Instantiate();
 		loader.transform.position = Camera.main.transform.position + new Vector3(0, 0, 1);
 		DisableLoader();
+		CardStorage.Instance.DownloadCardsFromServer();
+	}
+
+	private void OnEnable()	{
 		// Unsubscribed in OnDisable.
 		IABAndroidEventListener.PurchaseEnded += LoadingStatusChanged;
-		CardStorage.Instance.DownloadCardsFromServer();
 	}
 
 	private void Start()	{
