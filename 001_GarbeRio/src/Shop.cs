@@ -337,6 +337,7 @@ public class Shop : MonoBehaviour	{
 	}
 	
 	private void CancelledOpeningWebStore()		{
+		waitingForURL = false;
 		changeSubState(SUB_STATE.MAIN);
 	}
 	
@@ -760,7 +761,7 @@ public class Shop : MonoBehaviour	{
 		}
 
 		// Cards go into the pool before they are shown, so owned counts are already current.
-		foreach (CardData card in cards)	{
+		foreach (CardData card in cards ?? new CardData[0])	{
 			CardStorage.Instance.AddCardToPool(card.cardClass);
 		}
 
