@@ -59,6 +59,13 @@ public class ZoomedCardView : MonoBehaviour {
 		gameObject.transform.position = hiddenPosition;
 	}
 	
+	private void OnEnable(){
+		// mainGame is still false on the first enable, before Start subscribes.
+		if (mainGame) {
+			MainGameUIController.UIModeChanged += new MainGameUIController.UIModeChangedHandler(HandleUIModeChanged);
+		}
+	}
+	
 	private void OnDisable(){
 		if (mainGame) {
 			MainGameUIController.UIModeChanged -= new MainGameUIController.UIModeChangedHandler(HandleUIModeChanged);
