@@ -175,6 +175,28 @@ namespace GarbeRio.Tests
 		}
 
 		[Fact]
+		public void AFadeWithADelayLeavesTheColourAloneUntilTheDelayHasPassed()
+		{
+			var sprite = new GameObject("Fading").AddComponent<SimpleSprite>();
+			sprite.SetColor(new Color(1, 1, 1, 0));
+			float step = PlayerLoop.frameStep;
+			PlayerLoop.frameStep = 0.1f;
+			try {
+				iTweenHelper.FadeInGameObject(sprite.gameObject, 0.2f, 1.5f);
+				for (int i = 0; i < 14; i++)
+					PlayerLoop.RunFrame();
+				Assert.Equal(0f, sprite.color.a);
+				for (int i = 0; i < 6; i++)
+					PlayerLoop.RunFrame();
+				Assert.Equal(1f, sprite.color.a);
+			} finally {
+				PlayerLoop.frameStep = step;
+				UnityEngine.Object.Destroy(sprite.gameObject);
+				PlayerLoop.RunFrame();
+			}
+		}
+
+		[Fact]
 		public void PasswordsAreSentAsTheirZeroPaddedMd5HexDigest()
 		{
 			Assert.Equal("900150983cd24fb0d6963f7d28e17f72", MessageCreator.HashString("abc"));

@@ -28,7 +28,7 @@ public partial class iTweenHelper : MonoBehaviour {
 	}
 
 	public static void TweenToColor(GameObject go, Color fromColor, Color toColor, float time, float delay, bool includeChildren = true) {
-		iTweenHelper helper = iTweenHelper.GetHelper(go, time);
+		iTweenHelper helper = iTweenHelper.GetHelper(go, time + delay);
 		helper.fadeTime = time;
 		helper.delay = delay;
 		helper.fromColor = fromColor;
@@ -66,7 +66,7 @@ public partial class iTweenHelper : MonoBehaviour {
 
 	public void TweenColor() {
 		iTween.Stop(gameObject);
-		iTween.ValueTo(gameObject, iTween.Hash("onupdate", "UpdateColor", "from", fromColor, "to", toColor, "time", fadeTime, "easetype", iTween.EaseType.linear));
+		iTween.ValueTo(gameObject, iTween.Hash("onupdate", "UpdateColor", "from", fromColor, "to", toColor, "time", fadeTime, "delay", delay, "easetype", iTween.EaseType.linear));
 	}
 
 	public void DestroyHelper() {
