@@ -48,9 +48,7 @@ public partial class iTweenHelper : MonoBehaviour {
 		Color fromColor = new Color();
 		Color toColor = new Color ();
 		GetFromAndToColors(false, toBlack, out fromColor, out toColor, toAlpha);
-		// Always fades from opaque white to white at toAlpha; the computed colours are not used
-		// here.
-		TweenToColor(go, Color.white, new Color(1.0f, 1.0f, 1.0f, toAlpha), time, delay, includeChildren);
+		TweenToColor(go, fromColor, toColor, time, delay, includeChildren);
 	}
 
 	public void UpdateColor(Color color) {
