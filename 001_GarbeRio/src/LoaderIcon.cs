@@ -50,7 +50,7 @@ public class LoaderIcon : MonoBehaviour
 		index--;
 		if (index < 0)
 		{
-			index = loaderIcons.Length;
+			index = loaderIcons.Length - 1;
 		}
 		StartCoroutine(loader());
 	}
