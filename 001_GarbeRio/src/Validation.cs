@@ -34,7 +34,7 @@ public static class Validation
 	/// or doubled dots; domain needs at least one dot and an alphabetic final label.
 	/// </summary>
 	public static bool _EmailFormat(string stringToTest) {
-		string pattern = @"^(?!\.)(""([^""\r\\]|\\[""\r\\])*""|([-a-z0-9!#$%&'*+/=?^_`{|}~]|(?<!\.)\.)*)(?<!\.)@[a-z0-9][\w\.-]*[a-z0-9]\.[a-z][a-z\.]*[a-z]$";
+		string pattern = @"^(?!\.)(""([^""\r\\]|\\[""\r\\])*""|([-a-z0-9!#$%&'*+/=?^_`{|}~]|(?<!\.)\.)+)(?<!\.)@[a-z0-9][\w\.-]*[a-z0-9]\.[a-z][a-z\.]*[a-z]$";
 		return _RegexIgnoreCase(pattern, stringToTest);
 	}
 }
