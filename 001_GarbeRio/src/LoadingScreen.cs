@@ -14,8 +14,6 @@ public class LoadingScreen:State
 				Debug.Log("loading " + StateMachine.levelToLoadAsynchronously);
 				Application.LoadLevelAsync(StateMachine.levelToLoadAsynchronously.ToString());
 				StateMachine.levelToLoadAsynchronously = STATES.Null;
-				// Blocks the calling thread for three seconds.
-				Thread.Sleep(3000);
 			}else{
 				DebugSupport.TNE("Error: Dont know what to load!");
 			}
