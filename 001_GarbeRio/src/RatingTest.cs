@@ -27,20 +27,20 @@ public class RatingTest : MonoBehaviour
         GUILayout.BeginHorizontal();
         GUILayout.BeginVertical();
         GUILayout.Label("P1 Rating");
-        // double.Parse throws on text that is not a number, such as an emptied field.
-        p1Rating = double.Parse(GUILayout.TextField(p1Rating.ToString()));
+        // Text that is not a number, such as an emptied field or a lone minus sign, reads as 0.
+        double.TryParse(GUILayout.TextField(p1Rating.ToString()), out p1Rating);
         GUILayout.Label("P1 RD"); 
-        p1RD = double.Parse(GUILayout.TextField(p1RD.ToString()));
+        double.TryParse(GUILayout.TextField(p1RD.ToString()), out p1RD);
         GUILayout.Label("P1 Deck RD");
-        p1DeckRD = double.Parse(GUILayout.TextField(p1DeckRD.ToString()));
+        double.TryParse(GUILayout.TextField(p1DeckRD.ToString()), out p1DeckRD);
         GUILayout.EndVertical();
         GUILayout.BeginVertical();
         GUILayout.Label("P2 Rating");
-        p2Rating = double.Parse(GUILayout.TextField(p2Rating.ToString()));
+        double.TryParse(GUILayout.TextField(p2Rating.ToString()), out p2Rating);
         GUILayout.Label("P2 RD");
-        p2RD = double.Parse(GUILayout.TextField(p2RD.ToString()));
+        double.TryParse(GUILayout.TextField(p2RD.ToString()), out p2RD);
         GUILayout.Label("P2 Deck RD");
-        p2DeckRD = double.Parse(GUILayout.TextField(p2DeckRD.ToString()));
+        double.TryParse(GUILayout.TextField(p2DeckRD.ToString()), out p2DeckRD);
         GUILayout.EndVertical();
         GUILayout.EndHorizontal();
         GUILayout.BeginVertical();
