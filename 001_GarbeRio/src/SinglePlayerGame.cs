@@ -207,11 +207,12 @@ public class SinglePlayerGame
     
     /// <summary>
     /// A non-empty reply means a level-up: each non-empty id between ';' separators is a reward
-    /// card, and the level goes up by exactly one whatever the number of cards.
+    /// card, and the level goes up by exactly one whatever the number of cards. A failed save
+    /// counts as no level-up.
     /// </summary>
     private void handleSaveExperience(string error, string rewardCards)
     {
-        if (rewardCards.Length == 0)
+        if (error != null || rewardCards.Length == 0)
         {        
             DebugSupport.Print("No level up");
             rewards = null;
@@ -229,7 +230,7 @@ public class SinglePlayerGame
 
         waitingForRewardResults = false;
         SinglePlayerManager.RemoveLoader();
-        DebugSupport.Print("experience saved");
+        DebugSupport.Print(error == null ? "experience saved" : "experience not saved: " + error);
     }
     private void AddRewardCardstoCardpool(string[] cards) 
     {
