@@ -307,13 +307,16 @@ public class DeckScrollList : MonoBehaviour {
 	}
 	IEnumerator DelayRemoveLoader()
 	{
+		// The loader shown now: a deck tapped meanwhile has a loader of its own, which stays.
+		LoaderIcon removed = loader;
 		yield return new WaitForSeconds(1.5f);
-		if (loader != null && loader.gameObject != null)
+		if (removed != null && removed.gameObject != null)
 		{
-			Destroy(loader.gameObject);
+			Destroy(removed.gameObject);
 		}
 		
-		loader = null;
+		if (loader == removed)
+			loader = null;
 	}
 
 	public void OpponentFound()
