@@ -61,9 +61,13 @@ public class LeaderboardScrollList : MonoBehaviour
             scrollList.ClearList(true);
 
 
-            if(leaderboards == null)
+            // A reply without rows fails as an error does.
+            if(leaderboards == null || leaderboards.Count == 0)
             {
                 Debug.Log("leaderboards null");
+                loader.SetFeedbackText("Failed");
+                Destroy(loader.gameObject, 3.0f);
+                return;
             }
             
               // The last entry is not a ranked row: its rating is appended to the subtitle, so the
