@@ -128,7 +128,8 @@ public class AccountMenu : MonoBehaviour {
 			DisableButton (saveButton);
 			Destroy (loader.gameObject);
 		} else {
-			// These three prefixes get a short message, and the loader is removed after 3 seconds.
+			// These three prefixes get a short message, and the loader is removed after 3 seconds;
+			// any other error removes it at once.
 			if (error.StartsWith ("Username already in use")) {
 				loader.SetFeedbackText ("Name already in use");
 				Destroy (loader.gameObject, 3);
@@ -138,6 +139,8 @@ public class AccountMenu : MonoBehaviour {
 			} else if (error.StartsWith ("Username too long")) {
 				loader.SetFeedbackText ("Name too long");
 				Destroy (loader.gameObject, 3);
+			} else {
+				Destroy (loader.gameObject);
 			}
 			// The field always reverts to the last saved name on failure.
 			Username = previousName;
