@@ -330,14 +330,17 @@ public class SinglePlayerManager : MonoBehaviour {
 
     /// <summary>
     /// Runs both when the scene starts and when the delayed save reply arrives. Pending rewards are
-    /// cleared once taken, so a second call finds null and does nothing.
+    /// cleared once taken, so a second call finds null and does nothing, leaving the cards of a
+    /// popup still shown.
     /// </summary>
     private void HandleLevelUp()
     {
-        rewards = SinglePlayerGame.GetRewardCardList();
+        List<Card> newRewards = SinglePlayerGame.GetRewardCardList();
 
-        if (rewards == null)
+        if (newRewards == null)
             return;
+
+        rewards = newRewards;
 
         SetXBBarLevelText(spg.currentLevel);
         SetXPBarText(spg.Experience);
