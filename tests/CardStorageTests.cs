@@ -99,6 +99,13 @@ namespace GarbeRio.Tests
 			storage.LoadCardsForOfflineMode();
 			Assert.Equal(3, storage.GetCardCountFromPool(2));
 			Assert.Equal(1, storage.GetCardCountFromPool(9));
+
+			// A pool and a deck with no cards are kept locally too.
+			storage.InitializeCards(new List<CardCountData>(), new List<DeckData> { new DeckData(11, 1, 47, new List<CardCountData>(), DateTime.Today) });
+			storage.LoadCardsForOfflineMode();
+			Assert.Empty(storage.GetCardPool());
+			Assert.Equal(47, storage.GetDeck(1).heroId);
+			Assert.Empty(storage.GetDeck(1).cards);
 		}
 
 		[Fact]

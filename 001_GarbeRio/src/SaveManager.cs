@@ -344,9 +344,8 @@ public static class SaveManager
 		{
 			strCards += cCount.cardClass + "," + cCount.count + ",";
 		}
-		// Drops the trailing comma, so "101,2,205,1," becomes "101,2,205,1". An empty list throws
-		// here, because Remove gets -1.
-		strCards = strCards.Remove(strCards.Length - 1);
+		// Drops the trailing comma, so "101,2,205,1," becomes "101,2,205,1". An empty list gives "".
+		strCards = strCards.TrimEnd(',');
 		return strCards;
 	}
 
@@ -359,8 +358,8 @@ public static class SaveManager
 	}
 
 	/// <summary>
-	/// Reads class and count pairs from startIndex. An unpaired last value is dropped, and a
-	/// non-numeric field throws FormatException.
+	/// Reads class and count pairs from startIndex. An unpaired last value is dropped, an empty
+	/// field (an empty list) is skipped, and a non-numeric field throws FormatException.
 	/// </summary>
 	public static List<CardCountData> StringToCardList(string[] text, int startIndex)
 	{
@@ -371,6 +370,8 @@ public static class SaveManager
 		int length = text.Length;
 		for(int i=startIndex; i<length; i++)
 		{
+			if(text[i].Length == 0)
+				continue;
 			if(first)
 			{
 				cCount = new CardCountData();
