@@ -110,12 +110,15 @@ public class DefaultDeckSelection : MonoBehaviour
 
     void ChooseDeckButtonPressed(IUIObject iuiObject)
     {
+        // A press while a choice is being sent (its loader shown) is ignored.
+        if (loader != null)
+            return;
+
         // Uses whatever faction was last highlighted, index 0 if the player never tapped one.
         int heroId = factions[selectedDeckIndex].HeroId;
 
         MessageCreator._ChooseDefaultDeck(DefaultDeckDelegate, heroId);
 
-        // A second press before the reply creates another loader and overwrites this reference.
         loader = (LoaderIcon)GameObject.Instantiate(loaderPrefab, new Vector3(0, 0, -10), Quaternion.identity);
         loader.SetFeedbackText("Contacting server");
 
