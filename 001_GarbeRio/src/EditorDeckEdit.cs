@@ -171,11 +171,11 @@ public class EditorDeckEdit : EditorScrollList
 		if(cardCounts.ContainsKey(cardClass)) 
 		{
 			int localCount = cardCounts[cardClass];
-			index = GetCardIndex(cardClass);
-
 			// Copies of a class stay together. Example: first copy at 4 with 2 copies puts the new
 			// one at 6.
-			AddCardItemToList(cardItem, index + localCount);			
+			index = GetCardIndex(cardClass) + localCount;
+
+			AddCardItemToList(cardItem, index);			
 			cardCounts[cardClass] = localCount + 1;
 		} else {
 
