@@ -36,9 +36,9 @@ public class IfMiniCard : IfMainGameCard {
     /** 凡是放手时在它上面基本上都相当于放到牌桌上 */
     public void OnEZDragDrop(EZDragDropParams parms)
     {
-        // A drop onto another card surfaces as CancelDone on this card, because nothing handled
-        // the drop; this treats it as a drop onto this card's board slot.
-        if (parms.evt == EZDragDropEvent.CancelDone)
+        // A drop onto this card counts as a drop onto its board slot; a drop marked handled here
+        // is not cancelled, so the dragged card doesn't snap back first.
+        if (parms.evt == EZDragDropEvent.Dropped)
         {
             IfCard card = parms.dragObj.gameObject.GetComponent<IfCard>();
             if (card != null && card.gameObject != gameObject)
