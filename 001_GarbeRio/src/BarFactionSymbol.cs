@@ -71,6 +71,14 @@ public class BarFactionSymbol : MonoBehaviour
 			Game.Instance.GameStarting -= HandleGameStarting;
 		}
 	}
+
+	public void OnDestroy()
+	{
+		if (Game.Instance != null)
+		{
+			Game.Instance.TurnChangedEvent -= HandleTurnChangedEvent;
+		}
+	}
 	
 	private void HandleGameStarting()
 	{
