@@ -88,8 +88,8 @@ public class MatchIntroView : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The flag is never cleared, so after the first dismissal neither a click nor the auto-hide
-	/// hides the screen again.
+	/// Hides the screen once per showing; Show clears the flag, so a replayed intro is hidden
+	/// again.
 	/// </summary>
 	public void Dismiss () {
 		if (dismissInProgress) {
@@ -102,6 +102,7 @@ public class MatchIntroView : MonoBehaviour {
 
 	IEnumerator Show () {
 		iTween.Stop(gameObject);
+		dismissInProgress = false;
 		// Everything starts fully transparent so the two second wait shows nothing before the
 		// fade-in.
 		BroadcastMessage ("SetColor", new Color(0f, 0f, 0f, 0f), SendMessageOptions.DontRequireReceiver);
