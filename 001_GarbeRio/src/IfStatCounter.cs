@@ -44,6 +44,13 @@ public class IfStatCounter : MonoBehaviour
         Customization.PlayerReceivedEffectEvent += HandlePlayerReceivedEffectEvent;
     }
 
+    void OnEnable()
+    {
+        // Puts back the handlers OnDisable removed; the first time, Start registers them.
+        if (number != null && (statType == STATS.RESOURCES || statType == STATS.DOMINATION))
+            RegisterEventHandlers();
+    }
+
     void OnDisable()
     {
         Customization.PlayerReceivedEffectFromNodeEvent -= HandlePlayerEffectFromNode;
