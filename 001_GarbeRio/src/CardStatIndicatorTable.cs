@@ -100,6 +100,11 @@ public class CardStatIndicatorTable : CardStatIndicatorCommon
 		// The stats are nullable, so comparing with true treats null as off.
 		var on = true;
 		var creature = this.card as Creature;
+		// Only creatures have these stats; any other card keeps the icons Awake hid.
+		if(creature == null)
+		{
+			return;
+		}
 		var stats = creature.GetActiveStats() as CreatureStats;
 		if(this.fastAttackSprite != null)
 		{
