@@ -21,7 +21,13 @@ public class CreatureInspector : MonoBehaviour {
 		// orthographic camera.
 		hiddenPosition = new Vector3(Camera.main.orthographicSize*2, gameObject.transform.position.y, gameObject.transform.position.z);
 		gameObject.transform.position = hiddenPosition;		
-		
+	}
+	
+	/// <summary>
+	/// Subscribes on every enable, since OnDisable unsubscribes and Start runs only once.
+	/// </summary>
+	void OnEnable( )
+	{
 		MainGameUIController.UIModeChanged += HandleUIModeChanged;
 	}
 	

@@ -14,10 +14,13 @@ public class IfMiniCard : IfMainGameCard {
     public override void Start()
     {
         base.Start();
-        // The handler is removed in OnDisable, but Start runs only once, so after the object is
-        // disabled and enabled again this card no longer follows mode changes.
-        MainGameUIController.UIModeChanged += UIModeChangedHandler;
         origZ = gameObject.transform.localPosition.z;
+    }
+
+    // Added on every enable, since OnDisable removes it and Start runs only once.
+    private void OnEnable()
+    {
+        MainGameUIController.UIModeChanged += UIModeChangedHandler;
     }
 
     protected override void Init()
