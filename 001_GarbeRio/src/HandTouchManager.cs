@@ -262,8 +262,11 @@ public class HandTouchManager : MonoBehaviour {
 				// cover it.
 				position.x += cardWidth;
 				position.y = 0;
-				// Reset the card towards the camera
-				go.transform.localPosition += new Vector3(0, 0, 2);
+				// Undo the shift towards the camera, made only when the card is not being dragged
+				if (!button.IsDragging)
+				{
+					go.transform.localPosition += new Vector3(0, 0, 2);
+				}
 				
 			}
 			else
