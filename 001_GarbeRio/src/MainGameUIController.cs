@@ -810,8 +810,8 @@ public class MainGameUIController : MonoBehaviour
             PlayController.Instance.Forfeit(Game.Instance.LocalPlayerID);
 
             FlurryCrossplatform.logEvent("Ingame Menu: Forfeit Confirmed");
+            isPauseMenuOpen = false;
         }
-        isPauseMenuOpen = false;
     }
 
     public void TurnChangedHandler(GarbeRio.GameEngine.Player.PLAYER_ID playerID)
