@@ -181,6 +181,22 @@ namespace GarbeRio.Tests
 		}
 
 		[Fact]
+		public void AnAbilityOnTheAdjacentNodesActsOnEachOfThem()
+		{
+			Start(false);
+			Creature unit = Place(11, 1001, P.P1, 2, 3);
+			// Card 32's "take control of a location", for 3 resources, given to the unit for every
+			// node next to it.
+			p1.ApplyPlayerEffect(Customization.CreateResourceChange(1, 0), null);
+			unit.Ability = new Ability(CardManager.GetCopyOfCard(game, 32, 1002, P.P1).Ability) { card = unit, targetType = Ability.TARGET.ADJACENT_NODES };
+
+			Assert.True(pc.ActivateAbility(P.P1, unit));
+			foreach (Node n in game.Grid.AdjacentNodesTo(unit.HostNode)) {
+				Assert.Equal(Node.NodeOwner.P1, (n.GetActiveStats() as NodeStats).controlledBy);
+			}
+		}
+
+		[Fact]
 		public void SixtyDominationWinsAtTheStartOfTheTurnThatBringsIt()
 		{
 			Start(false);

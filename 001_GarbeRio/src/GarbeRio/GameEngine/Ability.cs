@@ -251,9 +251,9 @@ namespace GarbeRio.GameEngine {
             
             for (int i = workWithAdjacentNodes.Count - 1; i >= 0; i--) {
                 NodeStats ns = workWithAdjacentNodes[i].GetActiveStats() as NodeStats;
-                // Keeps only nodes controlled by the target player. Uncontrolled nodes, where
-                // controlledBy is null, are dropped.
-                if ((int)ns.controlledBy.GetValueOrDefault() != (int)target.Value || ns.controlledBy == null) {
+                // With a target player, keeps only nodes controlled by that player. Uncontrolled
+                // nodes, where controlledBy is null, are dropped. A null target keeps every node.
+                if (target != null && ((int)ns.controlledBy.GetValueOrDefault() != (int)target.Value || ns.controlledBy == null)) {
                     workWithAdjacentNodes.RemoveAt(i);
                 }
             }
