@@ -373,11 +373,11 @@ namespace GarbeRio.GameEngine {
         /// </summary>
         public TargetingType RequiresTargeting2() {
             if (this.targetType == TARGET.ANY_CREATURE || this.targetType == TARGET.FRIENDLY_CREATURE
-                || this.targetType == TARGET.ENEMY_CREATURE || this.targetType == TARGET.FRIENDLY_NODE
+                || this.targetType == TARGET.ENEMY_CREATURE
                 || this.targetType == TARGET.SINGLE_ADJACENT_FRIENDLY || this.targetType == TARGET.SINGLE_ADJACENT_ENEMY) {
                 return TargetingType.Creature;
             }
-            if (this.targetType == TARGET.ENEMY_NODE || this.targetType == TARGET.NEUTRAL_NODE || this.targetType == TARGET.ANY_NODE) {
+            if (this.targetType == TARGET.FRIENDLY_NODE || this.targetType == TARGET.ENEMY_NODE || this.targetType == TARGET.NEUTRAL_NODE || this.targetType == TARGET.ANY_NODE) {
                 return TargetingType.Node;
             }
             return TargetingType.None;
