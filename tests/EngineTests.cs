@@ -160,6 +160,9 @@ namespace GarbeRio.Tests
 			// Neither won: the attacker stays where it was. Either way the fight spends it.
 			Assert.Same(attackerLives && defenderLives ? attacker : null, from.Card);
 			Assert.True(attacker.IsDestroyed || attacker.Exhausted);
+			// A unit that died stands on no node any more.
+			Assert.Same(defenderLives ? to : null, defender.HostNode);
+			Assert.Same(attackerLives ? (defenderLives ? from : to) : null, attacker.HostNode);
 		}
 
 		[Fact]

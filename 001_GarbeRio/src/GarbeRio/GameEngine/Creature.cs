@@ -29,8 +29,10 @@ namespace GarbeRio.GameEngine {
 				if (hostNode != null) hostNode.Card = null;
 
 				// A destroyed creature is only detached here; it is never placed on the new node.
-				if (IsDestroyed)
+				if (IsDestroyed) {
+					hostNode = null;
 					return;
+				}
 
 				hostNode = value;
 				if (hostNode != null) {
