@@ -199,6 +199,40 @@ namespace GarbeRio.Tests
 			}
 		}
 
+		int StrengthOf(Creature c)
+		{
+			return (c.GetActiveStats() as CreatureStats).strength.Value;
+		}
+
+		[Fact]
+		public void ANodeEffectActsWhereItsOwnUnitStandsAndOnlyThere()
+		{
+			Start(false);
+			// Card 48 gives adjacent friendly units +1 strength; card 11 has strength 2.
+			Creature banner = Place(48, 1001, P.P1, 1, 3);
+			Assert.Equal(3, StrengthOf(Place(11, 1002, P.P1, 2, 3)));
+
+			// A copy of it given to the other player leaves the original's effect its own.
+			Creature copy = (Creature)banner.Clone();
+			copy.NewOwner(P.P2);
+			Creature unit = Place(11, 1003, P.P1, 0, 3);
+			Assert.Equal(3, StrengthOf(unit));
+
+			// Cleared effects leave the nodes, and the unit still moves.
+			banner.ClearOrigNodeEffects(null);
+			Assert.Equal(2, StrengthOf(unit));
+			banner.HostNode = game.Grid.GetNode(1, 2);
+			Assert.Equal(2, StrengthOf(unit));
+
+			// An effect on its unit's own node goes with the unit.
+			Creature bearer = (Creature)CardManager.GetCopyOfCard(game, 11, 1004, P.P1);
+			bearer.AddOrigNodeEffect(new NodeEffect { area = NodeEffect.AREA.SINGLE_NODE, type = NodeEffect.NODE_EFFECT_TYPE.ADDITIVE, creatureEffect = new CreatureStats { strength = 1 } });
+			bearer.HostNode = game.Grid.GetNode(3, 3);
+			bearer.HostNode = game.Grid.GetNode(3, 2);
+			Assert.Equal(3, StrengthOf(bearer));
+			Assert.Equal(2, StrengthOf(Place(11, 1005, P.P1, 3, 3)));
+		}
+
 		[Fact]
 		public void SixtyDominationWinsAtTheStartOfTheTurnThatBringsIt()
 		{

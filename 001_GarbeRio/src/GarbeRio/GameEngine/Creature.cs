@@ -87,8 +87,9 @@ namespace GarbeRio.GameEngine {
 			specialFeatureDescription = c.specialFeatureDescription;
 
 			foreach (NodeEffect ne in c.origNodeEffects) {
-				ne.EffectParent = this;
-				origNodeEffects.Add (new NodeEffect (ne));
+				NodeEffect copy = new NodeEffect (ne);
+				copy.EffectParent = this;
+				origNodeEffects.Add (copy);
 			}
 
 			// Only AI copies are placed on a node and keep timed effects; a plain copy starts with
@@ -258,7 +259,8 @@ namespace GarbeRio.GameEngine {
 			hostNode.NeedsUpdate = true;
 		}
 		public void ClearOrigNodeEffects(ArrayList nodeEffects) {
-			origNodeEffects = null;
+			RemoveNodeEffects ();
+			origNodeEffects.Clear ();
 		}
 		public void AddOrigNodeEffect(NodeEffect nodeEffect) {
 			nodeEffect.EffectParent = this;

@@ -173,8 +173,8 @@ namespace GarbeRio.GameEngine
 			switch (area)
 			{
 				case AREA.SINGLE_NODE:
-					// SINGLE_NODE adds to the existing list. ADJACENT and ALL replace the list,
-					// which drops any nodes that were tracked before.
+					// SINGLE_NODE adds to the list, which RemoveNodeEffect empties. ADJACENT and
+					// ALL replace the list, which drops any nodes that were tracked before.
 					affectedNodes.Add(node);
 					break;
 				case AREA.ADJACENT:
@@ -202,12 +202,12 @@ namespace GarbeRio.GameEngine
 		/// </summary>
 		public void RemoveNodeEffect()
 		{
-			// The list isn't cleared here, so applying the effect again to a single node adds to
-			// the same list.
+			// The list is cleared, so applying the effect again to a single node starts a new one.
 			foreach (Node n in this.affectedNodes) 
 			{
 				n.RemoveEffect(this);
 			}
+			this.affectedNodes.Clear();
 		}
 		
 		/// <summary>
