@@ -184,6 +184,18 @@ namespace GarbeRio.Tests
 		}
 
 		[Fact]
+		public void ASpellThatCannotBePaidForIsNotPlayed()
+		{
+			// Card 26 draws 3 cards for 3 resources; P1 has 2.
+			Start(false, Enumerable.Repeat(26, 10).ToArray());
+			Card spell = (Card)p1.HandCards.cards[0];
+
+			Assert.False(pc.PlayCard(P.P1, spell, null));
+			Assert.Equal(7, p1.HandSize);
+			Assert.Equal(2, ResourcesOf(p1));
+		}
+
+		[Fact]
 		public void AnAbilityOnTheAdjacentNodesActsOnEachOfThem()
 		{
 			Start(false);

@@ -97,9 +97,8 @@ namespace GarbeRio.GameEngine {
 					return DeployCreature (playerID, critter, toNode);
 				}
 			} else if (card is Spell) {
-				// Returns true whatever ActivateAbility returns; a card that is neither Creature
-				// nor Spell also returns true with no effect.
-				ActivateAbility (playerID, card);
+				// A card that is neither Creature nor Spell returns true with no effect.
+				return ActivateAbility (playerID, card);
 			}
 
 			return true;
