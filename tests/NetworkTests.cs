@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -107,6 +108,50 @@ namespace GarbeRio.Tests
 				StateMachine.previousState = previous;
 				StateMachine.currentStateObject = stateObject;
 				StateMachine.previousStateObject = previousObject;
+			}
+		}
+
+		[Fact]
+		public void AnOnlineGameDeploysNothingWhileTheHandAfterADrawIsOnItsWay()
+		{
+			CardManager.Initialize((Resources.Load("cards", typeof(TextAsset)) as TextAsset).text);
+			Game.Release();
+			Game game = new Game(null, null, Game.GameType.REMOTE);
+			RemotePlayController pc = new RemotePlayController(game);
+			game.PlayController = pc;
+			Player me = new Player(Player.PLAYER_ID.P1, game, pc);
+			me.InitDeck(new System.Collections.ArrayList(Enumerable.Repeat(new Deck.CardInfo(11), 10).ToArray()));
+			game.SetPlayerForID(me, Player.PLAYER_ID.P1);
+			game.SetPlayerForID(new Player(Player.PLAYER_ID.P2, game, pc), Player.PLAYER_ID.P2);
+			game.LocalPlayerID = Player.PLAYER_ID.P1;
+			game.InitGrid(NodeGrid.GetLayout(6));
+			// The server's hand: the cards the client holds and new ones up to the count dealt.
+			int dealt = 7, id = 100;
+			try
+			{
+				using (new Server(m => m is GarbeRio.Extraordinaries.Server.CurrentHandMessage
+					? new GarbeRio.Extraordinaries.Server.CurrentHandReply { cards = me.HandCards.cards.Cast<Card>().Select(c => c.CardID)
+						.Concat(Enumerable.Range(0, dealt - me.HandSize).Select(i => ++id))
+						.Select(i => new GarbeRio.Extraordinaries.Server.CardData(i, 11)).ToArray() }
+					: (Message)new GarbeRio.Extraordinaries.Server.DeployCreatureReply()))
+				{
+					game.InitGame();
+					pc.UpdateCards();
+					RunUntil(() => me.HandSize == 7);
+
+					dealt = 8;
+					pc.DrawCards(Player.PLAYER_ID.P1, 1);
+					pc.UpdateCards();
+					Creature unit = (Creature)me.HandCards.cards[0];
+					Assert.False(pc.DeployCreature(Player.PLAYER_ID.P1, unit, me.Stronghold));
+					RunUntil(() => me.HandSize == 8);
+					Assert.Null(me.Stronghold.Card);
+					Assert.Contains(unit, me.HandCards.cards.Cast<Card>());
+				}
+			}
+			finally
+			{
+				Game.Release();
 			}
 		}
 

@@ -490,28 +490,32 @@ namespace GarbeRio.GameEngine {
 		//---------------------------------------------------------------------
 		
 		bool shouldUpdateCards = false;
+		bool cardsRequested = false;
 		
 		/// <summary>
-		/// Nothing is requested until this is called. The flag clears when the request is sent, so
-		/// CardUpdateInProgress turns false before the reply arrives.
+		/// Nothing is requested until this is called, and nothing more while a request is out. The
+		/// flag clears when the request is sent; CardUpdateInProgress stays true until the reply
+		/// arrives.
 		/// </summary>
 		public void UpdateCards () {
-			if (shouldUpdateCards) {
+			if (shouldUpdateCards && !cardsRequested) {
 			
 				MessageCreator._CurrentHand (new DelegateCards (ReceivedCardsFromServer));
 				shouldUpdateCards = false;
+				cardsRequested = true;
 			}
 		}
 		
 		//---------------------------------------------------------------------
 
 		public bool CardUpdateInProgress {
-			get { return shouldUpdateCards; }
+			get { return shouldUpdateCards || cardsRequested; }
 		}
 		
 		//---------------------------------------------------------------------
 
 		void ReceivedCardsFromServer (string error, CardData[] receivedCardData) {
+			cardsRequested = false;
 			// Reconciles the local hand with the server's list by card id. Example: local ids
 			// {3,5,7} and server ids {5,7,9}: 5 and 7 stay, 3 goes to the graveyard, and 9 is
 			// added to the deck and one card is drawn.
