@@ -684,11 +684,12 @@ public static class MessageReplyHandler
                                                     abilityMessage.card.cardClass,
                                                     abilityMessage.card.id,
                                                     opponentId );
-            opponent.HandCards.Add( toActivate );
             if ( toActivate == null )
             {
                 Debug.LogError( "Card required to activate ability not found." );
+                return;
             }
+            opponent.HandCards.Add( toActivate );
         }
 
         // chosenSacrifice is always overwritten, and it becomes null when the id is not on the
@@ -712,11 +713,12 @@ public static class MessageReplyHandler
                                                     abilityMessage.card.cardClass,
                                                     abilityMessage.card.id,
                                                     opponentId );
-            opponent.HandCards.Add( toActivate );
             if ( toActivate == null )
             {
                 Debug.LogError( "Card required to activate ability not found." );
+                return;
             }
+            opponent.HandCards.Add( toActivate );
         }
 
         // chosenSacrifice is always overwritten, and it becomes null when the id is not on the
@@ -734,19 +736,20 @@ public static class MessageReplyHandler
         Card toActivate = Game.Instance.Grid.GetCardWithID( abilityMessage.card.id );
         Card target = Game.Instance.Grid.GetCardWithID( abilityMessage.targetCardId );
 
-        // A new copy is built and added to the hand when either the card or the target is missing
-        // from the grid.
+        // A new copy is built when either the card or the target is missing from the grid. It is
+        // added to the hand only when it and the target exist; otherwise the message is dropped.
         if ( toActivate == null || target == null )
         {
             toActivate = CardManager.GetCopyOfCard( Game.Instance,
                                                     abilityMessage.card.cardClass,
                                                     abilityMessage.card.id,
                                                     opponentId );
-            opponent.HandCards.Add( toActivate );
             if ( toActivate == null || target == null )
             {
                 Debug.LogError( "Information to activate ability not found." );
+                return;
             }
+            opponent.HandCards.Add( toActivate );
         }
 
         // chosenSacrifice is always overwritten, and it becomes null when the id is not on the
