@@ -1064,8 +1064,7 @@ public class AIOpponent : GarbeRio.GameEngine.Player
     {
         return game.Grid.GetAllCreaturesWithCondition(delegate(Creature creature)
         {
-            // Ownership is tested against P2 directly, not PlayerID.
-            if (creature.Owner == PLAYER_ID.P2)
+            if (creature.Owner == PlayerID)
             {
                 return creature.HPLeft > 1;
             }
@@ -1084,7 +1083,7 @@ public class AIOpponent : GarbeRio.GameEngine.Player
     {
         return game.Grid.GetAllCreaturesWithCondition(delegate(Creature creature) 
             {
-                if(creature.Owner != PLAYER_ID.P2)
+                if(creature.Owner != PlayerID)
                 {
                     return creature.HPLeft == 1;
                 }
@@ -1100,12 +1099,12 @@ public class AIOpponent : GarbeRio.GameEngine.Player
     {
         return game.Grid.GetAllNodesWithCondition(delegate(Node node)
             {
-                // Matches non-stronghold nodes that aren't controlled by P2 and whose type isn't
-                // NORMAL.
+                // Matches non-stronghold nodes that aren't controlled by this player and whose
+                // type isn't NORMAL.
                 if(!(node is Stronghold))
                 {
                     NodeStats ns = node.GetActiveStats() as NodeStats;
-                    bool cond1 = ns.controlledBy == Node.NodeOwner.P2;
+                    bool cond1 = ns.controlledBy == (Node.NodeOwner)PlayerID;
                     bool cond2 = ns.type != NodeStats.NODE_TYPE.NORMAL;
 
                     if(!cond1 && cond2)
@@ -1154,8 +1153,7 @@ public class AIOpponent : GarbeRio.GameEngine.Player
 
     List<Creature> FindEnemyCreatureTargets()
     {
-        // Enemies are always P1's creatures, whatever PlayerID is.
-        return game.Grid.GetCreaturesForPlayer(PLAYER_ID.P1);
+        return game.Grid.GetCreaturesForPlayer(Game.OpponentOfPlayerID(PlayerID));
     }
 
     List<Creature> FindFriendlyCreatureTargets()
