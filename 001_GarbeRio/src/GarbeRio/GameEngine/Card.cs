@@ -255,7 +255,8 @@ namespace GarbeRio.GameEngine
 
         public override bool Equals(object obj)
         {
-            return cardID == (obj as Card).cardID;
+            Card other = obj as Card;
+            return other != null && cardID == other.cardID;
         }
 
         public override int GetHashCode()

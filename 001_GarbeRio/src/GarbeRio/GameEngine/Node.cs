@@ -306,12 +306,9 @@ namespace GarbeRio.GameEngine
         public int GetResourceForPlayer(Player.PLAYER_ID PlayerID)
         {
             NodeStats ns = GetActiveStats() as NodeStats;
-            if (ns != null)
+            if (ns == null || ns.controlledBy != (Node.NodeOwner?)PlayerID)
             {
-                if (ns.controlledBy != (Node.NodeOwner?)PlayerID)
-                {
-                    return 0;
-                }
+                return 0;
             }
 
             if ((NodeStats.NODE_TYPE?)ns.type == NodeStats.NODE_TYPE.RESOURCE_1)
