@@ -246,6 +246,25 @@ namespace GarbeRio.Tests
 		}
 
 		[Fact]
+		public void DamageSoakedUpByATimedStrengthBonusIsGoneWhenTheBonusEnds()
+		{
+			Start(false);
+			// Card 4 has strength 1 and stamina 1; card 35 gives a friendly unit +2 strength for 2
+			// turns.
+			Creature unit = Place(4, 1001, P.P1, 2, 3);
+			Assert.True(pc.ActivateAbilityWithTargetCreature(P.P1, CardManager.GetCopyOfCard(game, 35, 1002, P.P1), unit));
+			pc.EndTurn(P.P1);
+
+			// Two units of card 7 deal 1 damage each.
+			Assert.True(pc.ActivateAbilityWithTargetCreature(P.P2, Place(7, 1003, P.P2, 2, 2), unit));
+			Assert.True(pc.ActivateAbilityWithTargetCreature(P.P2, Place(7, 1004, P.P2, 1, 2), unit));
+			pc.EndTurn(P.P2);
+
+			unit.GetActiveStats();
+			Assert.Equal(2, unit.HPLeft);
+		}
+
+		[Fact]
 		public void SixtyDominationWinsAtTheStartOfTheTurnThatBringsIt()
 		{
 			Start(false);

@@ -165,20 +165,20 @@ namespace GarbeRio.GameEngine {
 			RefreshActiveStats();
 		}
 		/// <summary>
-		/// Effects soak up damage in list order, each up to its strength. For example, 5 damage
-		/// with strengths 2 and 4 gives 2 + 3, so absorbed = 5.
+		/// Effects soak up damage in list order, each up to its strength less what it has soaked up
+		/// already. For example, 5 damage with strengths 2 and 4 gives 2 + 3, so absorbed = 5.
 		/// </summary>
 		public void HaveEffectsAbsorbDamage(int damagePoints, out int absorbed) {
 			absorbed = 0;
 			foreach (CreatureEffect ce in timeLimitedEffects) {
 				if (damagePoints <= 0) break;
 				CreatureStats effectStats = (CreatureStats) ce.effect;
-				int str = effectStats.strength == null ? 0 : effectStats.strength.Value;
+				int str = (effectStats.strength == null ? 0 : effectStats.strength.Value) - ce.absorbedDamage;
 				int damageToEffect = damagePoints < str ? damagePoints : str;
 				damagePoints -= damageToEffect;
 				absorbed += damageToEffect;
-				// Stored so the damage can be given back when the effect expires.
-				ce.absorbedDamage = damageToEffect;
+				// Added up so all the damage can be given back when the effect expires.
+				ce.absorbedDamage += damageToEffect;
 			}
 		}
 		public void RefreshActiveStats() {
