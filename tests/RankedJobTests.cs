@@ -96,7 +96,22 @@ namespace GarbeRio.Tests
 		[Fact]
 		public void CancellingTheSearchLeavesTheQueueAndStartsNoMatch ()
 		{
-			SearchWithTheStarterDeck ();
+			// A deck sync the server can't be reached for; the deck tapped again at once keeps its own
+			// loader while the failed one goes.
+			GameHost.Ready ();
+			GameHost.Run ("press buttonMainMenuPlay", "press buttonMainMenuQuickChallenge");
+			GameHost.WaitForState (STATES.DeckSelection);
+			Environment.SetEnvironmentVariable ("GARBERIO_SERVER_URL", "http://127.0.0.1:1/");
+			try {
+				GameHost.Run ("tap listItemPrefab(Clone)");
+				GameHost.WaitFor (() => GameHost.Show ().Contains ("Unable to connect to server"));
+			} finally {
+				Environment.SetEnvironmentVariable ("GARBERIO_SERVER_URL", GameHost.Url);
+			}
+			GameHost.Run ("tap listItemPrefab(Clone)");
+			GameHost.WaitFor (() => GameHost.Show ().Contains ("Waiting for opponent"));
+			GameHost.Run ("wait 2");
+			Assert.Contains ("Waiting for opponent", GameHost.Show ());
 			GameHost.Run ("tap BackButton");
 			GameHost.WaitFor (() => !GameHost.Show ().Contains ("FeedbackText"));
 
