@@ -76,6 +76,17 @@ namespace GarbeRio.Tests
 			}
 		}
 
+		/// <summary>Runs the steps with the client pointed at a loopback port nothing listens on, so its requests fail.</summary>
+		public static void WithServerOutOfReach (Action steps)
+		{
+			Environment.SetEnvironmentVariable ("GARBERIO_SERVER_URL", "http://127.0.0.1:1/");
+			try {
+				steps ();
+			} finally {
+				Environment.SetEnvironmentVariable ("GARBERIO_SERVER_URL", Url);
+			}
+		}
+
 		public static void Frames (int count)
 		{
 			for (int i = 0; i < count; i++)

@@ -62,13 +62,10 @@ namespace GarbeRio.Tests
 			Assert.Equal (saved, MainSupport.playerNick);
 
 			// A save the server can't be reached for reverts the field too, and its loader goes.
-			System.Environment.SetEnvironmentVariable ("GARBERIO_SERVER_URL", "http://127.0.0.1:1/");
-			try {
+			GameHost.WithServerOutOfReach (() => {
 				GameHost.Run ("type TextFieldUserName abcdef", "tap ButtonSaveUserName");
 				GameHost.WaitFor (() => GameHost.Show ().Contains ("TextFieldUserName [field]: " + saved + "\n"));
-			} finally {
-				System.Environment.SetEnvironmentVariable ("GARBERIO_SERVER_URL", GameHost.Url);
-			}
+			});
 			Assert.Equal (saved, MainSupport.playerNick);
 
 			GameHost.WaitFor (() => !GameHost.Show ().Contains ("FeedbackText"));

@@ -101,13 +101,10 @@ namespace GarbeRio.Tests
 			GameHost.Ready ();
 			GameHost.Run ("press buttonMainMenuPlay", "press buttonMainMenuQuickChallenge");
 			GameHost.WaitForState (STATES.DeckSelection);
-			Environment.SetEnvironmentVariable ("GARBERIO_SERVER_URL", "http://127.0.0.1:1/");
-			try {
+			GameHost.WithServerOutOfReach (() => {
 				GameHost.Run ("tap listItemPrefab(Clone)");
 				GameHost.WaitFor (() => GameHost.Show ().Contains ("Unable to connect to server"));
-			} finally {
-				Environment.SetEnvironmentVariable ("GARBERIO_SERVER_URL", GameHost.Url);
-			}
+			});
 			GameHost.Run ("tap listItemPrefab(Clone)");
 			GameHost.WaitFor (() => GameHost.Show ().Contains ("Waiting for opponent"));
 			GameHost.Run ("wait 2");

@@ -113,13 +113,10 @@ namespace GarbeRio.Tests
 			Assert.Contains ("Your turn.", GameHost.Show ());
 
 			// The experience save fails, the server being out of reach; the game goes on.
-			Environment.SetEnvironmentVariable ("GARBERIO_SERVER_URL", "http://127.0.0.1:1/");
-			try {
+			GameHost.WithServerOutOfReach (() => {
 				GameHost.Run ("press Forfeit", "tap YesButton", "wait 1");
 				GameHost.WaitFor (() => !SinglePlayerGame.Instance.waitingForRewardResults);
-			} finally {
-				Environment.SetEnvironmentVariable ("GARBERIO_SERVER_URL", GameHost.Url);
-			}
+			});
 			string shown = GameHost.Show ();
 			Assert.Contains ("*DEFEATED*", shown);
 			Assert.Contains ("You forfeited.\n0 experience gained.", shown);
