@@ -58,11 +58,7 @@ namespace GenericServer
         private static byte[] StringToUTF8ByteArray(string pXmlString)
         {
 
-            UTF8Encoding encoding = new UTF8Encoding();
-
-            byte[] byteArray = encoding.GetBytes(pXmlString);
-
-            return byteArray;
+            return new UTF8Encoding().GetBytes(pXmlString);
 
         }
     }

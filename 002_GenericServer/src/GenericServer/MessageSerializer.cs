@@ -21,7 +21,6 @@ namespace GenericServer
             XmlSerializer serializer = new XmlSerializer(msg.GetType());
             XmlTextWriter xmlTextWriter = new XmlTextWriter(dataStream, Encoding.UTF8);
             serializer.Serialize(xmlTextWriter, msg);
-            dataStream = (MemoryStream)xmlTextWriter.BaseStream;
             str = UTF8ByteArrayToString(dataStream.ToArray());
 			// A Type's string form is its full name without the assembly, which is what
 			// Type.GetType resolves on the reading side.
@@ -30,11 +29,7 @@ namespace GenericServer
 
         private static string UTF8ByteArrayToString(byte[] characters) {
 
-            UTF8Encoding encoding = new UTF8Encoding();
-
-            string constructedString = encoding.GetString(characters);
-
-            return (constructedString);
+            return new UTF8Encoding().GetString(characters);
         }
 	}
 }
