@@ -88,7 +88,6 @@ public class Customization
 	/// 2 gives raw 4 and reduced 2.
 	/// </summary>
 	public static FIGHT_RESULT CheckFightResult( Creature attacker, Creature defender, out FightEventHelper attackerDamage, out FightEventHelper defenderDamage, bool accountForToughness ) {
-		bool TRUE = true;
 		CreatureStats defenderStats = defender.GetActiveStats () as CreatureStats;
 		CreatureStats attackerStats = attacker.GetActiveStats () as CreatureStats;
 		
@@ -102,14 +101,14 @@ public class Customization
 		FightEventHelper defenderDamageWithToughness = new FightEventHelper();
 
 
-		if (attackerStats.actsFirstWhenAttacking == TRUE) {
+		if (attackerStats.actsFirstWhenAttacking == true) {
 			defenderDamage.quick = (attackerStats.strength ?? 0) + (attackerStats.attackBonus ?? 0);
 			defenderDamageWithToughness.quick = defenderDamage.quick - (defenderStats.toughness ?? 0);
 
 			alreadyHasQuickStrike = true;
 		}
 
-		if (defenderStats.actsFirstWhenDefending == TRUE) {
+		if (defenderStats.actsFirstWhenDefending == true) {
 			attackerDamage.quick = (defenderStats.strength ?? 0) + (defenderStats.defenseBonus ?? 0);
 			attackerDamageWithToughness.quick = attackerDamage.quick - (attackerStats.toughness ?? 0);
 
@@ -132,14 +131,14 @@ public class Customization
 		}
 
 		if (alreadyHasQuickStrike == false) {
-			if (attackerStats.actsLastWhenAttacking == TRUE) {
+			if (attackerStats.actsLastWhenAttacking == true) {
 				defenderDamage.slow = (attackerStats.strength ?? 0) + (attackerStats.attackBonus ?? 0);
 				defenderDamageWithToughness.slow = defenderDamage.slow - (defenderStats.toughness ?? 0);
 			}
 		}
 
 		if (otherAlreadyHasQuickStrike == false) {
-			if (defenderStats.actsLastWhenDefending == TRUE) {
+			if (defenderStats.actsLastWhenDefending == true) {
 				attackerDamage.slow = (defenderStats.strength ?? 0) + (defenderStats.defenseBonus ?? 0);
 				attackerDamageWithToughness.slow = attackerDamage.slow - (attackerStats.toughness ?? 0);
 			}
@@ -173,8 +172,6 @@ public class Customization
 	/// normal strike is cancelled.
 	/// </summary>
 	private static FIGHT_RESULT CheckForFightWinner( CreatureStats attacker, CreatureStats defender, ref FightEventHelper attackerDamage, ref FightEventHelper defenderDamage, ref FightEventHelper attackerDamageWT, ref FightEventHelper defenderDamageWT ) {
-		var TRUE = true;
-		
 		FIGHT_RESULT result;
 
 		int attackerHealth = (attacker.strength ?? 0) + (attacker.stamina ?? 0) - (attacker.damageTaken ?? 0);
@@ -215,10 +212,10 @@ public class Customization
 		
 		// alwaysDestroys overrides all damage after the phases. If both sides have it, the result
 		// is TIE.
-		if (attacker.alwaysDestroys == TRUE) {
+		if (attacker.alwaysDestroys == true) {
 			defenderHealth = 0;
 		}
-		if (defender.alwaysDestroys == TRUE) {
+		if (defender.alwaysDestroys == true) {
 			attackerHealth = 0;
 		}
 		
@@ -250,8 +247,6 @@ public class Customization
 
 	
 	public static void ApplyFightEffects( Creature attacker, Creature defender, FightEventHelper attackerDamage, FightEventHelper defenderDamage ) {
-		var TRUE = true;
-		
 		CreatureStats defenderPersistentStats = defender.GetPersistentStats () as CreatureStats;
 		CreatureStats attackerPersistentStats = attacker.GetPersistentStats () as CreatureStats;
 
@@ -268,10 +263,10 @@ public class Customization
 		defender.HostNode.NeedsUpdate = true;
 		
 		// alwaysDestroys is read from active stats, after the damage has been added.
-		if ((attacker.GetActiveStats () as CreatureStats).alwaysDestroys == TRUE) {
+		if ((attacker.GetActiveStats () as CreatureStats).alwaysDestroys == true) {
 			defender.Destroyed();
 		}
-		if ((defender.GetActiveStats () as CreatureStats).alwaysDestroys == TRUE) {
+		if ((defender.GetActiveStats () as CreatureStats).alwaysDestroys == true) {
 			attacker.Destroyed();
 		}
 	}
@@ -299,18 +294,15 @@ public class Customization
 	}
 	
 	public static bool IsNodeInGame( Node node ) {
-		var TRUE = true;
 		NodeStats nodeStats = node.GetActiveStats () as NodeStats;
 		
-		return ( nodeStats.outOfGame != TRUE );
+		return ( nodeStats.outOfGame != true );
 	}
 	
 	public static bool IsPermanentDeploymentLocation( Node node ) {
-		var TRUE = true;
-		
 		NodeStats nodeStats = node.GetPersistentStats () as NodeStats;
 		
-		return nodeStats.deployableForOwner == TRUE;
+		return nodeStats.deployableForOwner == true;
 	}
 	
 	public static bool CanDeployToNode( Player.PLAYER_ID player, Creature critter, Node toNode ) {
@@ -324,25 +316,24 @@ public class Customization
 	/// false, but reason still reports the flags that matched.
 	/// </summary>
 	public static bool CanDeployToNode( Player.PLAYER_ID player, Creature critter, Node toNode, out DEPLOYABLE_REASON reason ) {
-		var TRUE = true;
 		bool deployable = false;
 		
 		reason = DEPLOYABLE_REASON.NONE;
 		
 		NodeStats tempNodeStats = toNode.GetActiveStats () as NodeStats;
 		
-		if( player == Player.PLAYER_ID.P1 && tempNodeStats.deployableForP1 == TRUE ) {
+		if( player == Player.PLAYER_ID.P1 && tempNodeStats.deployableForP1 == true ) {
 			deployable = true;
 			reason = reason | DEPLOYABLE_REASON.DEPLOYMENT_EFFECT;
 		}
-		else if( player == Player.PLAYER_ID.P2 && tempNodeStats.deployableForP2 == TRUE ) {
+		else if( player == Player.PLAYER_ID.P2 && tempNodeStats.deployableForP2 == true ) {
 			deployable = true;
 			reason = reason | DEPLOYABLE_REASON.DEPLOYMENT_EFFECT;
 		}
 		
 		// Compares the player ID with the node owner by their numeric values. This relies on the
 		// two enums sharing values for each player.
-		if( tempNodeStats.deployableForOwner == TRUE && (int)player == (int)NodeOwner(toNode) ) {
+		if( tempNodeStats.deployableForOwner == true && (int)player == (int)NodeOwner(toNode) ) {
 			deployable = true;
 			reason = reason | DEPLOYABLE_REASON.DEPLOYMENT_POINT;
 		}
@@ -355,7 +346,7 @@ public class Customization
 			foreach( Node node in adjacentNodes ) {
 				NodeStats nsOfNode = node.GetActiveStats () as NodeStats;
 				
-				if( nsOfNode.deployableForOwner == TRUE && (int)player == (int)NodeOwner(node) ) {
+				if( nsOfNode.deployableForOwner == true && (int)player == (int)NodeOwner(node) ) {
 					deployable = true;
 					reason = reason | DEPLOYABLE_REASON.DEPLOYMENT_STYLE;
 				}
@@ -393,7 +384,6 @@ public class Customization
 	}
 	
 	public static bool CanEnterNode( Creature critter, Node node ) {
-		var TRUE = true;
 		if (critter == null ) { return false; }
 		
 		CreatureStats critterStats = critter.GetActiveStats () as CreatureStats;
@@ -402,7 +392,7 @@ public class Customization
 		
 		NodeStats nodeStats = node.GetActiveStats () as NodeStats;
 
-		if(nodeStats.inactive == TRUE) {
+		if(nodeStats.inactive == true) {
 			return false;
 		}		
 		
@@ -412,7 +402,7 @@ public class Customization
 			return false;
 		}
 		
-		if (critterStats.exhausted == TRUE) {
+		if (critterStats.exhausted == true) {
 			return false;
 		}
 		
@@ -443,12 +433,10 @@ public class Customization
 	}
 	
 	public static void CreatureDeployedToNode( Creature critter, Node node ) {
-		var TRUE = true;
-		
 		CreatureStats critterStats = critter.GetActiveStats () as CreatureStats;
 		
 		// Conquering creatures take the node as soon as they are deployed on it.
-		if(critterStats.canConquer == TRUE) {
+		if(critterStats.canConquer == true) {
 			NodeStats nodeStats = node.GetPersistentStats () as NodeStats;
 
 			nodeStats.controlledBy = (Node.NodeOwner?)critter.Owner;
@@ -458,8 +446,6 @@ public class Customization
 	}
 	
 	public static void CreatureMovedToNode( Game game, Creature critter, Node node ) {
-		var TRUE = true;
-		
 		if (critter.IsDestroyed) {
 			return;
 		}
@@ -480,7 +466,7 @@ public class Customization
 			// A conquering creature entering a stronghold not held by its owner ends the game at
 			// once. The return skips the movement bookkeeping below.
 			if( (int?)nodeOwner != (int)critter.Owner || nodeOwner == null ) {
-				if( activeCritterStats.canConquer == TRUE ) {
+				if( activeCritterStats.canConquer == true ) {
 					game.GameOver( critter.Owner, Game.VictoryType.CONQUER );
 					return;
 				}
@@ -492,7 +478,7 @@ public class Customization
 			critter.Trigger( GameConstants.Trigger.CONQUERED );
 		}
 		
-		if( activeCritterStats.canConquer == TRUE ) {
+		if( activeCritterStats.canConquer == true ) {
 			NodeStats nodeStats = node.GetPersistentStats() as NodeStats;
 			
 			nodeStats.controlledBy = (Node.NodeOwner?)critter.Owner;
@@ -538,8 +524,6 @@ public class Customization
 	/// player effects then apply to that player.
 	/// </summary>
 	public static void NewTurn( Game game, int turnNumber ) {
-		var TRUE = true;
-		
 		Player playerWithTurn = game.PlayerWithTurn();
 		Node n;
 		Node[,] nodes = game.Grid.Nodes;
@@ -570,7 +554,7 @@ public class Customization
 				if( !(n is Stronghold) && n.Card != null ) {
 					CreatureStats critterStats = n.Card.GetActiveStats () as CreatureStats;
 					
-					if( critterStats.locationBonus == TRUE ) {
+					if( critterStats.locationBonus == true ) {
 						n.ApplyPlayerEffectsForPlayer( game, playerWithTurn );
 					}
 				}
@@ -694,11 +678,9 @@ public class Customization
 	}
 	
 	public static bool CanCreatureBeTargeted( CreatureVariables critterVars ) {
-		var TRUE = true;
-		
 		CreatureStats critterStats = critterVars as CreatureStats;
 		
-		if( critterStats.canBeTargeted == TRUE ) {
+		if( critterStats.canBeTargeted == true ) {
 			return true;
 		}
 		
@@ -706,11 +688,9 @@ public class Customization
 	}
 	
 	public static bool CanCreatureReceiveEffect( CreatureVariables critterVars ) {
-		var TRUE = true;
-		
 		CreatureStats critterStats = critterVars as CreatureStats;
 		
-		if( critterStats.canReceiveEffects == TRUE ) {
+		if( critterStats.canReceiveEffects == true ) {
 			return true;
 		}
 		
@@ -737,8 +717,6 @@ public class Customization
 	}
 	
 	public static bool CreatureCanActivateAbility( Creature critter ) {
-		var TRUE = true;
-		
 		CreatureStats critterStats = critter.GetActiveStats () as CreatureStats;
 		
 		if( critterStats.canUseAbility == false ) {
@@ -749,7 +727,7 @@ public class Customization
 		if( critter.Ability.exhausts ) {
 			CreatureStats critStats = critter.GetActiveStats () as CreatureStats;
 			
-			if( critStats.exhausted == TRUE ) {
+			if( critStats.exhausted == true ) {
 				return false;
 			}
 		}
