@@ -275,7 +275,7 @@ public class Customization
 		PlayerStats playerStats = player.GetPlayerStats () as PlayerStats;
 		
 		// A null domination never wins. The threshold is 60 or more.
-		if( playerStats.domination != null && playerStats.domination >= 60 ){
+		if( playerStats.domination != null && playerStats.domination >= GameConstants.DOMINATION_POINTS_TO_WIN ){
 			game.GameOver( player.PlayerID, Game.VictoryType.DOMINATION );
 		}
 	}
