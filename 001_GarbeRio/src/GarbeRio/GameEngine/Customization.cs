@@ -494,12 +494,12 @@ public class Customization
 		
 		node.NeedsUpdate = true;
 		
-		CreatureStats tempArtsCritterStats = critter.GetActiveStats () as CreatureStats;
+		CreatureStats activeStatsAfterMove = critter.GetActiveStats () as CreatureStats;
 		
-		if( tempArtsCritterStats.movementPointsUsed != null && tempArtsCritterStats.movementPoints != null ) {
+		if( activeStatsAfterMove.movementPointsUsed != null && activeStatsAfterMove.movementPoints != null ) {
 			// Using all movement points exhausts the creature. Example: 2 points gives exhaustion
 			// after the second move.
-			if( tempArtsCritterStats.movementPointsUsed >= tempArtsCritterStats.movementPoints ) {
+			if( activeStatsAfterMove.movementPointsUsed >= activeStatsAfterMove.movementPoints ) {
 				persistentCritterStats.exhausted = true;
 			}
 		}
