@@ -167,7 +167,7 @@ namespace GarbeRio.GameEngine {
 			}
 
 			if (card is Spell) {
-				(card as Card).Game.PlayerWithID((card as Card).Owner).RemoveCardFromHand(card as Card);
+				card.Game.PlayerWithID(card.Owner).RemoveCardFromHand(card);
 			}
 			
 			Creature currentTarget = null;
@@ -218,7 +218,7 @@ namespace GarbeRio.GameEngine {
 			}
 
 			if (card is Spell) {
-				(card as Card).Game.PlayerWithID((card as Card).Owner).RemoveCardFromHand(card as Card);
+				card.Game.PlayerWithID(card.Owner).RemoveCardFromHand(card);
 			}
 
 			// Everything except OPPONENT targets the card's owner.
@@ -268,7 +268,7 @@ namespace GarbeRio.GameEngine {
 			}
 
 			if (card is Spell) {
-				(card as Card).Game.PlayerWithID((card as Card).Owner).RemoveCardFromHand(card as Card);
+				card.Game.PlayerWithID(card.Owner).RemoveCardFromHand(card);
 			}
 			
 			foreach(Node n in targetObjects) {
@@ -293,7 +293,7 @@ namespace GarbeRio.GameEngine {
 			// The card is destroyed before the domination gain, which is still credited to its
 			// owner.
 			if (this.discards) {
-				(this.card as Card).Destroyed();
+				this.card.Destroyed();
 			}
             if (this.dominationGain > 0) {
                 // Only a positive gain is applied, through the same player-effect path as card
