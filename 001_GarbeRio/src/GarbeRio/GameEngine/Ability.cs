@@ -110,9 +110,9 @@ namespace GarbeRio.GameEngine {
             }
 			/* used only for the AI, it has nothing to do with the GarbeRio.GameEngine */
 			else if (this.targetType == TARGET.SELF) {
-				System.Collections.ArrayList a = new ArrayList ();
-				a.Add(this.card);
-				ActivateCreatureAbility(a);
+				System.Collections.ArrayList targets = new ArrayList ();
+				targets.Add(this.card);
+				ActivateCreatureAbility(targets);
 			}
             else if (this.targetType == TARGET.PLAYER || this.targetType == TARGET.OPPONENT) {
                 ActivatePlayerAbility();
