@@ -125,28 +125,28 @@ namespace GarbeRio.GameEngine {
 			// SACRIFICE_ADJACENT_UNITS and PREVIOUS_DEPLOYED_UNIT take units of both players.
 			Player.PLAYER_ID? target = GetTargetPlayer();
 
-            List<Node> workWithAdjacentNodes = new List<Node>(4);
+            List<Node> targetNodes = new List<Node>(4);
             // gets target objects
             if (this.targetType == TARGET.ADJACENT_ENEMIES || this.targetType == TARGET.ADJACENT_FRIENDLIES
 				|| this.targetType == TARGET.ALL_ADJACENT_UNITS) {
                 // The ability's card must be a Creature standing on a node.
-                workWithAdjacentNodes = card.Game.Grid.AdjacentNodesTo((card as Creature).HostNode);
+                targetNodes = card.Game.Grid.AdjacentNodesTo((card as Creature).HostNode);
 			}
             else if (this.targetType == TARGET.SACRIFICE_ADJACENT_UNITS) {
-                workWithAdjacentNodes = card.Game.Grid.AdjacentNodesTo((chosenSacrifice as Creature).HostNode);
+                targetNodes = card.Game.Grid.AdjacentNodesTo((chosenSacrifice as Creature).HostNode);
             }
 			else if (this.targetType == TARGET.ALL_ENEMIES || this.targetType == TARGET.ALL_FRIENDLIES
 				|| this.targetType == TARGET.ALL_CREATURES) {
-                workWithAdjacentNodes = card.Game.Grid.GetAllNodes();
+                targetNodes = card.Game.Grid.GetAllNodes();
 			}
 			else if (this.targetType == TARGET.PREVIOUS_DEPLOYED_UNIT) {
-				workWithAdjacentNodes.Add(card.Game.PreviousUnitDeployed.HostNode);
+				targetNodes.Add(card.Game.PreviousUnitDeployed.HostNode);
 			}
 
 			ArrayList objects = new ArrayList();
             // Only occupied nodes contribute. An empty list still activates, and the bookkeeping
             // runs.
-            foreach (Node n in workWithAdjacentNodes) {
+            foreach (Node n in targetNodes) {
                 if (n.Card != null &&
                     ((n.Card.Owner == target && target != null) || target == null)) {
                     objects.Add(n.Card);
@@ -234,31 +234,31 @@ namespace GarbeRio.GameEngine {
         private bool ActivateNodeTargetedAbility() {
             Player.PLAYER_ID? target = GetTargetPlayer();
 
-            List<Node> workWithAdjacentNodes = new List<Node>();
+            List<Node> targetNodes = new List<Node>();
             // gets target objects
             if (this.targetType == TARGET.ADJACENT_NODES || this.targetType == TARGET.ADJACENT_ENEMY_NODES) {
-                workWithAdjacentNodes = card.Game.Grid.AdjacentNodesTo((card as Creature).HostNode);
+                targetNodes = card.Game.Grid.AdjacentNodesTo((card as Creature).HostNode);
             }
 
             if (nEffect.onlyEmptyNodes) {
                 // Iterates backward so RemoveAt does not skip the element after a removed one.
-                for (int i = workWithAdjacentNodes.Count - 1; i >=0; i--) {
-                    if (workWithAdjacentNodes[i].Card != null) {
-                        workWithAdjacentNodes.RemoveAt(i);
+                for (int i = targetNodes.Count - 1; i >=0; i--) {
+                    if (targetNodes[i].Card != null) {
+                        targetNodes.RemoveAt(i);
                     }
                 }
             }
             
-            for (int i = workWithAdjacentNodes.Count - 1; i >= 0; i--) {
-                NodeStats ns = workWithAdjacentNodes[i].GetActiveStats() as NodeStats;
+            for (int i = targetNodes.Count - 1; i >= 0; i--) {
+                NodeStats ns = targetNodes[i].GetActiveStats() as NodeStats;
                 // With a target player, keeps only nodes controlled by that player. Uncontrolled
                 // nodes, where controlledBy is null, are dropped. A null target keeps every node.
                 if (target != null && ((int)ns.controlledBy.GetValueOrDefault() != (int)target.Value || ns.controlledBy == null)) {
-                    workWithAdjacentNodes.RemoveAt(i);
+                    targetNodes.RemoveAt(i);
                 }
             }
             
-            ActivateNodeAbility(workWithAdjacentNodes); // the total gain of resources is calculated
+            ActivateNodeAbility(targetNodes); // the total gain of resources is calculated
 			return true;
         }
 
