@@ -625,7 +625,7 @@ public class AIOpponent : GarbeRio.GameEngine.Player
             return;
         }
 
-        if (card.Ability.RequiresTargeting2() == Ability.TargetingType.Creature)
+        if (card.Ability.RequiredTargetingType() == Ability.TargetingType.Creature)
         {
             List<Creature> targets = FindAbilityCreatureTargets(card);
             foreach (Creature target in targets)
@@ -636,7 +636,7 @@ public class AIOpponent : GarbeRio.GameEngine.Player
                 }
             }
         }
-        else if (card.Ability.RequiresTargeting2() == Ability.TargetingType.Node)
+        else if (card.Ability.RequiredTargetingType() == Ability.TargetingType.Node)
         {
             List<Node> targets = FindAbilityNodeTargets(card);
             foreach (Node target in targets)
@@ -931,7 +931,7 @@ public class AIOpponent : GarbeRio.GameEngine.Player
             return;
         }
 
-        if (card.Ability.RequiresTargeting2() == Ability.TargetingType.Creature)
+        if (card.Ability.RequiredTargetingType() == Ability.TargetingType.Creature)
         {
             List<Creature> targets = FindAbilityCreatureTargets(card);
             foreach (Creature target in targets)
@@ -942,7 +942,7 @@ public class AIOpponent : GarbeRio.GameEngine.Player
                 }
             }
         }
-        else if (card.Ability.RequiresTargeting2() == Ability.TargetingType.Node)
+        else if (card.Ability.RequiredTargetingType() == Ability.TargetingType.Node)
         {
             List<Node> targets = FindAbilityNodeTargets(card);
             foreach (Node target in targets)
@@ -969,7 +969,7 @@ public class AIOpponent : GarbeRio.GameEngine.Player
 
         if (Customization.HeroCanActivateAbility(heroCard) && Customization.CanPlayerPay(game, PlayerID, resourceCost, dominationCost))
         {
-            if (ability.RequiresTargeting2() == Ability.TargetingType.Creature)
+            if (ability.RequiredTargetingType() == Ability.TargetingType.Creature)
             {
                 List<Creature> targets = FindAbilityCreatureTargets(heroCard);
                 foreach (Creature target in targets)

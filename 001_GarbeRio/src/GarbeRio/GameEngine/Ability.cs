@@ -365,13 +365,13 @@ namespace GarbeRio.GameEngine {
 
         public bool RequiresTargeting() {
             // list of abilities that require targeting an ability needs to be targeted if it is not null
-            return RequiresTargeting2() != TargetingType.None;
+            return RequiredTargetingType() != TargetingType.None;
         }
 
         /// <summary>
         /// Tells which picker targeting needs. Types not listed need no manual target.
         /// </summary>
-        public TargetingType RequiresTargeting2() {
+        public TargetingType RequiredTargetingType() {
             if (this.targetType == TARGET.ANY_CREATURE || this.targetType == TARGET.FRIENDLY_CREATURE
                 || this.targetType == TARGET.ENEMY_CREATURE
                 || this.targetType == TARGET.SINGLE_ADJACENT_FRIENDLY || this.targetType == TARGET.SINGLE_ADJACENT_ENEMY) {
