@@ -189,7 +189,7 @@ namespace GarbeRio.GameEngine {
 				// 5.
 				if (tle.turnWhenApplied + tle.lengthInTurns <= Game.TurnNumber) {
 					CreatureStats ps = (CreatureStats) this.persistentData;
-					ps.damageTaken -= ((CreatureEffect) timeLimitedEffects[i]).absorbedDamage;
+					ps.damageTaken -= tle.absorbedDamage;
 					timeLimitedEffects.RemoveAt(i);
 				}
 			}
