@@ -304,11 +304,11 @@ namespace GarbeRio.GameEngine {
 			CreatureStats curStats = (CreatureStats)currentData;
 			// Toughness and remaining HP count double. For example, 1 + 3 + 2 + 2*2 + 4*2 = 18.
 			return 
-			AI_AbilityEstimate * 1 +
-			curStats.strength.Value * 1 +
-			curStats.stamina.Value * 1 +
-			curStats.toughness.Value * 2 +
-			HPLeft * 2;
+			AI_AbilityEstimate * AIConfig.AI_CREATURE_AI_ESTIMATE_MULTIPLIER +
+			curStats.strength.Value * AIConfig.AI_CREATURE_STRENGTH_MULTIPLIER +
+			curStats.stamina.Value * AIConfig.AI_CREATURE_STAMINA_MULTIPLIER +
+			curStats.toughness.Value * AIConfig.AI_CREATURE_TOUGHNESS_MULTIPLIER +
+			HPLeft * AIConfig.AI_CREATURE_HP_LEFT_MULTIPLIER;
 		}
 		public override string ToString() {
 			string retString = base.ToString();
