@@ -312,7 +312,7 @@ namespace GarbeRio.GameEngine
 			
 			this.turnNumber++;
 			
-			playerWithTurn = (Player.PLAYER_ID)((playerWithTurn == Player.PLAYER_ID.P1) ? Player.PLAYER_ID.P2 : Player.PLAYER_ID.P1);
+			playerWithTurn = (playerWithTurn == Player.PLAYER_ID.P1) ? Player.PLAYER_ID.P2 : Player.PLAYER_ID.P1;
 			
 			// notify all cards on grid that a turn has started
 			if (playerWithTurn == Player.PLAYER_ID.P1)

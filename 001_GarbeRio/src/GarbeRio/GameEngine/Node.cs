@@ -124,12 +124,12 @@ namespace GarbeRio.GameEngine
                 {
                     if (value != null)
                     {
-                        CardPlayedOnNodeEvent((Card)value, this);
+                        CardPlayedOnNodeEvent(value, this);
                         NeedsUpdate = true;
                     }
                     else
                     {
-                        CardLeftNodeEvent((Card)creatureCard, this);
+                        CardLeftNodeEvent(creatureCard, this);
                         NeedsUpdate = true;
                     }
                 }
@@ -311,11 +311,11 @@ namespace GarbeRio.GameEngine
                 return 0;
             }
 
-            if ((NodeStats.NODE_TYPE?)ns.type == NodeStats.NODE_TYPE.RESOURCE_1)
+            if (ns.type == NodeStats.NODE_TYPE.RESOURCE_1)
             {
                 return 1;
             }
-            if ((NodeStats.NODE_TYPE?)ns.type == NodeStats.NODE_TYPE.RESOURCE_2)
+            if (ns.type == NodeStats.NODE_TYPE.RESOURCE_2)
             {
                 return 2;
             }

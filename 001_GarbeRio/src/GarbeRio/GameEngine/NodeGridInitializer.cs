@@ -74,7 +74,7 @@ namespace GarbeRio.GameEngine
 							newStats.type = NodeStats.NODE_TYPE.RESOURCE_2;
 						}
                         // The resource amount comes straight from the digit.
-                        scriptData.Add(Customization.CreateResourceChange((int)options, 0));
+                        scriptData.Add(Customization.CreateResourceChange(options, 0));
                         newNode = new Node(newStats, scriptData);
 						break;
 					case 'C':
