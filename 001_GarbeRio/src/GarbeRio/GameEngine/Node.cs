@@ -327,19 +327,19 @@ namespace GarbeRio.GameEngine
         /// </summary>
         public override string ToString()
         {
-            string jsonString = string.Empty;
+            string text = string.Empty;
 
             if (Card != null)
             {
-                jsonString += Card.Name + "\n";
+                text += Card.Name + "\n";
             }
-            jsonString += "Persistent info: \n" + persistentData.ToString();
-            jsonString += "\n\n";
-            jsonString += "Active info: \n" + GetActiveStats().ToString();
-            jsonString += "\n\n";
-            jsonString += "Number of active effects: " + dynNodeEffects.Count;
-            jsonString += "\n";
-            return jsonString;
+            text += "Persistent info: \n" + persistentData.ToString();
+            text += "\n\n";
+            text += "Active info: \n" + GetActiveStats().ToString();
+            text += "\n\n";
+            text += "Number of active effects: " + dynNodeEffects.Count;
+            text += "\n";
+            return text;
         }
 
         /// <summary>

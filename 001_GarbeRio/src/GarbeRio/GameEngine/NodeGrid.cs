@@ -415,7 +415,7 @@ namespace GarbeRio.GameEngine
         /// </summary>
         public override string ToString()
         {
-            string jsonString = string.Empty;
+            string text = string.Empty;
             for (int j = 0; j < height; j++)
             {
                 for (int i = 0; i < width; i++)
@@ -423,29 +423,29 @@ namespace GarbeRio.GameEngine
                     if (grid[i, j].Card != null)
                     {
                         string cardName = grid[i, j].Card.Name;
-                        jsonString += cardName.Substring(0, Math.Min(5, cardName.Length)) + "  ";
+                        text += cardName.Substring(0, Math.Min(5, cardName.Length)) + "  ";
                     }
                     else if (((grid[i, j].GetActiveStats() as NodeStats).deployableForP1) == true)
                     {
-                        jsonString += "\t\t" + 1 + "\t\t";
+                        text += "\t\t" + 1 + "\t\t";
                     }
                     else if (((grid[i, j].GetActiveStats() as NodeStats).deployableForP2) == true)
                     {
-                        jsonString += "\t\t" + 2 + "\t\t";
+                        text += "\t\t" + 2 + "\t\t";
                     }
                     else if (((grid[i, j].GetActiveStats() as NodeStats).outOfGame) == true)
                     {
-                        jsonString += "\t\t" + "_" + "\t\t";
+                        text += "\t\t" + "_" + "\t\t";
                     }
                     else
                     {
-                        jsonString += "\t\t" + 0 + "\t\t";
+                        text += "\t\t" + 0 + "\t\t";
                     }
                 }
-                jsonString += "\n";
+                text += "\n";
             }
 
-            return jsonString;
+            return text;
         }
     }
 }
