@@ -382,8 +382,7 @@ namespace GarbeRio.GameEngine
         public int GetNodeGridScoreForPlayer(Player player)
         {
             var nodes = GetAllNodes();
-            int score = GetResourcesForPlayer(player.PlayerID, nodes) * 3;
-            return score;
+            return GetResourcesForPlayer(player.PlayerID, nodes) * 3;
         }
 
         public int GetResourcesForPlayer(Player.PLAYER_ID playerID)

@@ -97,7 +97,7 @@ namespace GarbeRio.GameEngine
         {
             // The copy gets no node link, because the parameterless constructor passes null, and
             // all eight stats are copied as they are, nulls included.
-            NodeStats copy = new NodeStats {                
+            return new NodeStats {                
                 deployableForP1 = deployableForP1,
                 deployableForP2 = deployableForP2,
                 deployableForOwner = deployableForOwner,
@@ -107,8 +107,6 @@ namespace GarbeRio.GameEngine
                 controlledBy = controlledBy,
                 type = type
             };
-
-            return copy;
         }
 
 

@@ -143,8 +143,7 @@ namespace GarbeRio.Extraordinaries.Server
             double E = E_(r, oR, oRD);
             // Weight of the update; larger RD gives a bigger rating move.
             double w = q / (1d/(RD*RD) + 1d/D2);
-            double newRating = r + w * G * (result - E);
-            return newRating;
+            return r + w * G * (result - E);
         }
 
         private static double newRD(double r, double RD, double oR, double oRD)
