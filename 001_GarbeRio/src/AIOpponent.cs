@@ -1257,8 +1257,7 @@ public class AIOpponent : GarbeRio.GameEngine.Player
         switch (spell.CardClass)
         {
             case 26:
-                int priority = AIExtensions.GetPriorityForCardDrawing(3, HandSize, deck.cards.Count);
-                return priority;
+                return AIExtensions.GetPriorityForCardDrawing(3, HandSize, deck.cards.Count);
             case 52:
                 return 0;
             default:
