@@ -709,7 +709,7 @@ public class AIOpponent : GarbeRio.GameEngine.Player
                 if (card.CanConquerStrongholdNode(sh) && Customization.CanEnterNode(card, sh))
                 {
                     AIMove move = AddMove(AIMove.MoveType.Move, card, null, sh, game.Grid);
-                    move.priority = 100;
+                    move.priority = AIMove.AI_MOVE_PRIORITY_MAX;
                     return true;
                 }
             }
@@ -1215,7 +1215,7 @@ public class AIOpponent : GarbeRio.GameEngine.Player
 
     void SetPriorityForMove(AIMove move)
     {
-        int priority = 50;
+        int priority = AIMove.AI_MOVE_DEFAULT_PRIORITY;
 
         if(move.card is Spell)
         {
@@ -1227,7 +1227,7 @@ public class AIOpponent : GarbeRio.GameEngine.Player
         }
         else if(move.card is Creature && move.moveType == AIMove.MoveType.ActivateAbility && move.card.CardClass == 36)
         {
-            priority = 0;
+            priority = AIMove.AI_MOVE_PRIORITY_MIN;
         }
 
         move.priority = priority;
@@ -1244,7 +1244,7 @@ public class AIOpponent : GarbeRio.GameEngine.Player
             case 47:
                 return AIExtensions.GetPriorityForCardDrawing(2, HandSize, deck.cards.Count);
             default:
-                return 50;
+                return AIMove.AI_MOVE_DEFAULT_PRIORITY;
         }
     }
 
@@ -1259,9 +1259,9 @@ public class AIOpponent : GarbeRio.GameEngine.Player
             case 26:
                 return AIExtensions.GetPriorityForCardDrawing(3, HandSize, deck.cards.Count);
             case 52:
-                return 0;
+                return AIMove.AI_MOVE_PRIORITY_MIN;
             default:
-                return 50;
+                return AIMove.AI_MOVE_DEFAULT_PRIORITY;
         }
     }
 
