@@ -1104,10 +1104,10 @@ public class AIOpponent : GarbeRio.GameEngine.Player
                 if(!(node is Stronghold))
                 {
                     NodeStats ns = node.GetActiveStats() as NodeStats;
-                    bool cond1 = ns.controlledBy == (Node.NodeOwner)PlayerID;
-                    bool cond2 = ns.type != NodeStats.NODE_TYPE.NORMAL;
+                    bool controlledByPlayer = ns.controlledBy == (Node.NodeOwner)PlayerID;
+                    bool notNormal = ns.type != NodeStats.NODE_TYPE.NORMAL;
 
-                    if(!cond1 && cond2)
+                    if(!controlledByPlayer && notNormal)
                     {
                         return true;
                     }
