@@ -900,9 +900,9 @@ public class AIOpponent : GarbeRio.GameEngine.Player
                 bool inserted = false;
                 for (int e = 0; e < candidates.Count; e++)
                 {
-                    KeyValuePair<int, Node> test = candidates[e];
+                    KeyValuePair<int, Node> candidate = candidates[e];
 
-                    if (wrapper.Key < test.Key)
+                    if (wrapper.Key < candidate.Key)
                     {
                         candidates.Insert(e, wrapper);
                         inserted = true;
@@ -1413,8 +1413,8 @@ public class AIOpponent : GarbeRio.GameEngine.Player
         // this game's grid.
         if (move.targetNode != null)
         {
-            KeyValuePair<int, int> test = move.targetNode.Grid.GetIndexFromReference(move.targetNode);
-            move.targetNode = game.Grid.GetNode(test.Key, test.Value);
+            KeyValuePair<int, int> index = move.targetNode.Grid.GetIndexFromReference(move.targetNode);
+            move.targetNode = game.Grid.GetNode(index.Key, index.Value);
         }
     }
 
