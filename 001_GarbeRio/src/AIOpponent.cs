@@ -834,7 +834,7 @@ public class AIOpponent : GarbeRio.GameEngine.Player
         }
         else
         {
-            List<Node> friendlyCreatures = game.Grid.GetAllNodesWithCondition(n =>
+            List<Node> resourceNodesToTake = game.Grid.GetAllNodesWithCondition(n =>
              {
                  NodeStats ns = n.GetActiveStats() as NodeStats;
 
@@ -851,16 +851,16 @@ public class AIOpponent : GarbeRio.GameEngine.Player
                 );
 
             Node chosenNode = null;
-            int lastChoice = 99;
+            int chosenDistance = 99;
 
-            foreach (Node node in friendlyCreatures)
+            foreach (Node node in resourceNodesToTake)
             {
-                int dist2 = game.Grid.GetDistanceBetweenNodes(node, card.HostNode);
+                int distance = game.Grid.GetDistanceBetweenNodes(node, card.HostNode);
 
-                if (dist2 < lastChoice)
+                if (distance < chosenDistance)
                 {
                     chosenNode = node;
-                    lastChoice = dist2;
+                    chosenDistance = distance;
                 }
             }
 
