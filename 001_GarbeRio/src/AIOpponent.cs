@@ -218,14 +218,14 @@ public class AIOpponent : GarbeRio.GameEngine.Player
     /// </summary>
     private bool ExecuteMove(AIMove move, PlayController pc, bool failedOnce)
     {
-        PlayController p = null;
+        PlayController controller = null;
         if(pc != null)
         {
-            p = pc;
+            controller = pc;
         }
         else
         {
-            p = playController;
+            controller = playController;
         }
 
         bool success = false;
@@ -233,38 +233,38 @@ public class AIOpponent : GarbeRio.GameEngine.Player
         switch (move.moveType)
         {
             case AIMove.MoveType.Deploy:
-                success = p.PlayCard(PlayerID, move.card, move.targetNode);
+                success = controller.PlayCard(PlayerID, move.card, move.targetNode);
                 break;
 
             case AIMove.MoveType.Move:
-                success = p.MoveCreature(PlayerID, move.card as Creature, move.targetNode);
+                success = controller.MoveCreature(PlayerID, move.card as Creature, move.targetNode);
                 break;
 
             case AIMove.MoveType.ActivateAbility:
                 if (move.targetCard != null)
                 {
-                    success = p.ActivateAbilityWithTargetCreature(PlayerID, move.card, move.targetCard as Creature);
+                    success = controller.ActivateAbilityWithTargetCreature(PlayerID, move.card, move.targetCard as Creature);
                 }
                 else if (move.targetNode != null)
                 {
-                    success = p.ActivateAbilityWithTargetNode(PlayerID, move.card, move.targetNode);
+                    success = controller.ActivateAbilityWithTargetNode(PlayerID, move.card, move.targetNode);
                 }
                 else
                 {
-                    success = p.ActivateAbility(PlayerID, move.card);
+                    success = controller.ActivateAbility(PlayerID, move.card);
                 }
                 break;
 
             // Only the card is passed, so the sacrifice target must already be in
             // card.Ability.chosenSacrifice.
             case AIMove.MoveType.ActivateSacrificeAbility:
-                    success = p.ActivateAbility(PlayerID, move.card);
+                    success = controller.ActivateAbility(PlayerID, move.card);
                 break;
 
             case AIMove.MoveType.ActivateHeroAbility:
                 if(move.targetCard != null)
                 {
-                    success = p.ActivateAbilityWithTargetCreature(PlayerID, move.card as Hero, move.targetCard as Creature);
+                    success = controller.ActivateAbilityWithTargetCreature(PlayerID, move.card as Hero, move.targetCard as Creature);
                 }
                 else
                 {
