@@ -401,14 +401,14 @@ public class AIOpponent : GarbeRio.GameEngine.Player
                     copies[i].SwapMaxPlayer();
 
                     copies[i].PlayController.EndTurn(Player.PLAYER_ID.P2);
-                    int score2 = SimulateMoves(copies[i], depth - 1, alpha, beta);
+                    int replyScore = SimulateMoves(copies[i], depth - 1, alpha, beta);
 
-                    gameNode.AddChild(copies[i], move, score2, true, " : " + score2 + ">" + alpha);
+                    gameNode.AddChild(copies[i], move, replyScore, true, " : " + replyScore + ">" + alpha);
 
 
-                    if (score2 > alpha)
+                    if (replyScore > alpha)
                     {
-                        alpha = score2;
+                        alpha = replyScore;
                     }
 
                     // Only root moves are recorded. Each is recorded with the running alpha, not
@@ -459,14 +459,14 @@ public class AIOpponent : GarbeRio.GameEngine.Player
 
                     copies[i].SwapMaxPlayer();
                     copies[i].PlayController.EndTurn(Player.PLAYER_ID.P1);
-                    int score2 = SimulateMoves(copies[i], depth - 1, alpha, beta);
+                    int replyScore = SimulateMoves(copies[i], depth - 1, alpha, beta);
 
-                    gameNode.AddChild(copies[i], move, score2, false, " : " + score2 + "<" + beta);
+                    gameNode.AddChild(copies[i], move, replyScore, false, " : " + replyScore + "<" + beta);
 
 
-                    if (score2 < beta)
+                    if (replyScore < beta)
                     {
-                        beta = score2;     
+                        beta = replyScore;     
                     }
 
 
