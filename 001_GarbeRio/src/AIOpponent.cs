@@ -328,7 +328,7 @@ public class AIOpponent : GarbeRio.GameEngine.Player
     /// <summary>
     /// Gateway function
     /// </summary>
-    /// <param name="game"></param>
+    /// <param name="gameNode"></param>
     /// <param name="depth"></param>
     /// <param name="alpha"></param>
     /// <param name="beta"></param>
