@@ -140,7 +140,7 @@ public class MainGameUIController : MonoBehaviour
             Invoke("TimeoutTimerElapsed", 1.0f);
         }
 
-        mainNotifier = ((GameObject)GameObject.FindWithTag("MainGameNotifier")).GetComponent<MessageBar>();
+        mainNotifier = GameObject.FindWithTag("MainGameNotifier").GetComponent<MessageBar>();
 
         graveyardButton.SetInputDelegate(BarGraveyardInput);
         graveyardButton.Data = "player";
@@ -639,7 +639,7 @@ public class MainGameUIController : MonoBehaviour
                         else if (card is GarbeRio.GameEngine.Spell)
                         {
                             // An unplayable spell returns to NORMAL but remains the selected card.
-                            if (!Customization.CanHandCardBePlayed(Game.Instance, card as GarbeRio.GameEngine.Card, card.Owner))
+                            if (!Customization.CanHandCardBePlayed(Game.Instance, card, card.Owner))
                             {
                                 this.UIMode = UI_MODE.NORMAL;
                             }
@@ -692,7 +692,7 @@ public class MainGameUIController : MonoBehaviour
                     }
                     else if (card is GarbeRio.GameEngine.Spell)
                     {
-                        if (!Customization.CanHandCardBePlayed(Game.Instance, card as GarbeRio.GameEngine.Card, card.Owner))
+                        if (!Customization.CanHandCardBePlayed(Game.Instance, card, card.Owner))
                         {
                             this.UIMode = UI_MODE.NORMAL;
                         }
@@ -942,7 +942,7 @@ public class MainGameUIController : MonoBehaviour
             AudioManager.Instance.PlaySfx(SFX.PlayActionCard);
             // Opponent spells are shown zoomed, which also holds back the next AI move.
             if (playerID != Game.Instance.LocalPlayerID) {
-                this.zoomedCard = card as GarbeRio.GameEngine.Card;
+                this.zoomedCard = card;
                 this.UIMode = UI_MODE.ZOOMED_CARD_VIEW;
             }
         }
