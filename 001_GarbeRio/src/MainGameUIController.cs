@@ -226,17 +226,17 @@ public class MainGameUIController : MonoBehaviour
             return;
         }
         //Check for idle warning period
-        float idleTimeLeft = 60f - (float)timeSinceLastAction.TotalSeconds;
+        float idleTimeLeft = GameConstants.IDLE_TIME_LIMIT - (float)timeSinceLastAction.TotalSeconds;
 
         //Check for turn warning period
-        float turnTimeLeft = 220f - (float)timeSinceTurnStart.TotalSeconds;
+        float turnTimeLeft = GameConstants.TURN_TIME_LIMIT - (float)timeSinceTurnStart.TotalSeconds;
 
         float timeLeftDisplay = 0;
-        float warningBoundary = 15f;
+        float warningBoundary = GameConstants.TURN_TIME_LIMIT_WARNING_START;
         string timerWarningDescription = "Turn time-limit in: ";
         if (idleTimeLeft < turnTimeLeft) {
             timeLeftDisplay = idleTimeLeft;
-            warningBoundary = 11f;
+            warningBoundary = GameConstants.IDLE_TIME_LIMIT_WARNING_START;
             timerWarningDescription = "Idle time-out in: ";
 
             timeOutview.UpdateTimeLeft(timeLeftDisplay);
@@ -249,7 +249,7 @@ public class MainGameUIController : MonoBehaviour
         } else {
             timeOutview.Hide();
             timeLeftDisplay = turnTimeLeft;
-            warningBoundary = 15f;
+            warningBoundary = GameConstants.TURN_TIME_LIMIT_WARNING_START;
             timerWarningDescription = "Turn time-limit in: ";
 
             // Past the turn limit the turn is ended for the local player, and this repeats every
