@@ -736,18 +736,18 @@ public class MainGameUIController : MonoBehaviour
 
     public bool PlayCreatureTo(GarbeRio.GameEngine.Node node)
     {
-        bool check_local = false;
+        bool played = false;
         // Only a selected creature can be placed. The mode returns to NORMAL only when the play
         // succeeds.
         if (this.SelectedIfCard != null && this.SelectedCard() is Creature)
         {
-            check_local = PlayController.Instance.PlayCard(Game.Instance.LocalPlayerID, this.SelectedIfCard.Card, node);
-            if (check_local)
+            played = PlayController.Instance.PlayCard(Game.Instance.LocalPlayerID, this.SelectedIfCard.Card, node);
+            if (played)
             {
                 this.UIMode = UI_MODE.NORMAL;
             }
         }
-        return check_local;
+        return played;
     }
 
     public void DeselectAll()
