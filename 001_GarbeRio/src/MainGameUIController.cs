@@ -953,8 +953,6 @@ public class MainGameUIController : MonoBehaviour
 
     void HandleUnitMovedToNode(Creature critter, Node node, Node.NodeOwner prevOwner)
     {
-        bool conquerer = true;
-
         // Moving onto a node the unit's owner already held plays no conquest sound. Owners are
         // compared through their integer values.
         if ((int)critter.Owner == (int)prevOwner) {
@@ -964,7 +962,7 @@ public class MainGameUIController : MonoBehaviour
         NodeStats.NODE_TYPE? type = ((NodeStats)node.GetActiveStats()).type;
         bool? mayConquer = ((CreatureStats)critter.GetActiveStats()).canConquer;
         // Only a canConquer value of true plays a sound. Both false and null return here.
-        if (mayConquer != conquerer || mayConquer == null)
+        if (mayConquer != true || mayConquer == null)
         {
             return;
         }
