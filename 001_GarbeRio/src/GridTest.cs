@@ -363,25 +363,25 @@ public class GridTest : MonoBehaviour {
 		data.SwapOwner ();
 		Stronghold stronghold2 = new Stronghold (data, playerEffects);
 		
-		NodeStats nndata2 = new NodeStats ();
-		nndata2.deployableForOwner = true;
-		nndata2.controlledBy = Node.NodeOwner.NEUTRAL;
-		nndata2.canTarget = true;
-		nndata2.type = NodeStats.NODE_TYPE.DEPLOY;
+		NodeStats deployNodeData = new NodeStats ();
+		deployNodeData.deployableForOwner = true;
+		deployNodeData.controlledBy = Node.NodeOwner.NEUTRAL;
+		deployNodeData.canTarget = true;
+		deployNodeData.type = NodeStats.NODE_TYPE.DEPLOY;
 		
 		NodeGrid grid = game.Grid;
-		NodeStats nndata3 = new NodeStats ();
-		nndata3.type = NodeStats.NODE_TYPE.NORMAL;
-		nndata3.controlledBy = Node.NodeOwner.NEUTRAL;
-		Node normalNode = new Node (nndata3, null);
+		NodeStats nodeData = new NodeStats ();
+		nodeData.type = NodeStats.NODE_TYPE.NORMAL;
+		nodeData.controlledBy = Node.NodeOwner.NEUTRAL;
+		Node normalNode = new Node (nodeData, null);
 		
-		nndata3.type = NodeStats.NODE_TYPE.RESOURCE_1;
-		Node resource1Node = new Node (nndata3, effect1);
-		nndata3.type = NodeStats.NODE_TYPE.RESOURCE_2;
-		Node resource2Node = new Node (nndata3, effect2);
-		Node deployNormalNode = new Node (nndata2, effect3);
-		nndata3.outOfGame = true;
-		Node emptyNode = new Node (nndata3, null);
+		nodeData.type = NodeStats.NODE_TYPE.RESOURCE_1;
+		Node resource1Node = new Node (nodeData, effect1);
+		nodeData.type = NodeStats.NODE_TYPE.RESOURCE_2;
+		Node resource2Node = new Node (nodeData, effect2);
+		Node deployNormalNode = new Node (deployNodeData, effect3);
+		nodeData.outOfGame = true;
+		Node emptyNode = new Node (nodeData, null);
 		
 		// Each cell gets its own Node made from a template; each stronghold is used once and is
 		// placed directly.
@@ -421,7 +421,7 @@ public class GridTest : MonoBehaviour {
 	private void createGameObjects()
 	{
 		Vector3 pos = new Vector3(0,0,0);
-		GameObject nndv;
+		GameObject nodeGO;
 		UIButton button = null;
 		for (int i = 0; i < 5; i++)
 		{
@@ -430,25 +430,25 @@ public class GridTest : MonoBehaviour {
 				// i is the row (y) and j the column (x); rows are laid out downwards from the
 				// origin.
 				Node node = game.Grid.GetNode(j, i);
-				nndv = Instantiate(nodePrefab, pos, Quaternion.identity) as GameObject;
-				nndv.transform.parent = nodeParent.transform;
-				nndv.transform.localPosition = pos;
-				button = nndv.GetComponent<UIButton>();
-				IfNode nnd = nndv.GetComponent<IfNode>();
+				nodeGO = Instantiate(nodePrefab, pos, Quaternion.identity) as GameObject;
+				nodeGO.transform.parent = nodeParent.transform;
+				nodeGO.transform.localPosition = pos;
+				button = nodeGO.GetComponent<UIButton>();
+				IfNode ifNode = nodeGO.GetComponent<IfNode>();
 				
-				NodeStats nnstats = node.GetPersistentStats() as NodeStats;
+				NodeStats nodeStats = node.GetPersistentStats() as NodeStats;
 				
-				nnd.SetNode(node);
-				ifNodes.Add(nnd);
+				ifNode.SetNode(node);
+				ifNodes.Add(ifNode);
 				
 				// Deactivate empty nodes
 				pos.x += button.width + NODE_GAP;
 				// pos.x has already advanced, so an out-of-game node still leaves an empty slot in
 				// the layout.
-				if (nnstats.outOfGame == true)
+				if (nodeStats.outOfGame == true)
 				{
-					Destroy(nndv);
-					ifNodes.Remove(nnd);
+					Destroy(nodeGO);
+					ifNodes.Remove(ifNode);
 				}
 			}
 			pos.y -= button.height + NODE_GAP;
@@ -516,12 +516,12 @@ public class GridTest : MonoBehaviour {
 			newCard = true;
 		}
 		
-		GameObject nnnode = null;
-		foreach (IfNode nnd in ifNodes)
+		GameObject nodeGO = null;
+		foreach (IfNode ifNode in ifNodes)
 		{
-			if (nnd.node == node)
+			if (ifNode.node == node)
 			{
-				nnnode = nnd.gameObject;
+				nodeGO = ifNode.gameObject;
 			}
 		}
 		
@@ -531,20 +531,20 @@ public class GridTest : MonoBehaviour {
 		{
 			DelayedMove dmove = new DelayedMove();
 			dmove.go = minicard;
-			dmove.parent = nnnode;
+			dmove.parent = nodeGO;
 			delayedMoves.Add(dmove);
 		}
 		else
 		{
 			if (newCard)
 			{
-				minicard.transform.parent = nnnode.transform;
+				minicard.transform.parent = nodeGO.transform;
 				minicard.transform.localPosition = miniCardLocalPosition;
 				AudioManager.Instance.PlaySfx(SFX.PlayUnitCard);
 			}
 			else
 			{
-				StartCoroutine(MoveCreatureToNode(minicard, nnnode));
+				StartCoroutine(MoveCreatureToNode(minicard, nodeGO));
 			}
 		}
 	}
