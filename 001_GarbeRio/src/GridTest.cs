@@ -144,7 +144,7 @@ public class GridTest : MonoBehaviour {
             // Choose random AI.
             System.Random rand = new System.Random();
             // Upper bounds are exclusive: id is 0–9 and elo is 1000–1299.
-            int id = rand.Next(0, 10);
+            int id = rand.Next(0, (int)GameConstants.AI_NAMES.NAME_COUNT);
             int elo = rand.Next(1000, 1300);
             string name = ((GameConstants.AI_NAMES)id).ToString();
             matchIntroView.BringIn(game.LocalPlayer.HeroCard.CardClass,
