@@ -94,20 +94,20 @@ public class AIGameCopy : Game
     /// </summary>
     public string StringTree(int depth)
     {
-        string temp = string.Empty;
+        string indent = string.Empty;
         for (int i = 0; i < depth; i++)
         {
-            temp += "|    ";
+            indent += "|    ";
         }
-        string word = temp + score + " : " + ((max) ? "max: " : "min : ") + (move != null ? move.ToString() : string.Empty) + " childs:" + children.Count + "\n";
+        string tree = indent + score + " : " + ((max) ? "max: " : "min : ") + (move != null ? move.ToString() : string.Empty) + " childs:" + children.Count + "\n";
         depth += 1;
 
         foreach (AIGameCopy childGame in children)
         {
-            word += childGame.StringTree(depth);
+            tree += childGame.StringTree(depth);
         }
 
-        return word;
+        return tree;
     }
 
     /// <summary>
