@@ -85,12 +85,12 @@ public class IfStatCounter : MonoBehaviour
 
         // LOCAL and REMOTE overwrite the inspector value of fixedWhoseStat here, so that field is
         // only honoured for FIXED counters.
-        PlayerStats localPlayerStats = Game.Instance.PlayerWithID(fixedWhoseStat).GetPlayerStats() as PlayerStats;
+        PlayerStats playerStats = Game.Instance.PlayerWithID(fixedWhoseStat).GetPlayerStats() as PlayerStats;
 
         switch (statType)
         {
-            case STATS.DOMINATION: number.SetNumber(localPlayerStats.domination ?? 0); break;
-            case STATS.RESOURCES: number.SetNumber(localPlayerStats.resources ?? 0); break;
+            case STATS.DOMINATION: number.SetNumber(playerStats.domination ?? 0); break;
+            case STATS.RESOURCES: number.SetNumber(playerStats.resources ?? 0); break;
             // Pile counters subscribe only here, after the game starts, and nothing shown
             // unsubscribes them from CardCountChanged.
             case STATS.DECK: number.SetNumber(Game.Instance.PlayerWithID(fixedWhoseStat).DeckSize); Game.Instance.PlayerWithID(fixedWhoseStat).CardCountChanged += HandleCardCountChanged; break;
