@@ -42,9 +42,9 @@ public class IfNode : MonoBehaviour
 	{
 		if (parms.evt == EZDragDropEvent.Dropped)
 		{
-			IfCard card1 = parms.dragObj.gameObject.GetComponent<IfCard>();
+			IfCard card = parms.dragObj.gameObject.GetComponent<IfCard>();
 
-			if (card1 != null)
+			if (card != null)
 			{
 				bool playingHandled = false;
 				// The drop is marked handled and selection cleared only when the controller
