@@ -122,7 +122,7 @@ public class IfNode : MonoBehaviour
 			break;
 		case MainGameUIController.UI_MODE.CARD_INSPECT:
 			// A selected card that isn't a Creature gives null and shows nothing.
-			Creature creatureSelected = (Creature) (MainGameUIController.Instance.SelectedCard() as Creature);
+			Creature creatureSelected = MainGameUIController.Instance.SelectedCard() as Creature;
 			if (creatureSelected == null) break;
 			// An enterable cell takes precedence. Only otherwise does the cell holding the
 			// selected creature show the chosen effect.
@@ -132,7 +132,7 @@ public class IfNode : MonoBehaviour
 				unitChosen.StartAnimation();
 			break;
 		case MainGameUIController.UI_MODE.UNIT_DEPLOY:
-			Creature handSelected = (Creature)(MainGameUIController.Instance.SelectedCard() as Creature);
+			Creature handSelected = MainGameUIController.Instance.SelectedCard() as Creature;
 			if (node.Card == null && Customization.CanHandCardBePlayed(Game.Instance, handSelected, Game.Instance.PlayerIDWithTurn) 
 				&& Customization.CanDeployToNode(Game.Instance.PlayerIDWithTurn, handSelected, node))
 				movementTargeting.StartAnimation();
