@@ -19,8 +19,7 @@ public class IfAbility : MonoBehaviour {
     /// </summary>
     private Card GetCard() {
         GameObject parent = gameObject.transform.parent.gameObject;
-        IfCard tile = parent.GetComponent<IfCard>();
-        Card card = tile.Card;
-        return card;
+        IfCard ifCard = parent.GetComponent<IfCard>();
+        return ifCard.Card;
     }
 }
