@@ -15,9 +15,9 @@ public class IfZoomedCard : IfZoomedObject
             card = value; 
             
             // Create the picture of the card
-            GameObject cardPrefab = CardToPrefab.GetFullCardSprite(card);
-            cardPrefab.transform.parent = fadeParent;
-            cardPrefab.transform.localPosition = Vector3.zero;
+            GameObject cardSprite = CardToPrefab.GetFullCardSprite(card);
+            cardSprite.transform.parent = fadeParent;
+            cardSprite.transform.localPosition = Vector3.zero;
         }
     }
 
