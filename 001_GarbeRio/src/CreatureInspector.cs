@@ -81,7 +81,7 @@ public class CreatureInspector : MonoBehaviour {
 		if(card.Ability != null)
 		{
 			GameObject goIndicatorAbilityReady = Instantiate(abilityMarkerPrefab,Vector3.zero,Quaternion.identity) as GameObject;
-			IfTargeting ifTargeting = goIndicatorAbilityReady.GetComponent<IfTargeting>() as IfTargeting;
+			IfTargeting ifTargeting = goIndicatorAbilityReady.GetComponent<IfTargeting>();
 			
 			goIndicatorAbilityReady.transform.parent = go.transform;
 			// A small negative z places the marker in front of the card image.
