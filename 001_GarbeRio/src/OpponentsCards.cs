@@ -69,7 +69,7 @@ public class OpponentsCards : MonoBehaviour {
 		Vector3 position = Vector3.zero;
 		// A touch area 10 wide with 4 cards gives spacing 2.5 and a first x of -5 + 2.26 = -2.74;
 		// each later back sits 0.1 lower in z.
-		float spacing = touchArea.size.x / (float)activeGOs.Count;
+		float spacing = touchArea.size.x / activeGOs.Count;
 		position.x = position.x - touchArea.size.x / 2;
 		position.x += cardWidth / 2;
 		position.z = 1;
