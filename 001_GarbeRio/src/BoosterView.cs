@@ -90,8 +90,8 @@ public class BoosterView : MonoBehaviour {
 		button.Hide(true);
 	}
 
-	void ShowFull(IUIObject cover) {
-		var ifc = cover.gameObject.GetComponent<IfCard>();
+	void ShowFull(IUIObject cardButton) {
+		var ifc = cardButton.gameObject.GetComponent<IfCard>();
 		zoomedView.BringIn(ifc.Card);
 	}
 
