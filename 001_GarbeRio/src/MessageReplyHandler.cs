@@ -615,9 +615,9 @@ public static class MessageReplyHandler
         int maxWaitTime = 30;
         if ( request.Error == null )
         {
-            GenericServer.WaitForQuickMatchReply wfQMR = (GenericServer.WaitForQuickMatchReply)request.Message;
+            GenericServer.WaitForQuickMatchReply reply = (GenericServer.WaitForQuickMatchReply)request.Message;
 
-            maxWaitTime = wfQMR.maxWaitTime;            
+            maxWaitTime = reply.maxWaitTime;            
         }
         
         DelegateWaitForQuickMatch del = ( DelegateWaitForQuickMatch )request.GetNextDelegate( typeof( DelegateWaitForQuickMatch ) );
