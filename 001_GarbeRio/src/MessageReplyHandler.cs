@@ -564,7 +564,7 @@ public static class MessageReplyHandler
         {
             InitPlayerReply reply = (InitPlayerReply)request.Message;
 
-            thePlayer   = ( Player.PLAYER_ID )Player.PLAYER_ID.P1;
+            thePlayer   = Player.PLAYER_ID.P1;
             randomSeed  = reply.randomSeed;
             boardLayout = reply.boardLayout;
            
