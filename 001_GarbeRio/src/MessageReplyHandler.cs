@@ -610,9 +610,9 @@ public static class MessageReplyHandler
         
     private static void _WaitForQuickMatchReply( ConnectionRequest request )
     {
-        // 30 is passed to the callback only when the request failed. Otherwise the server's value
-        // is used.
-        int maxWaitTime = 30;
+        // AI_MATCH_WAIT_TIME is passed to the callback only when the request failed. Otherwise the
+        // server's value is used.
+        int maxWaitTime = GameConstants.AI_MATCH_WAIT_TIME;
         if ( request.Error == null )
         {
             GenericServer.WaitForQuickMatchReply reply = (GenericServer.WaitForQuickMatchReply)request.Message;
