@@ -645,9 +645,8 @@ public static class MessageReplyHandler
     /// </summary>
     private static void _DeployCreatureMessage( ConnectionRequest request )
     {
-        GenericServer.Message message = request.Message;
         Player.PLAYER_ID opponentId = Game.OpponentOfPlayerID( Game.Instance.LocalPlayerID );
-        DeployCreatureMessage deployMessage = message as DeployCreatureMessage;
+        DeployCreatureMessage deployMessage = request.Message as DeployCreatureMessage;
         Node node = Game.Instance.Grid.GetNode( deployMessage.coordinate.x, deployMessage.coordinate.y );
         Card creature = CardManager.GetCopyOfCard( Game.Instance,
                                                    deployMessage.card.cardClass,
@@ -659,8 +658,7 @@ public static class MessageReplyHandler
 
     private static void _MoveCreatureMessage( ConnectionRequest request )
     {
-        GenericServer.Message message = request.Message;
-        MoveCreatureMessage moveMessage = message as MoveCreatureMessage;
+        MoveCreatureMessage moveMessage = request.Message as MoveCreatureMessage;
         Card creature = Game.Instance.Grid.GetCardWithID( moveMessage.cardId );
         Node node = Game.Instance.Grid.GetNode( moveMessage.coordinate.x, moveMessage.coordinate.y );
         Player.PLAYER_ID opponentId = Game.OpponentOfPlayerID( Game.Instance.LocalPlayerID );
