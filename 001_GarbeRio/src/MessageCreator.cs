@@ -299,8 +299,8 @@ public static class MessageCreator
 
     public static void _SetSinglePlayerExperience(DelegateSetExperienceResult del, int oldXP, int newXP)
     {
-        var tutorialMsg = new SetPlayerExperience(ConnectionManager._SessionId, oldXP, newXP);
-        _CreateAndSendMessage(del, Protocol.Https, tutorialMsg);
+        var msg = new SetPlayerExperience(ConnectionManager._SessionId, oldXP, newXP);
+        _CreateAndSendMessage(del, Protocol.Https, msg);
     }
     #endregion
 
