@@ -222,25 +222,25 @@ public class AccountMenu : MonoBehaviour {
 			popup = SimplePopup._PopupSmall ();
 		}
 
-		string errorMessage, successMessage;
+		string title, message;
 		if (error == null) {
-			errorMessage = "*thank you*";
-			successMessage = description;
+			title = "*thank you*";
+			message = description;
 		} else {
 			// Any error not starting with this prefix is shown as already redeemed.
 			if (error.StartsWith ("Please check your voucher")) {
-				errorMessage = "*invalid voucher*";
+				title = "*invalid voucher*";
 			} else {
-				errorMessage = "*already redeemed*";
+				title = "*already redeemed*";
 			}
-			successMessage = error;
+			message = error;
 		}
 		
 		DisableButton (redeemButton);
 		tfVoucher.Text = String.Empty;
 		Destroy (loader.gameObject);
 
-		popup.Initialize (errorMessage, successMessage, true, -49);
+		popup.Initialize (title, message, true, -49);
 	}
 	
 	//---------------------------------------------------------------------
