@@ -25,20 +25,20 @@ public class LogInGUI : MonoBehaviour {
 		if(!disable){
 			float w = 300;
 			float h = 40;
-			float xstart = 50;
+			float ystart = 50;
 			float ystep = 50;
 			int maxLength = 50;
 			
 			// Fields are centred horizontally and stacked 50 units apart, starting at 50: 50, 100,
 			// 150, 200.
-			email = GUI.TextField(new Rect(Screen.width/2-w/2, xstart,  w, h),email, maxLength );
-			password = GUI.PasswordField (new Rect(Screen.width/2-w/2, xstart+ystep,  w, h),  password , '*' , maxLength );
+			email = GUI.TextField(new Rect(Screen.width/2-w/2, ystart,  w, h),email, maxLength );
+			password = GUI.PasswordField (new Rect(Screen.width/2-w/2, ystart+ystep,  w, h),  password , '*' , maxLength );
 			
-			if (GUI.Button (new Rect(Screen.width/2-w/2, xstart+ystep*2, w, h), "Log in / Register")) {
+			if (GUI.Button (new Rect(Screen.width/2-w/2, ystart+ystep*2, w, h), "Log in / Register")) {
 				buttonLoginLogin();
 			}
 			
-			GUI.TextArea (new Rect(Screen.width/2-w/2, xstart+ystep*3,w,h),status,maxLength);
+			GUI.TextArea (new Rect(Screen.width/2-w/2, ystart+ystep*3,w,h),status,maxLength);
 		}
 	}
 			
