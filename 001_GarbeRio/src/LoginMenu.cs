@@ -11,9 +11,9 @@ public class LoginMenu : MonoBehaviour
     
     void Awake() 
     {
-        textFieldAccountName =  ((Component)transform.FindChild("TextFieldAccountName")).GetComponent<UITextField>();
-        textFieldPassword    =  ((Component)transform.FindChild("TextFieldPassword")).GetComponent<UITextField>();
-        toggleRememberMe     =  ((Component)transform.FindChild("ToggleRememberMe")).GetComponent<UIStateToggleBtn>();
+        textFieldAccountName =  transform.FindChild("TextFieldAccountName").GetComponent<UITextField>();
+        textFieldPassword    =  transform.FindChild("TextFieldPassword").GetComponent<UITextField>();
+        toggleRememberMe     =  transform.FindChild("ToggleRememberMe").GetComponent<UIStateToggleBtn>();
 
         // Saved name and password fill the fields only when remember me was stored as on.
         if (SaveManager.GetLoginRememberMe()) {
