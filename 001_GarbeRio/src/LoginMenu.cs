@@ -39,9 +39,7 @@ public class LoginMenu : MonoBehaviour
     public bool RememberMe()
     {
         // Only state 1 counts as checked; any other state number returns false.
-        int tmp = toggleRememberMe.StateNum;
-
-        if (tmp == 1)
+        if (toggleRememberMe.StateNum == 1)
             return true;
 
         return false;
