@@ -165,8 +165,8 @@ public class GlobalUIController : MonoBehaviour
 	{
 		Debug.Log("buttonMainMenuPlay");
 		playSoundEffect();
-		MainMenuManager mer = FindObjectOfType(typeof(MainMenuManager)) as MainMenuManager;
-		mer.ShowPlayMenu();
+		MainMenuManager manager = FindObjectOfType(typeof(MainMenuManager)) as MainMenuManager;
+		manager.ShowPlayMenu();
 		FlurryCrossplatform.logEvent("Main Menu: Press Play");
 	}
 
@@ -174,8 +174,8 @@ public class GlobalUIController : MonoBehaviour
 	{
 		Debug.Log("buttonMainMenuPlayBack");
 		playSoundEffect();
-		MainMenuManager mer = FindObjectOfType(typeof(MainMenuManager)) as MainMenuManager;
-		mer.ShowMainMenu();
+		MainMenuManager manager = FindObjectOfType(typeof(MainMenuManager)) as MainMenuManager;
+		manager.ShowMainMenu();
 	}
 
 	private void buttonMainMenuPractice()
@@ -342,7 +342,7 @@ public class GlobalUIController : MonoBehaviour
 	{
 		Debug.Log("buttonSPLobby Info");
 		playSoundEffect();
-		SinglePlayerManager mer = FindObjectOfType(typeof(SinglePlayerManager)) as SinglePlayerManager;
-		mer.OpenScenarioInfoPopup();
+		SinglePlayerManager manager = FindObjectOfType(typeof(SinglePlayerManager)) as SinglePlayerManager;
+		manager.OpenScenarioInfoPopup();
 	}
 }
