@@ -307,8 +307,7 @@ public class GlobalUIController : MonoBehaviour
 	private void buttonDeckManagerExitAndSave()
 	{
 		playSoundEffect();
-		DeckEditor d = DeckEditor.Instance;
-		d.ExitAndSave();
+		DeckEditor.Instance.ExitAndSave();
 	}
 
 	private void buttonDeckManagerTrashMenu()
@@ -320,16 +319,15 @@ public class GlobalUIController : MonoBehaviour
 	private void buttonDeckManagerClearDeck()
 	{
 		playSoundEffect();
-		DeckEditor d = DeckEditor.Instance;
-		d.deckEdit.ClearDeck();
-		d.HideTrashMenu();
+		DeckEditor deckEditor = DeckEditor.Instance;
+		deckEditor.deckEdit.ClearDeck();
+		deckEditor.HideTrashMenu();
 	}
 
 	private void buttonDeckManagerDeleteDeck()
 	{
 		playSoundEffect();
-		DeckEditor d = DeckEditor.Instance;
-		d.DeleteDeck();
+		DeckEditor.Instance.DeleteDeck();
 	}
 
 	private void buttonDeckManagerHideConfirmMenus()
