@@ -302,8 +302,7 @@ public class ConnectionManager : MonoBehaviour
 
 	public WWW CardXMLWWW()
 	{
-		WWW www = new WWW( CardXMLUrl( ) );
-		return www;
+		return new WWW( CardXMLUrl( ) );
 	}
 
 	public string CardXMLUrl()
