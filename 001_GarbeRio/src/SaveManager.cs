@@ -133,8 +133,7 @@ public static class SaveManager
 		// -1 means no deck has been chosen yet.
 		if(!PlayerPrefs.HasKey(keyChosenDeck))
 			return -1;
-		int saveSlot = PlayerPrefs.GetInt(keyChosenDeck);
-		return saveSlot;
+		return PlayerPrefs.GetInt(keyChosenDeck);
 	}
 
 	public static void SetAudioPreferences(bool musicOn, bool soundFxOn)
@@ -250,8 +249,7 @@ public static class SaveManager
 			return null;		
 		string crypEncodedDeck = PlayerPrefs.GetString(deckIndexKey);		
 		string strDeck = DecryptString(crypEncodedDeck);		
-		DeckData deck = StringToDeckData(strDeck);
-		return deck;		
+		return StringToDeckData(strDeck);		
 	}
 
 
@@ -280,8 +278,7 @@ public static class SaveManager
 			return null;		
 		string crypEncodedPool = PlayerPrefs.GetString(cardPoolIndexKey);		
 		string strPool = DecryptString(crypEncodedPool);		
-		List<CardCountData> cardList = StringToCardList(strPool);
-		return cardList;		
+		return StringToCardList(strPool);		
 	}
 
 	public static void SaveLastUsedAccount(string accountName)
@@ -298,8 +295,7 @@ public static class SaveManager
 		// Every deck and pool key is built from this name. Call SaveLastUsedAccount before
 		// touching them, or they resolve under a different account.
 		string lockedText = PlayerPrefs.GetString(keyLastUsedAccount);		
-		string accountName = DecryptString(lockedText);		
-		return accountName;
+		return DecryptString(lockedText);
 	}
 
 
@@ -352,9 +348,7 @@ public static class SaveManager
 	public static List<CardCountData> StringToCardList(string text)
 	{
 		string[] values = text.Split(',');
-		List<CardCountData> cardList =  StringToCardList(values, 0);
-
-		return cardList;
+		return StringToCardList(values, 0);
 	}
 
 	/// <summary>
