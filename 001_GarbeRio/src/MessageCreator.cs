@@ -77,7 +77,7 @@ public static class MessageCreator
         msg.email = email;
         msg.password = MessageCreator.HashString(password);
         //THIS IS WHERE WE SEND CLIENT BUILD VERSION TO SERVER
-        msg.clientVersion = "1.0.7";
+        msg.clientVersion = GameConstants.VERSION_NUMBER;
         _CreateAndSendMessage(del, Protocol.Https, msg, 3);
     }
 
@@ -90,7 +90,7 @@ public static class MessageCreator
     public static void _GetUserInfoAndCards(DelegateUserInfoAndCards del)
     {
         var msg = new GetUserInfoAndCardsMessage(ConnectionManager._SessionId);
-        msg.clientVersion = "1.0.7";
+        msg.clientVersion = GameConstants.VERSION_NUMBER;
         _CreateAndSendMessage(del, Protocol.Https, msg);
     }
     #endregion
@@ -310,7 +310,7 @@ public static class MessageCreator
     {
         var quickMatchMsg = new WaitForQuickMatchMessage(ConnectionManager._SessionId);
         quickMatchMsg.deckId = deckId;
-        quickMatchMsg.clientVersion = "1.0.7";
+        quickMatchMsg.clientVersion = GameConstants.VERSION_NUMBER;
         _CreateAndSendMessage(del, Protocol.Https, quickMatchMsg, 3);
     }
 
