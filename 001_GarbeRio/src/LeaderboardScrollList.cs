@@ -72,14 +72,14 @@ public class LeaderboardScrollList : MonoBehaviour
             
               // The last entry is not a ranked row: its rating is appended to the subtitle, so the
               // loop below stops one short. E.g. 11 entries give 10 rows.
-              LeaderboardPlayerData lastib = leaderboards[leaderboards.Count-1];
+              LeaderboardPlayerData lastEntry = leaderboards[leaderboards.Count-1];
             // Rating is rounded down, e.g. 1520.9 shows as 1520.
-            subTitle.Text += " " + Mathf.FloorToInt((float)lastib.rating).ToString();
+            subTitle.Text += " " + Mathf.FloorToInt((float)lastEntry.rating).ToString();
             
             for (int i = 0; i < leaderboards.Count - 1; i++) {
-                 LeaderboardPlayerData ib = leaderboards[i];
+                 LeaderboardPlayerData entry = leaderboards[i];
                 
-                AddPlayerToList(ib.rank, ib.name, Mathf.FloorToInt((float)ib.rating));
+                AddPlayerToList(entry.rank, entry.name, Mathf.FloorToInt((float)entry.rating));
             }
 
             // The end line prefab is added after all player rows.
@@ -98,11 +98,11 @@ public class LeaderboardScrollList : MonoBehaviour
     public void AddPlayerToList(int playerRank, string playerName, int playerPoints)
     {
         // z of -0.1 puts the item slightly in front of the scroll list.
-        GameObject open0 = (GameObject)Instantiate(listItemPrefab, new Vector3(0, 0, -0.1f), Quaternion.identity);
-        LeaderboardListItem listItem = open0.GetComponent<LeaderboardListItem>();
+        GameObject item = (GameObject)Instantiate(listItemPrefab, new Vector3(0, 0, -0.1f), Quaternion.identity);
+        LeaderboardListItem listItem = item.GetComponent<LeaderboardListItem>();
         listItem.Initialize(playerRank, playerName, playerPoints);
 
-        scrollList.AddItem(open0);
+        scrollList.AddItem(item);
     }
 
 }
