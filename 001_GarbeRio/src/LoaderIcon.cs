@@ -19,11 +19,11 @@ public class LoaderIcon : MonoBehaviour
 
 	void Awake()
 	{
-		feedbackLabel = (SpriteText)transform.FindChild("FeedbackText").GetComponent<SpriteText>();
+		feedbackLabel = transform.FindChild("FeedbackText").GetComponent<SpriteText>();
 		loaderIcons[0] = transform.FindChild("LoaderIcon1").gameObject;
 		loaderIcons[1] = transform.FindChild("LoaderIcon2").gameObject;
 		loaderIcons[2] = transform.FindChild("LoaderIcon3").gameObject;
-		cancelButton = (UIButton)transform.FindChild("BackButton").GetComponent<UIButton>();
+		cancelButton = transform.FindChild("BackButton").GetComponent<UIButton>();
 		cancelButton.AddValueChangedDelegate(CancelButtonDelegate);
 		cancelButton.gameObject.active = false;
 	}
