@@ -75,7 +75,7 @@ public class SinglePlayerGame
     /// Offline games record only won/lost and never change experience. Online, a win gives scenario
     /// XP, a loss 50 and a forfeit 0.
     /// </summary>
-    public void SetResult(bool won, bool forfit)
+    public void SetResult(bool won, bool forfeit)
     {
         this.gameWon = won;
         
@@ -89,7 +89,7 @@ public class SinglePlayerGame
         }
         else
         {
-            if (!forfit)
+            if (!forfeit)
                 XPGained = 50;
             else
                 XPGained = 0;
