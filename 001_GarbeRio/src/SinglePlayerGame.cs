@@ -32,7 +32,7 @@ public class SinglePlayerGame
     /// One entry per enemy tab slot; a null entry means that slot gets a freshly generated opponent
     /// next time the menu is built.
     /// </summary>
-    public EnemyScenario[] currentScenarios = new EnemyScenario[4];
+    public EnemyScenario[] currentScenarios = new EnemyScenario[SPConfig.SP_MAX_SELECTABLE_ENEMIES];
 
     public static bool gameStarted = false;
     public bool? gameWon = null;
@@ -90,9 +90,9 @@ public class SinglePlayerGame
         else
         {
             if (!forfeit)
-                XPGained = 50;
+                XPGained = SPConfig.SP_XP_POINTS_FOR_DEFEAT;
             else
-                XPGained = 0;
+                XPGained = SPConfig.SP_XP_POINTS_FOR_FORFEIT;
         }
         
         Experience = currentXP + XPGained.Value;
@@ -112,9 +112,9 @@ public class SinglePlayerGame
         int pureWinXP = 4 * (99 + this.chosenEnemy.level);
         int starBonusXP = 25 * (this.chosenEnemy.starRating - 3);
 
-        int scenarioBonusXP = EnemyScenario.GetScenarioBonus((int)chosenEnemy.scenarioType) * 30;
+        int scenarioBonusXP = EnemyScenario.GetScenarioBonus((int)chosenEnemy.scenarioType) * SPConfig.SP_SCENARIO_BONUS_EXPERIENCE_GAIN_MULTIPLIER;
 
-        int totalXPGain = (pureWinXP + starBonusXP + scenarioBonusXP) * 2;
+        int totalXPGain = (pureWinXP + starBonusXP + scenarioBonusXP) * SPConfig.SP_TOTAL_EXPERIENCE_GAIN_MULTIPLIER;
 
         return totalXPGain;
     }
