@@ -20,7 +20,7 @@ public class SinglePlayerManager : MonoBehaviour {
     private GameObject[] heroGameObjects;
     private Hero[] heroes;
     private List<Hero> heroPool;
-    private EnemyTab[] enemyTabs = new EnemyTab[4];
+    private EnemyTab[] enemyTabs = new EnemyTab[SPConfig.SP_MAX_SELECTABLE_ENEMIES];
     
     public ZoomedCardView rewardCardViewer;
     private List<Card> rewards;
@@ -117,7 +117,7 @@ public class SinglePlayerManager : MonoBehaviour {
         }
 
         // Tab count must match currentScenarios and enemyTabs, both four long.
-        for (int i2 = 0; i2 < 4; i2++)
+        for (int i2 = 0; i2 < SPConfig.SP_MAX_SELECTABLE_ENEMIES; i2++)
         {        
             GameObject enemyTabResource = Resources.Load ("SP/EnemyTab") as GameObject;        
             GameObject enemyTab = Instantiate (enemyTabResource, new Vector3 (0.0f, -i2 * SinglePlayerManager.EnemyTabHeight + SinglePlayerManager.yOffset, -0.1f), Quaternion.identity) as GameObject;
@@ -280,7 +280,7 @@ public class SinglePlayerManager : MonoBehaviour {
         int oldXP = spg.Experience;
         int currentLevel = spg.currentLevel;
 
-		if (currentLevel == 40)
+		if (currentLevel == SPConfig.SP_MAX_LEVEL)
 		{
 			XPBarXPCount.Text = string.Empty;
 			XPBar.Value = 0.0f;
@@ -314,7 +314,7 @@ public class SinglePlayerManager : MonoBehaviour {
 
     private void SetXPBarText(int newXPvalue)
     {
-        if (spg.currentLevel == 40)
+        if (spg.currentLevel == SPConfig.SP_MAX_LEVEL)
         {
             XPBarXPCount.Text = string.Empty;
             XPBar.Hide(true);
