@@ -117,18 +117,18 @@ public class SinglePlayerManager : MonoBehaviour {
         }
 
         // Tab count must match currentScenarios and enemyTabs, both four long.
-        for (int i2 = 0; i2 < SPConfig.SP_MAX_SELECTABLE_ENEMIES; i2++)
+        for (int tabIndex = 0; tabIndex < SPConfig.SP_MAX_SELECTABLE_ENEMIES; tabIndex++)
         {        
             GameObject enemyTabResource = Resources.Load ("SP/EnemyTab") as GameObject;        
-            GameObject enemyTab = Instantiate (enemyTabResource, new Vector3 (0.0f, -i2 * SinglePlayerManager.EnemyTabHeight + SinglePlayerManager.yOffset, -0.1f), Quaternion.identity) as GameObject;
+            GameObject enemyTab = Instantiate (enemyTabResource, new Vector3 (0.0f, -tabIndex * SinglePlayerManager.EnemyTabHeight + SinglePlayerManager.yOffset, -0.1f), Quaternion.identity) as GameObject;
             enemyTab.SetActiveRecursively (false);
         
             UIButton enemyTabButton = enemyTab.GetComponent<UIButton> ();
             enemyTabButton.AddValueChangedDelegate(this.EnemySelected);
-            enemyTabButton.Data = i2;
+            enemyTabButton.Data = tabIndex;
 
             EnemyTab enemyTabScript = enemyTab.GetComponent<EnemyTab>();
-            enemyTabs[i2] = enemyTabScript;
+            enemyTabs[tabIndex] = enemyTabScript;
         }
         
         InitScenarioTabs();
@@ -236,10 +236,10 @@ public class SinglePlayerManager : MonoBehaviour {
         if (rewards != null && rewards.Count > 0)
             return;
 
-        int idNumber = (int)((IEZDragDrop)obj).Data;
+        int tabIndex = (int)((IEZDragDrop)obj).Data;
         SinglePlayerGame.gameStarted = true;
 
-        spg.chosenEnemy = this.enemyTabs[idNumber].scenario;
+        spg.chosenEnemy = this.enemyTabs[tabIndex].scenario;
 
         FlurryCrossplatform.logEvent("Single Player: Chose Opponent");
         if(!simulation)
