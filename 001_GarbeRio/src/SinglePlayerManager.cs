@@ -236,7 +236,7 @@ public class SinglePlayerManager : MonoBehaviour {
         if (rewards != null && rewards.Count > 0)
             return;
 
-        int tabIndex = (int)((IEZDragDrop)obj).Data;
+        int tabIndex = (int)obj.Data;
         SinglePlayerGame.gameStarted = true;
 
         spg.chosenEnemy = this.enemyTabs[tabIndex].scenario;
