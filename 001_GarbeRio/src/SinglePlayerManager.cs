@@ -94,16 +94,16 @@ public class SinglePlayerManager : MonoBehaviour {
         spg.ClearResults();
 
         
-        loaderGameObject = transform.Find ("Heroes").gameObject;
+        GameObject heroesGameObject = transform.Find ("Heroes").gameObject;
         
-        int cardCount = loaderGameObject.transform.GetChildCount();
+        int cardCount = heroesGameObject.transform.GetChildCount();
         
         heroGameObjects = new GameObject[cardCount];
         heroes = new Hero[cardCount];
         heroPool = new List<Hero>(cardCount);
         
         int i = 0;
-        foreach (Transform tf in loaderGameObject.transform)
+        foreach (Transform tf in heroesGameObject.transform)
         {
             heroGameObjects[i] = tf.gameObject;
 
