@@ -63,7 +63,7 @@ public class SinglePlayerManager : MonoBehaviour {
         if (spg.gameWon == null)
         {
             UpdateXP(spg.Experience);
-            SetXBBarLevelText(spg.currentLevel);
+            SetXPBarLevelText(spg.currentLevel);
         }
         else
         {
@@ -81,7 +81,7 @@ public class SinglePlayerManager : MonoBehaviour {
                 UpdateXP(spg.Experience);
             }
 
-            SetXBBarLevelText(spg.currentLevel);
+            SetXPBarLevelText(spg.currentLevel);
 
             // Only a win replaces the offered opponents; after a loss the same four come back.
             if (spg.gameWon == true)
@@ -323,7 +323,7 @@ public class SinglePlayerManager : MonoBehaviour {
             XPBarXPCount.Text = newXPvalue.ToString() + " / " + SPConfig.XPRequirements[spg.currentLevel] + " XP"; 
     }
 
-    private void SetXBBarLevelText(int level)
+    private void SetXPBarLevelText(int level)
     {
         XPBarPlayerLevel.Text = "Level " + level;
     }
@@ -342,7 +342,7 @@ public class SinglePlayerManager : MonoBehaviour {
 
         rewards = newRewards;
 
-        SetXBBarLevelText(spg.currentLevel);
+        SetXPBarLevelText(spg.currentLevel);
         SetXPBarText(spg.Experience);
 
         string title = "* Level up *";
