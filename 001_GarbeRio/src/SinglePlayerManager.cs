@@ -258,15 +258,11 @@ public class SinglePlayerManager : MonoBehaviour {
 
     public void HandleGameResult(bool victory, int XPGained)
     {
-        bool won = false;
-
-        if (victory)
-            won = true;
         if (XPGained > 0)
             HandleXPGain(XPGained);
-        if (won && simulation)
+        if (victory && simulation)
             InitScenarioTabs();
-        if (won)
+        if (victory)
             spg.ClearScenarios();
     }
 
