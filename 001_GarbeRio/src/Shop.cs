@@ -429,7 +429,7 @@ public class Shop : MonoBehaviour	{
 		if (this.influenceCounter.GetInfluence() < deckProduct.price)	{
 			buyDeckButton.spriteText.SetColor(new Color(0.5f, 0.5f, 0.5f, 0.8f));
 			buyDeckButton.controlIsEnabled = false;
-			buyDeckButtonPrice.Text = "[#dc3a29]"+ deckProduct.price.ToString() + Color.white + " ~";
+			buyDeckButtonPrice.Text = GameConstants.SHOP_CANT_AFFORD_COLOR + deckProduct.price.ToString() + Color.white + " ~";
 		} else {
 			buyDeckButton.spriteText.SetColor(Color.white);
 			buyDeckButton.controlIsEnabled = true;

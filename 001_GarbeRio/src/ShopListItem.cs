@@ -137,7 +137,7 @@ public class ShopListItem : MonoBehaviour
 		{
 			txtRightSide.Text = "" + price + " ~";
 		} else {
-			txtRightSide.Text = "[#dc3a29]" + price.ToString() + Color.white + " ~";
+			txtRightSide.Text = GameConstants.SHOP_CANT_AFFORD_COLOR + price.ToString() + Color.white + " ~";
 		}
 	}
 	
