@@ -81,9 +81,9 @@ public class ShopListItem : MonoBehaviour
 		// Items without a card get a ring child placed slightly in front of the image (z -0.1).
 		if(aCard == null) 
 		{
-			GameObject spell = Instantiate(ring) as GameObject;
-			spell.transform.parent = spriteImage.transform;
-			spell.transform.localPosition = new Vector3(0, 0, -0.1f);
+			GameObject ringInstance = Instantiate(ring) as GameObject;
+			ringInstance.transform.parent = spriteImage.transform;
+			ringInstance.transform.localPosition = new Vector3(0, 0, -0.1f);
 		}
  
 		// Set up our count widgets
