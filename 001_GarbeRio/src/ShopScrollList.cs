@@ -92,14 +92,14 @@ public class ShopScrollList : MonoBehaviour
 	{
 		GameObject go;
 		go = Instantiate(shopListItemPrefab) as GameObject;
-		ShopListItem ref_ = go.GetComponent<ShopListItem>();
+		ShopListItem listItem = go.GetComponent<ShopListItem>();
 		
 		// Get the button so we can attach our callback
-		ref_.GetComponentInChildren<UIButton>().AddValueChangedDelegate(ListItemPressed);
+		listItem.GetComponentInChildren<UIButton>().AddValueChangedDelegate(ListItemPressed);
 		
 		// Put this into the "active items" list
-		itemsInUse.Add(ref_);
-		return ref_;
+		itemsInUse.Add(listItem);
+		return listItem;
 	}
 	
 	/// <summary>
@@ -108,8 +108,8 @@ public class ShopScrollList : MonoBehaviour
 	/// </summary>
 	private void ListItemPressed(IUIObject uiObject) 
 	{
-		ShopListItem ref_ = uiObject.Container.gameObject.GetComponent<ShopListItem>();
-		ref_.Pressed();
+		ShopListItem listItem = uiObject.Container.gameObject.GetComponent<ShopListItem>();
+		listItem.Pressed();
 	}
 	
 	/**
