@@ -473,13 +473,13 @@ public class Shop : MonoBehaviour	{
 			if (nextCard != null && card.CardClass == nextCard.CardClass)	{
 				counter++;
 			} else {
-				int count2 = 0;
+				int cardCount = 0;
 				try {
-					count2 = CardStorage.Instance.GetCardCountFromPool(card.CardClass);
+					cardCount = CardStorage.Instance.GetCardCountFromPool(card.CardClass);
 				} catch {
 				}
 				GameObject instance = CardToPrefab.GetMiniCardInstanceForMenus(card, false, true);
-				shopList.AddItem(card.Name, string.Empty, "x" + counter, instance, 0, count2, CardShopViewCardCallback, card, card);
+				shopList.AddItem(card.Name, string.Empty, "x" + counter, instance, 0, cardCount, CardShopViewCardCallback, card, card);
 				counter = 1;
 			}
 		}
