@@ -112,9 +112,7 @@ public class TextureManager : MonoBehaviour
 
         GetResolution(resolution, out width, out height);
 
-        string retString = width + "x" + height;
-
-        return retString;
+        return width + "x" + height;
     }
 
     public bool IsResolution(RESOLUTION res)
