@@ -7,9 +7,7 @@ public class TextureLoader : MonoBehaviour {
 	// Use this for initialization
 	void Awake () 
 	{
-		TextureManager tm = TextureManager.Instance;
-		
-		tm.LoadTextureForGameObject(gameObject);
+		TextureManager.Instance.LoadTextureForGameObject(gameObject);
 		
 		
 		
@@ -18,10 +16,8 @@ public class TextureLoader : MonoBehaviour {
 		
 		if(sprite != null)
 		{
-			Rect rect = new Rect();
-			
 			// After loading, the sprite's UVs are set to the full 0..1 rectangle.
-			rect = Rect.MinMaxRect(0,0, 1, 1);
+			Rect rect = Rect.MinMaxRect(0,0, 1, 1);
 
 			
 			sprite.SetUVs(rect);
