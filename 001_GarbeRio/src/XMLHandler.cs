@@ -23,7 +23,7 @@ public class XMLHandler : MonoBehaviour
 		string[] findableTagNames = new string[]{"renrelio"};
 		// findableIndex stays 0, so only the first name is ever searched. Every matching block is
 		// logged, nested tags included.
-		int findableIndex = 0;;
+		int findableIndex = 0;
 		while(xmlReader.Read())
 		{
 			if(xmlReader.tagName == findableTagNames[findableIndex] && xmlReader.isOpeningTag)
