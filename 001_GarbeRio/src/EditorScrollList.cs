@@ -456,7 +456,7 @@ public abstract class EditorScrollList : MonoBehaviour {
     /// restarts this with no wait and moves the card instead.
     /// </summary>
     private IEnumerator DelayButtonActivation(int index) {
-        float waitSeconds = 0.5f;
+        float waitSeconds = doubleTapDelay;
         bool doubleTap = false;
 
         // if card pressed two times, then move card
