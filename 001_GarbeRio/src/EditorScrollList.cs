@@ -66,7 +66,7 @@ public abstract class EditorScrollList : MonoBehaviour {
     public abstract void RemoveCard(int cardClass, int index);
     public abstract void AddCard(int cardClass);
     protected abstract bool BeginDrag(ref POINTER_INFO ptr);
-    protected abstract void ButtonPressed(int cardClass);
+    protected abstract void ButtonPressed(int index);
     protected abstract void ButtonDragFirstTime(ref POINTER_INFO ptr);
     protected abstract void ButtonDrag(ref POINTER_INFO ptr);
     protected abstract void ButtonPress(ref POINTER_INFO ptr);
@@ -438,8 +438,8 @@ public abstract class EditorScrollList : MonoBehaviour {
         }
 
         // This is the list index stored in ui.data.
-        int cardClass = GetButtonIndex(obj);
-        ButtonPressed(cardClass);
+        int index = GetButtonIndex(obj);
+        ButtonPressed(index);
     }
 
 
