@@ -176,13 +176,11 @@ public abstract class EditorScrollList : MonoBehaviour {
     // generates a game object of a card with given class
     public GameObject CreateCardButtonGameObject(int cardClass) {
         Card card = cardStorage.GetCard(cardClass);
-        GameObject cardItem = CreateCardButtonGameObject(card);
-        return cardItem;
+        return CreateCardButtonGameObject(card);
     }
 
     public GameObject CreateCardButtonGameObject(Card card) {
-        GameObject cardItem = CardToPrefab.GetSimpleUIButtonInstance(card);
-        return cardItem;
+        return CardToPrefab.GetSimpleUIButtonInstance(card);
     }
 
     // instantiate cardRing and parents it to this object
@@ -308,8 +306,7 @@ public abstract class EditorScrollList : MonoBehaviour {
     protected int GetButtonIndex(IUIObject obj) {
         UIButton ui = obj as UIButton;
         // Casts the boxed data back to int; the object must be a UIButton with int data.
-        int index = (int) ui.data;
-        return index;
+        return (int) ui.data;
     }
 
     // if a point is on this scroll list return true, else false
@@ -635,8 +632,7 @@ public abstract class EditorScrollList : MonoBehaviour {
     }
 
     public int IndexInPage(int index) {
-        int indexInPage = 0;
-        return indexInPage;
+        return 0;
     }
 
 
