@@ -562,9 +562,7 @@ public class EditorCardPoolEdit : EditorScrollList
 	/// <param name="ptr">Ptr.</param>
 	protected override void ButtonDrag(ref POINTER_INFO ptr)
 	{
-		Vector3 v = DragPointWithOffset(ref ptr);
-		
-		followPoint = v;
+		followPoint = DragPointWithOffset(ref ptr);
 	}
 	
 	protected override void ButtonPress(ref POINTER_INFO ptr)
