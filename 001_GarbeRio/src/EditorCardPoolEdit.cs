@@ -150,12 +150,12 @@ public class EditorCardPoolEdit : EditorScrollList
 	{
 		Vector3 mPosition = mover.position;
 
-		float offsetPaddingZ = -1f;
+		float yDirection = -1f;
 		if(index % 2 == 0) {
-			offsetPaddingZ = 1f;
+			yDirection = 1f;
 		}
 
-		return new Vector3(mPosition.x + (xVariation * index), mPosition.y + (yVariation * offsetPaddingZ), mPosition.z);
+		return new Vector3(mPosition.x + (xVariation * index), mPosition.y + (yVariation * yDirection), mPosition.z);
 	}
 
 	/// <summary>
