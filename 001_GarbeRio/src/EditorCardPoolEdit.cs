@@ -316,8 +316,8 @@ public class EditorCardPoolEdit : EditorScrollList
 	{
 		// Reads the faction at the current factionIndex and filters by its FactionPair result.
 		// ChangeFactionFilter then moves factionIndex to that faction.
-		GameConstants.Faction nextFactionFilter = factionOrder[factionIndex];
-		ChangeFactionFilter(cardStorage.FactionPair(nextFactionFilter));
+		GameConstants.Faction currentFaction = factionOrder[factionIndex];
+		ChangeFactionFilter(cardStorage.FactionPair(currentFaction));
 	}
 	
 	/// <summary>
