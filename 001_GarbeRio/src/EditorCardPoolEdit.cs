@@ -600,9 +600,9 @@ public class EditorCardPoolEdit : EditorScrollList
 
 	public override void SetCardRingActive(GameObject go, int count)
 	{
-		// The ring is found by its clone name. If it isn't found, t is null and GetChild throws.
-		Transform t = go.transform.FindChild("DeckEditorCardRing(Clone)");
-		Transform t1 = t.GetChild(0);
+		// The ring is found by its clone name. If it isn't found, ring is null and GetChild throws.
+		Transform ring = go.transform.FindChild("DeckEditorCardRing(Clone)");
+		Transform border = ring.GetChild(0);
 
 		float yOffsetRing = -yOffset;
 		float yOffsetBorder = -yOffset;
@@ -617,8 +617,8 @@ public class EditorCardPoolEdit : EditorScrollList
 			yOffsetRing = 0;
 		}
 		
-		t.localPosition = new Vector3(0,	yOffsetRing, 0.0001f);
-		t1.localPosition = new Vector3(0,	yOffsetBorder, 0.0001f);
+		ring.localPosition = new Vector3(0,	yOffsetRing, 0.0001f);
+		border.localPosition = new Vector3(0,	yOffsetBorder, 0.0001f);
 
 	}
 
