@@ -17,7 +17,7 @@ public class EditorCardPoolEdit : EditorScrollList
 	private const float yVariation = 4f;
 	private const float xVariation = 4.5f;
 
-	private GarbeRio.GameEngine.GameConstants.Faction filterFaction;
+	private GameConstants.Faction filterFaction;
 	private CardStorage.CardType filterCardType;
 
 	private int factionIndex;
@@ -477,7 +477,7 @@ public class EditorCardPoolEdit : EditorScrollList
 
     public void SetCardAvailability(GameObject cardItem)
     {
-        if ((cardItem == null))
+        if (cardItem == null)
             return;
 
         // Reactivates the item, which may have been hidden, before its overlay is set.
