@@ -7,15 +7,15 @@ using UnityEngine;
 /// </summary>
 public class CardToPrefab
 {
-	private static UnityEngine.GameObject cardRingHandPrefab;
-	private static UnityEngine.GameObject cardRingTablePrefab;
-	private static UnityEngine.GameObject cardStatIndicatorTablePrefab;
-	private static UnityEngine.GameObject cardStatIndicatorHandPrefab;
-	private static UnityEngine.GameObject cardStatIndicatorSmallMenuPrefab;
-	private static UnityEngine.GameObject cardDisabledHandPrefab;
-	private static UnityEngine.GameObject cardDisabledTablePrefab;
-	private static UnityEngine.GameObject cardShadowHandPrefab;
-	private static UnityEngine.GameObject zoomedCardPrefab;
+	private static GameObject cardRingHandPrefab;
+	private static GameObject cardRingTablePrefab;
+	private static GameObject cardStatIndicatorTablePrefab;
+	private static GameObject cardStatIndicatorHandPrefab;
+	private static GameObject cardStatIndicatorSmallMenuPrefab;
+	private static GameObject cardDisabledHandPrefab;
+	private static GameObject cardDisabledTablePrefab;
+	private static GameObject cardShadowHandPrefab;
+	private static GameObject zoomedCardPrefab;
 
 	public static GameObject getPrefabFor(Card card)
 	{
