@@ -99,8 +99,7 @@ public class CardToPrefab
 	public static GameObject GetFullCardSprite(Card card)
 	{
 		var cardPrefab = Resources.Load("FullCards/FullSizeCard" + card.CardClass, typeof(GameObject)) as GameObject;
-		var cardInstance = GameObject.Instantiate(cardPrefab) as GameObject;
-		return cardInstance;
+		return GameObject.Instantiate(cardPrefab) as GameObject;
 	}
 	
 	public static GameObject GetZoomedCard(Card card)
