@@ -118,7 +118,7 @@ public class DeckScrollList : MonoBehaviour {
 	
 	public void SetDelegateSelectDeck(DelegateSelectDeck del)
 	{
-		delSelectDeck = del as DelegateSelectDeck;
+		delSelectDeck = del;
 	}
 	
 	void ListButtonPressed(IUIObject uiObject)
@@ -185,7 +185,7 @@ public class DeckScrollList : MonoBehaviour {
 
 			// Save to storage
 			CardStorage cs = CardStorage.Instance;
-			cs.SaveSynchronisedDeck((DeckData)deck);
+			cs.SaveSynchronisedDeck(deck);
 			SaveManager.SetChosenDeck(deck.saveSlot);
 
 			// Send Quick Match-message
