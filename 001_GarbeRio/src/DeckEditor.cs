@@ -92,8 +92,7 @@ public class DeckEditor : MonoBehaviour {
 		trashMenu = transform.FindChild("MenuTrash").gameObject;
 		trashMenuDefaultPosition = trashMenu.transform.position;
 				
-		var tempObject = transform.FindChild("DarkBackgroundButton").gameObject;
-		darkBgButton = tempObject.GetComponent<BgButton>();
+		darkBgButton = transform.FindChild("DarkBackgroundButton").gameObject.GetComponent<BgButton>();
 		darkBgButton.Disable();
 		
 		// Captured before any screen switch moves the header, so setBgElements always offsets from
