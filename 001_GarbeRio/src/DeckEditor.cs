@@ -242,8 +242,8 @@ public class DeckEditor : MonoBehaviour {
 		GameObject deckScrollList = GameObject.FindGameObjectWithTag("DeckScrollList");
 		deckScrollList.GetComponent<DeckScrollList>().ReloadDeckList();
 		
-		GameObject deckCreatorScript = GameObject.FindGameObjectWithTag("NewDeckCreator");
-		deckCreatorScript.GetComponent<NewDeckCreator>().SetAllSymbolsAvailability();
+		GameObject deckCreatorObject = GameObject.FindGameObjectWithTag("NewDeckCreator");
+		deckCreatorObject.GetComponent<NewDeckCreator>().SetAllSymbolsAvailability();
 	}
 	
 	
@@ -280,10 +280,10 @@ public class DeckEditor : MonoBehaviour {
 		// Reuses an existing loader, so repeated saves never stack loaders. It is placed 2 units
 		// in front of the camera.
 		if(loader == null) {
-			GameObject loaderPrefab = (GameObject)Instantiate(Resources.Load("Support/Loader"));
+			GameObject loaderObject = (GameObject)Instantiate(Resources.Load("Support/Loader"));
 			
-			loaderPrefab.transform.position = Camera.mainCamera.transform.position + new Vector3(0,0,2);
-			loader = loaderPrefab.GetComponent<LoaderIcon>();
+			loaderObject.transform.position = Camera.mainCamera.transform.position + new Vector3(0,0,2);
+			loader = loaderObject.GetComponent<LoaderIcon>();
 		}
 	}
 	
