@@ -131,7 +131,6 @@ public class DeckEditor : MonoBehaviour {
 		selectedSymbolScript.PlayAnim("Symbols", selectedSymbol);
 		selectedSymbolScript.PauseAnim();
 		
-		CardStorage cardStorage = CardStorage.Instance;
 		GarbeRio.Extraordinaries.Server.DeckData deck = cardStorage.GetOrCreateDeck(selectedSymbol);
 		
 		bool isHeroType = false;
