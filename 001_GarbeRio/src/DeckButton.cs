@@ -3,9 +3,9 @@ using UnityEngine;
 using GarbeRio.GameEngine;
 
 /// <summary>
-/// A deck button was pressed; the argument is the deck id (the save slot) it carries.
+/// A deck button was pressed; the argument is the save slot it carries.
 /// </summary>
-public delegate void DelegateSelectDeck(int deckId);
+public delegate void DelegateSelectDeck(int saveSlot);
 
 public class DeckButton : DeckSymbolBase {
 
@@ -27,9 +27,9 @@ public class DeckButton : DeckSymbolBase {
 		Initialize(17, 1, null);
 	}
 
-    public void Initialize(int deckSymbol, int deckId, DelegateSelectDeck del) {
+    public void Initialize(int deckSymbol, int saveSlot, DelegateSelectDeck del) {
         SetSymbol(deckSymbol);
-        buttonScript.data = deckId;
+        buttonScript.data = saveSlot;
         delSelectDeck = del;
     }
 
@@ -45,12 +45,12 @@ public class DeckButton : DeckSymbolBase {
 
     public void ButtonPressed(IUIObject obj) {
         UIButton b = obj as UIButton;
-        // data holds the deck id set in Initialize.
-        int deckId = (int) b.data;
+        // data holds the save slot set in Initialize.
+        int saveSlot = (int) b.data;
 
         if (delSelectDeck != null) {
             // call delegate in NewDeckCreator
-            delSelectDeck(deckId);
+            delSelectDeck(saveSlot);
         } else {
             Debug.Log("DeckSymbolButton - missing delegate!");
         }

@@ -45,10 +45,10 @@ public class DeckScrollList : MonoBehaviour {
 		LoadDeckList();
 	}
 
-	public void DelegateEditDeck(int deckId)
+	public void DelegateEditDeck(int saveSlot)
 	{
 		DeckEditor editor = GameObject.FindObjectOfType(typeof(DeckEditor)) as DeckEditor;
-		editor.SelectedSymbol = deckId;
+		editor.SelectedSymbol = saveSlot;
 		GlobalUIController globalUIController = GameObject.FindGameObjectWithTag("GlobalUIController").GetComponent<GlobalUIController>();
 		globalUIController.buttonDeckManagerEditDeck();
 	}

@@ -77,7 +77,7 @@ public class NewDeckCreator : MonoBehaviour {
         }
     }
 
-	public void ButtonPressed(int deckId) {
-		deckEditor.SymbolForNewDeckSelected(deckId);
+	public void ButtonPressed(int saveSlot) {
+		deckEditor.SymbolForNewDeckSelected(saveSlot);
 	}
 }
