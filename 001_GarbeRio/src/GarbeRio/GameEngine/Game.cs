@@ -561,7 +561,7 @@ namespace GarbeRio.GameEngine
 				foreach (Creature frU in unitsFriendly)
 				{
 					// Each unit's current score counts triple.
-					totalStrScore += frU.GetCurrentScore() * 3;
+					totalStrScore += frU.GetCurrentScore() * AIConfig.AI_CREATURE_TOTAL_MULTIPLIER;
 					
 					int dist = this.Grid.GetDistanceBetweenNodes(frU.HostNode, pOStronghold);
 					// if one of my units is on the enemy Stronghold, I win without further evaluation
@@ -569,12 +569,12 @@ namespace GarbeRio.GameEngine
 					{
 						// Returns at once; points already summed and the remaining units are
 						// ignored.
-						return 100000;
+						return AIConfig.AI_SCORE_FOR_WINNING_MOVE;
 					}
 					
 					// Closeness to the enemy stronghold earns 6 minus the distance. For example,
 					// distance 2 gives 4, and any distance above 6 subtracts points.
-					totalScore += (6 - dist) * 1;
+					totalScore += (AIConfig.AI_DISTANCE_FROM_STRONGHOLD_COEFFICIENT - dist) * 1;
 				}
 			}
 			
@@ -587,16 +587,16 @@ namespace GarbeRio.GameEngine
 			// and this line throws.
 			int resources = ((playerFriendly.GetPlayerStats() as PlayerStats).resources).Value; 
 			// Each resource is worth 4, each point of domination 1 and each hand card 2.
-			totalScore += resources * 4;
+			totalScore += resources * AIConfig.AI_PLAYERSTATS_RESOURCE_MULTIPLIER;
 			
 			int domination = ((playerFriendly.GetPlayerStats() as PlayerStats).domination).Value; 
-			totalScore += domination * 1;
+			totalScore += domination * AIConfig.AI_PLAYERSTATS_DOMINATION_MULTIPLIER;
 			
-			totalScore += playerFriendly.HandSize * 2;
+			totalScore += playerFriendly.HandSize * AIConfig.AI_HANDCARD_COUNT_MULTIPLIER;
 
 			if (Customization.HeroCanActivateAbility(playerFriendly.HeroCard))
 			{
-				totalScore += 2;
+				totalScore += AIConfig.AI_HERO_ABILITY_NOT_USED_SCORE;
 			}
 			
 			return totalScore;
