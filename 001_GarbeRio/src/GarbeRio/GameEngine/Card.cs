@@ -266,12 +266,12 @@ namespace GarbeRio.GameEngine
 
         public override string ToString()
         {
-            string jsonString;
+            string text;
 
-            jsonString = "CardID: " + cardID + "\n";
-            jsonString += "CardClass: " + cardClass + " ";
-            jsonString += "Rating: " + Rating;
-            return jsonString;
+            text = "CardID: " + cardID + "\n";
+            text += "CardClass: " + cardClass + " ";
+            text += "Rating: " + Rating;
+            return text;
         }
 
         public virtual object Clone()
