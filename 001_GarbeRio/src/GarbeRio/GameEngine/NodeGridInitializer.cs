@@ -138,8 +138,7 @@ namespace GarbeRio.GameEngine
 						break;
 				}
 
-                // Unknown letters leave newNode null, and a null node is still placed at this
-                // position.
+                // Unknown letters leave newNode null, and SetNode then throws on it.
                 grid.SetNode(gridX, gridY, newNode);
 				
 				gridX += 1;
